@@ -1,0 +1,13 @@
+using System;
+
+namespace Garroren.CrossStack.Shared.DTO
+{
+    /// <summary>
+    /// Shape of a dropdown entry: an Id with the label shown to the user.
+    /// </summary>
+    public interface IDropdownCodeBaseDto
+    {
+        Guid Id { get; set; }
+        string EntryLabel { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Garroren.CrossStack.Shared.DTO
+{
+    /// <summary>
+    /// Marks a DTO with a hidden flag.
+    /// </summary>
+    public interface IHidden
+    {
+        bool IsHidden { get; set; }
+    }
+}

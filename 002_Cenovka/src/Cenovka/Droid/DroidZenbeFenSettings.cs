@@ -1,0 +1,9 @@
+using ZenbeFen;
+
+namespace Cenovka.Droid
+{
+    public class DroidZenbeFenSettings : ZenbeFenSettings
+    {
+        public override string ResourceClientId { get; set; } = "YOUR_CLIENT_ID";
+    }
+}

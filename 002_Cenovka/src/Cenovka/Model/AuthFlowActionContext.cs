@@ -1,0 +1,7 @@
+namespace Cenovka.Model
+{
+    public class AuthFlowActionContext
+    {
+        public string CsfrToken { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using mikonboard.shared.xapps;
+
+namespace Cenovka.ViewModels
+{
+    /// <summary>
+    /// Type with no members of its own; it only tells this characteristic apart.
+    /// </summary>
+    public class Characteristic10ViewModel : CharacteristicBaseViewModel
+    {
+		public Characteristic10ViewModel()
+		{
+		}
+
+
+    }
+}

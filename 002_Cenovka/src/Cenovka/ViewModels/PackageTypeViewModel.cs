@@ -1,0 +1,10 @@
+namespace Cenovka.ViewModels
+{
+    /// <summary>
+    /// A dropdown entry that carries a hidden flag.
+    /// </summary>
+    public class PackageTypeViewModel : DropdownViewModelBase
+    {
+        public bool IsHidden { get; set; }
+    }
+}

@@ -1,0 +1,562 @@
+using System;
+using Cenovka.CrossStack.Shared;
+
+namespace Cenovka.ViewModels
+{
+    public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Price
+    {
+        /// <summary>
+        /// if task is CollectCategory... is present and category is not collected
+        /// </summary>
+        /// <returns>
+        /// false: there are no problems
+        /// true: there is problem
+        /// messageText: text with problems, bold text ist used ** **
+        /// cancelText: Cancel, No...
+        /// okText: Ok, Yes...
+        /// </returns>
+        public (bool problemToShow, string messageText, string okText, string cancelText) CheckIfCategoryIsCollected()
+        {
+            bool problemToShow = false;
+            string messageText = null;
+            string okText = null;
+            string cancelText = null;
+
+            // Early exit keeps the category fields unread when no confirmation is configured.
+            if (ActionIfNoCategoriesOnSave == ConfirmationAndNotAllowToSaveAction.NoConfirm)
+                return (false, null, null, null);
+
+            // A problem exists only when one of the category collection modes is active and both
+            // the free text and the category id are blank or whitespace.
+            if ((this.CollectCategoryAndIsNewItemOrExistinTask || this.CollectCategoryWithL3HierarchyAndIsNewItemOrExistingTask || this.CollectCategoryOtherTextAndIsNewItemOrExistingTask) 
+                && 
+                string.IsNullOrWhiteSpace(CF_CategoryOtherText) && string.IsNullOrWhiteSpace(this.CF_CategoryId))
+            {
+                switch (ActionIfNoCategoriesOnSave)
+                {
+                    case ConfirmationAndNotAllowToSaveAction.YesNo:
+                        // YesNo offers both buttons, letting the user confirm saving without a
+                        // category.
+                        messageText = ActiveBatchViewModel.GetText("ConfirmEmptyCategory");
+                        cancelText = "Cancel";
+                        okText = "Ok";
+                        problemToShow = true;
+                        break;
+                    case ConfirmationAndNotAllowToSaveAction.OnlyOk:
+                        messageText = ActiveBatchViewModel.GetText("NotAllowToSaveWithEmptyCategory");
+                        // OnlyOk offers a single button carried in cancelText with okText null, so
+                        // the caller can only dismiss and saving is refused.
+                        cancelText = "Ok";
+                        okText = null;
+                        problemToShow = true;
+                        break;
+                    case ConfirmationAndNotAllowToSaveAction.NoConfirm:
+                        problemToShow = false;
+                        messageText = null;
+                        okText = null;
+                        cancelText = null;
+                        break;
+                    default:
+                        break;
+                }
+            }
+
+            return (problemToShow, messageText, okText, cancelText);
+        }
+
+        /// <summary>
+        /// if task type is CollectProjectFacingType, no collectables also, no CollectableFacings are present
+        /// </summary>
+        /// <returns>
+        /// false: there are no problems
+        /// true: there is problem
+        /// messageText: text with problems, bold text ist used ** **
+        /// cancelText: Cancel, No...
+        /// okText: Ok, Yes...
+        /// </returns>
+        public (bool problemToShow, string messageText, string okText, string cancelText) CheckIfAtLeastOneFacingIsCollected()
+        {
+            bool problemToShow = false;
+            string messageText = null;
+            string okText = null;
+            string cancelText = null;
+
+            // The facing check applies only to tasks that collect project facings.
+            if (!CollectProjectFacingType)
+                return (false, null, null, null);
+
+            // Either a facing being edited or any already collected facing satisfies the
+            // requirement.
+            if (CollectableFacingViewModel != null || CollectableFacingViewModels.Count > 0)
+                return (false, null, null, null);
+
+            // NoConfirm means a missing facing is accepted silently.
+            if (ActionIfNoAtLeastOneFacing == ConfirmationAndNotAllowToSaveAction.NoConfirm)
+                return (false, null, null, null);
+
+
+            switch (ActionIfNoAtLeastOneFacing)
+            {
+                case ConfirmationAndNotAllowToSaveAction.YesNo:
+                    messageText = ActiveBatchViewModel.GetText("ConfirmEmptyFacing");
+                    cancelText = "Cancel";
+                    okText = "Ok";
+                    problemToShow = true;
+                    break;
+                case ConfirmationAndNotAllowToSaveAction.OnlyOk:
+                    messageText = ActiveBatchViewModel.GetText("NotAllowToSaveWithEmptyFacing");
+                    cancelText = "Ok";
+                    okText = null;
+                    problemToShow = true;
+                    break;
+                case ConfirmationAndNotAllowToSaveAction.NoConfirm:
+                    problemToShow = false;
+                    messageText = null;
+                    okText = null;
+                    cancelText = null;
+                    break;
+                default:
+                    break;
+            }
+
+            return (problemToShow, messageText, okText, cancelText);
+        }
+
+        /// <summary>
+        /// check is selected area and facing index is valid for this task type
+        /// </summary>
+        /// <returns>
+        /// false: there are no problems
+        /// true: there is problem
+        /// messageText: text with problems, bold text ist used ** **
+        /// </returns>
+        private (bool problemToShow, string messageText) CheckIfSelectedFacingAreaAndFacingIndexIsValid()
+        {
+            // Area validation is skipped for non-facing tasks and when no area is collected.
+            if (!CollectProjectFacingType || CollectArea.Equals(CollectAreaEnum.None))
+                return (false, null);
+
+            // An empty Guid as ServerId marks an unselected placeholder area; a null facing or
+            // selection skips this test.
+            if (this.CollectableFacingViewModel?.SelectedAreaName?.ServerId == Guid.Empty.ToString())
+            {
+                return (true, ActiveBatchViewModel.GetText("SelectedAreaNameIsNotValid"));
+            }
+
+            // The area index is required only when the collected area is a shelf.
+            if (this.CollectableFacingViewModel?.SelectedAreaIndex?.ServerId == Guid.Empty.ToString() && CollectArea.Equals(CollectAreaEnum.Shelf))
+            {
+                return (true, ActiveBatchViewModel.GetText("SelectedAreaIndexIsNotValid"));
+            }
+
+            return (false, null);
+        }
+
+
+        /// <summary>
+        /// if task is CollectProjectFacingType and user didn't added new facing
+        /// </summary>
+        /// <returns>
+        /// false: there are no problems
+        /// true: there is problem
+        /// messageText: text with problems, bold text ist used ** **
+        /// cancelText: Cancel, No...
+        /// okText: Ok, Yes...
+        /// </returns>
+        public (bool problemToShow, string messageText, string okText, string cancelText) CheckIfNotNewFacingIsAdded()
+        {
+            bool problemToShow = false;
+            string messageText = null;
+            string okText = null;
+            string cancelText = null;
+
+            if (!CollectProjectFacingType)
+                return (false, null, null, null);
+
+            // An existing facing in progress means a new one is being added, so no question is
+            // needed.
+            if (CollectableFacingViewModel != null)
+                return (false, null, null, null);
+
+            // This action type has no OnlyOk option, so it can only ask for confirmation or stay
+            // silent.
+            if (ActionIfNotNewFacingAdded == OnlyConfirmationAction.NoConfirm)
+                return (false, null, null, null);
+
+            switch (ActionIfNotNewFacingAdded)
+            {
+                // YesNo lets the user choose to save without adding a new facing.
+                case OnlyConfirmationAction.YesNo:
+                    messageText = ActiveBatchViewModel.GetText("ConfirmNewEmptyFacing");
+                    cancelText = "Cancel";
+                    okText = "Ok";
+                    problemToShow = true;
+                    break;
+                case OnlyConfirmationAction.NoConfirm:
+                    problemToShow = false;
+                    messageText = null;
+                    okText = null;
+                    cancelText = null;
+                    break;
+                default:
+                    break;
+            }
+
+            return (problemToShow, messageText, okText, cancelText);
+        }
+
+
+
+        /// <summary>
+        /// if task action CollectProjectPriceType is in range and prices are lower than calculated prices.
+        /// Choosen prices from dialogs (min-max, from-to) are used as prices to calculate region. 
+        /// </summary>
+        /// <returns>
+        /// false: there are no problems
+        /// true: there is problem
+        /// messageText: text with problems, bold text ist used ** **
+        /// cancelText: Cancel, No...
+        /// okText: Ok, Yes...
+        /// </returns>
+        public (bool problemToShow, string messageText, bool takePicture, string okText, string cancelText) CheckIfPromotedOrNonPromotedPriceIsLowerThanCalculatedPrice()
+        {
+            bool problemToShow = false;
+            string messageText = null;
+            bool takePicture = false;
+            string okText = null;
+            string cancelText = null;
+
+            if (ActionIfPriceIsLowerThenCalculatedPromoPrice == ConfirmationAction.NoConfirm)
+                return (false, null, false, null, null);
+
+            switch (ActionIfPriceIsLowerThenCalculatedPromoPrice)
+            {
+                case ConfirmationAction.YesNo:
+                    // The format takes two arguments when promoted prices are ignored
+                    // (non-promoted, calculated) and three otherwise (promoted, non-promoted,
+                    // calculated); the text resources must match these placeholder counts.
+                    string textFormat1 = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ConfirmLowNonPromotedPrice") : ActiveBatchViewModel.GetText("ConfirmLowPromotedOrNonPromotedPrice");
+                    messageText = IgnoreActionForPromotedPrice ? string.Format(textFormat1, NonPromotedPrice, CalculatedPrice) : string.Format(textFormat1, PromotedPrice, NonPromotedPrice, CalculatedPrice);
+                    cancelText = "Cancel";
+                    okText = "Ok";
+                    takePicture = false;
+                    problemToShow = true;
+                    break;
+                // This variant also sets takePicture so the caller opens the camera after the user
+                // confirms.
+                case ConfirmationAction.YesNoAndRedirectToCamera:
+                    string format2 = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ConfirmLowNonPromotedPriceAndTakePicture") : ActiveBatchViewModel.GetText("ConfirmLowPromotedOrNonPromotedPriceAndTakePicture");
+                    messageText = IgnoreActionForPromotedPrice ? string.Format(format2, NonPromotedPrice, CalculatedPrice) : string.Format(format2, PromotedPrice, NonPromotedPrice, CalculatedPrice);
+                    takePicture = true;
+                    cancelText = "Cancel";
+                    okText = "Ok";
+                    problemToShow = true;
+                    break;
+                // Notification shows a single button via cancelText and asks the user to change
+                // the values.
+                case ConfirmationAction.Notification:
+                    string format3 = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ChangeValuesNonPromoted") : ActiveBatchViewModel.GetText("ChangeValuesPromotedOrNonPromoted");
+                    messageText = IgnoreActionForPromotedPrice ? string.Format(format3, NonPromotedPrice, CalculatedPrice) : string.Format(format3, PromotedPrice, NonPromotedPrice, CalculatedPrice);
+                    cancelText = "Ok";
+                    okText = null;
+                    takePicture = false;
+                    problemToShow = true;
+                    break;
+                case ConfirmationAction.NoConfirm:
+                    problemToShow = false;
+                    messageText = null;
+                    takePicture = false;
+                    okText = null;
+                    cancelText = null;
+                    break;
+                default:
+                    break;
+            }
+
+            // The message is built before the price comparison, so the text exists even when no
+            // problem applies; this block decides whether it is returned or discarded.
+            if (!IgnoreActionForPromotedPrice)
+            {
+                // Lifted comparisons with a null price yield false in C#, so a missing price never
+                // counts as lower; the explicit null checks repeat that rule. Example:
+                // PromotedPrice 8, CalculatedPrice 10 gives a problem even if NonPromotedPrice is
+                // null.
+                if ((PromotedPrice < CalculatedPrice && PromotedPrice != null) || (NonPromotedPrice < CalculatedPrice && NonPromotedPrice != null))
+                    return (problemToShow, messageText, takePicture, okText, cancelText);
+            }
+            else
+            {
+                // When promoted prices are ignored, only the non-promoted price is compared; a low
+                // promoted price alone raises nothing.
+                if (NonPromotedPrice < CalculatedPrice && NonPromotedPrice != null)
+                    return (problemToShow, messageText, takePicture, okText, cancelText);
+            }
+
+            // Reached when no price is below the calculated price, so all outputs are reset
+            // regardless of the configured action.
+            problemToShow = false;
+            messageText = null;
+            takePicture = false;
+            okText = null;
+            cancelText = null;
+
+            return (problemToShow, messageText, takePicture, okText, cancelText);
+        }
+
+
+
+        /// <summary>
+        /// if facing width, ... is bigger then maximum set value
+        /// </summary>
+        /// <returns>
+        /// false: there are no problems
+        /// true: there is problem
+        /// messageText: text with problems, bold text ist used ** **
+        /// cancelText: Cancel, No...
+        /// okText: Ok, Yes...
+        /// </returns>
+        public (bool problemToShow, string messageText, bool takePicture, string okText, string cancelText) CheckIfFacingValuesAreBiggerThanMaximumValues()
+        {
+            bool problemToShow = false;
+            string messageText = null;
+            bool takePicture = false;
+            string okText = null;
+            string cancelText = null;
+
+
+            // NoConfirm is checked before anything else so that disabled configuration returns
+            // early without inspecting the facing.
+            if (ActionIfCollectedValueIsLargerThenMaximumFacingValue == ConfirmationAction.NoConfirm)
+                return (false, null, false, null, null);
+
+            if (!CollectProjectFacingType)
+                return (problemToShow, messageText, takePicture, okText, cancelText);
+
+
+
+            // Without a facing being edited there are no values to compare.
+            if (CollectableFacingViewModel == null)
+                return (problemToShow, messageText, takePicture, okText, cancelText);
+
+            // Missing facing type counts as "do not check"; each flag enables one group of limits.
+            bool doCheckDimensions = this.CollectableFacingViewModel?.SelectedFacingType?.AreXYZDimensionsVisible ?? false;
+            bool doCheckCountOfFacings = this.CollectableFacingViewModel?.SelectedFacingType?.CollectCountOfFacings ?? false;
+            bool doCheckTotalStock = this.CollectableFacingViewModel?.SelectedFacingType?.CollectTotalStock ?? false;
+
+            // Comparisons with null nullable values are false, so an unset width, height, depth or
+            // maximum never exceeds the limit.
+            bool valuesAreBiggerThanMaximumValuesProductFacingDimensions = doCheckDimensions && (this.CollectableFacingViewModel?.FacingWidth > CollectableFacingViewModel?.MaxWidth ||
+                                                                               CollectableFacingViewModel?.FacingHeight > CollectableFacingViewModel?.MaxHeight ||
+                                                                               CollectableFacingViewModel?.FacingDepth > CollectableFacingViewModel?.MaxDepth);
+
+            bool valuesAreBiggerThanMaximumValuesCountOfFacings = doCheckCountOfFacings && CollectableFacingViewModel?.CF_CountOfFacings > CollectableFacingViewModel?.MaxCountOfFacings;
+
+            bool valuesAreBiggerThanMaximumValuesTotalStock = doCheckTotalStock && CollectableFacingViewModel?.CF_TotalStock > CollectableFacingViewModel?.MaxTotalStock;
+
+            // With no checks enabled for the facing type there is nothing to report, so the
+            // defaults are returned.
+            if (!doCheckDimensions && !doCheckCountOfFacings && !doCheckTotalStock)
+                return (problemToShow, messageText, takePicture, okText, cancelText);
+
+            // Only the first failing group chooses the message, in the order dimensions, count of
+            // facings, total stock; later groups are not mentioned even if they also fail.
+            string textToShow = "";
+            switch (ActionIfCollectedValueIsLargerThenMaximumFacingValue)
+            {
+                case ConfirmationAction.YesNo:
+                    if (valuesAreBiggerThanMaximumValuesProductFacingDimensions)
+                    {
+                        textToShow = ActiveBatchViewModel.GetText("ConfirmBigFacingValues");
+                    }
+                    else if (valuesAreBiggerThanMaximumValuesCountOfFacings)
+                    {
+                        textToShow = ActiveBatchViewModel.GetText("ConfirmBigCountOfFacingValue");
+                    }
+                    else if (valuesAreBiggerThanMaximumValuesTotalStock)
+                    {
+                                textToShow = ActiveBatchViewModel.GetText("ConfirmBigTotalStockValue");
+                    }
+
+                    string format1 = textToShow;
+                    // All five maxima are passed on every format, so each text resource may use
+                    // any of the placeholders 0 to 4.
+                    messageText = string.Format(format1, ActiveBatchViewModel.MaximumFacingWidth, ActiveBatchViewModel.MaximumFacingHeight, ActiveBatchViewModel.MaximumFacingDepth, ActiveBatchViewModel.MaximumCountOfFacings, ActiveBatchViewModel.MaximumTotalStock);
+                    cancelText = "Cancel";
+                    okText = "Ok";
+                    takePicture = false;
+                    problemToShow = true;
+                    break;
+                // Same texts as YesNo but with takePicture set so the caller redirects to the
+                // camera.
+                case ConfirmationAction.YesNoAndRedirectToCamera:
+                    if (valuesAreBiggerThanMaximumValuesProductFacingDimensions)
+                    {
+                        textToShow = ActiveBatchViewModel.GetText("ConfirmBigFacingValuesAndTakePicture");
+                    }
+                    else if (valuesAreBiggerThanMaximumValuesCountOfFacings)
+                    {
+                        textToShow = ActiveBatchViewModel.GetText("ConfirmBigCountOfFacingValueAndTakePicture");
+                    }
+                    else if (valuesAreBiggerThanMaximumValuesTotalStock)
+                    {
+                        textToShow = ActiveBatchViewModel.GetText("ConfirmBigTotalStockValueAndTakePicture");
+                    }
+
+                    string format2 = textToShow;
+                    messageText = string.Format(format2, ActiveBatchViewModel.MaximumFacingWidth, ActiveBatchViewModel.MaximumFacingHeight, ActiveBatchViewModel.MaximumFacingDepth, ActiveBatchViewModel.MaximumCountOfFacings, ActiveBatchViewModel.MaximumTotalStock);
+                    takePicture = true;
+                    cancelText = "Cancel";
+                    okText = "Ok";
+                    problemToShow = true;
+                    break;
+                // Notification has a single dismiss button, carried in cancelText.
+                case ConfirmationAction.Notification:
+                    if (valuesAreBiggerThanMaximumValuesProductFacingDimensions)
+                    {
+                        textToShow = ActiveBatchViewModel.GetText("ChangeFacingValues");
+                    }
+                    else if (valuesAreBiggerThanMaximumValuesCountOfFacings)
+                    {
+                        textToShow = ActiveBatchViewModel.GetText("ChangeCountOfFacingsValue");
+                    }
+                    else if (valuesAreBiggerThanMaximumValuesTotalStock)
+                    {
+                        textToShow = ActiveBatchViewModel.GetText("ChangeTotalStockValue");
+                    }
+
+                    string format3 = textToShow;
+                    messageText = string.Format(format3, ActiveBatchViewModel.MaximumFacingWidth, ActiveBatchViewModel.MaximumFacingHeight, ActiveBatchViewModel.MaximumFacingDepth, ActiveBatchViewModel.MaximumCountOfFacings, ActiveBatchViewModel.MaximumTotalStock);
+                    cancelText = "Ok";
+                    okText = null;
+                    takePicture = false;
+                    problemToShow = true;
+                    break;
+                case ConfirmationAction.NoConfirm:
+                    problemToShow = false;
+                    messageText = null;
+                    takePicture = false;
+                    okText = null;
+                    cancelText = null;
+                    break;
+                default:
+                    break;
+            }
+
+
+            // This final test ignores the facing type flags, so an exceeded value whose check is
+            // switched off still returns the text built above; that text may then be the empty
+            // string when no flagged check failed.
+            if (CollectableFacingViewModel?.FacingWidth > CollectableFacingViewModel?.MaxWidth ||
+                CollectableFacingViewModel?.FacingHeight > CollectableFacingViewModel?.MaxHeight ||
+                CollectableFacingViewModel?.FacingDepth > CollectableFacingViewModel?.MaxDepth ||
+                CollectableFacingViewModel?.CF_CountOfFacings > CollectableFacingViewModel?.MaxCountOfFacings ||
+                CollectableFacingViewModel?.CF_TotalStock > CollectableFacingViewModel?.MaxTotalStock)
+            {
+                return (problemToShow, messageText, takePicture, okText, cancelText);
+            }
+
+            // No value exceeds its maximum, so the prepared text is dropped and no problem is
+            // reported.
+            problemToShow = false;
+            messageText = null;
+            takePicture = false;
+            okText = null;
+            cancelText = null;
+
+            return (problemToShow, messageText, takePicture, okText, cancelText);
+        }
+
+
+
+        /// <summary>
+        /// if task action CollectProjectPriceType is not in range and prices are lower than calculated prices
+        /// </summary>
+        /// <returns>
+        /// false: there are no problems
+        /// true: there is problem
+        /// messageText: text with problems, bold text ist used ** **
+        /// cancelText: Cancel, No...
+        /// okText: Ok, Yes...
+        /// </returns>
+        public (bool problemToShow, string messageText, bool takePicture, string okText, string cancelText) CheckIfPromotedOrNonPromotedPriceIsInRangeOfMinMaxPrice()
+        {
+            bool problemToShow = false;
+            string messageText = null;
+            bool takePicture = false;
+            string okText = null;
+            string cancelText = null;
+
+            // NoConfirm returns at once, so no range flags are computed.
+            if (ActionIfPriceIsOutOfMinimumAndMaximumPrices == ConfirmationAction.NoConfirm)
+                return (false, null, false, null, null);
+
+            string formattedMessage = null;
+
+            // Each flag is false when its price is null, because lifted comparisons with null
+            // yield false; an unset price is never out of range.
+            bool promotedPriceIsNotInRangeOfMinMaxPromotedPrice = PromotedPrice > this.MaximumPromotedPrice || PromotedPrice < MinimumPromotedPrice;
+            bool promotedPriceIsNotInRangeOfMinMaxPrice = PromotedPrice > MaximumPrice || PromotedPrice < MinimumPrice;
+            bool nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice = NonPromotedPrice > this.MaximumNonPromotedPrice || NonPromotedPrice < this.MinimumNonPromotedPrice;
+            bool nonPromotedPriceIsNotInRangeOfMinMaxPrice = NonPromotedPrice > MaximumPrice || NonPromotedPrice < MinimumPrice;
+
+
+
+            // The four flags are passed by ref so the formatter can adjust them; the final check
+            // below uses their values after formatting.
+            switch (ActionIfPriceIsOutOfMinimumAndMaximumPrices)
+            {
+                case ConfirmationAction.YesNo:
+                    // The four keys are passed in order promoted, promoted variant 1,
+                    // non-promoted, non-promoted variant 1; the formatter picks among them from
+                    // the flags.
+                    formattedMessage = PriceRangeFormatMessage("ConfirmOutOfRangePromotedPrice", "ConfirmOutOfRangePromotedPrice1", "ConfirmOutOfRangeNonPromotedPrice", "ConfirmOutOfRangeNonPromotedPrice1", ref promotedPriceIsNotInRangeOfMinMaxPromotedPrice, ref promotedPriceIsNotInRangeOfMinMaxPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxPrice);
+                    messageText = formattedMessage;
+                    cancelText = "Cancel";
+                    okText = "Ok";
+                    takePicture = false;
+                    problemToShow = true;
+                    break;
+                case ConfirmationAction.YesNoAndRedirectToCamera:
+                    // Same as YesNo but with camera texts and takePicture set.
+                    formattedMessage = PriceRangeFormatMessage("ConfirmOutOfRangePromotedPriceAndTakePicture", "ConfirmOutOfRangePromotedPrice1AndTakePicture", "ConfirmOutOfRangeNonPromotedPriceAndTakePicture", "ConfirmOutOfRangeNonPromotedPrice1AndTakePicture", ref promotedPriceIsNotInRangeOfMinMaxPromotedPrice, ref promotedPriceIsNotInRangeOfMinMaxPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxPrice);
+                    messageText = formattedMessage;
+                    cancelText = "Cancel";
+                    okText = "Ok";
+                    takePicture = true;
+                    problemToShow = true;
+                    break;
+                case ConfirmationAction.Notification:
+                    // Notification uses the change-values texts with a single dismiss button.
+                    formattedMessage = PriceRangeFormatMessage("ChangeValuesPromotedPrice", "ChangeValuesPromotedPrice1", "ChangeValuesNonPromotedPrice", "ChangeValuesNonPromotedPrice1", ref promotedPriceIsNotInRangeOfMinMaxPromotedPrice, ref promotedPriceIsNotInRangeOfMinMaxPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxPrice);
+                    messageText = formattedMessage;
+                    cancelText = "Ok";
+                    okText = null;
+                    takePicture = false;
+                    problemToShow = true;
+                    break;
+                case ConfirmationAction.NoConfirm:
+                    problemToShow = false;
+                    messageText = null;
+                    takePicture = false;
+                    okText = null;
+                    cancelText = null;
+                    break;
+                default:
+                    break;
+            }
+
+            // The built message is returned only if at least one flag is still set after
+            // formatting; otherwise all outputs are reset.
+            if (promotedPriceIsNotInRangeOfMinMaxPromotedPrice || promotedPriceIsNotInRangeOfMinMaxPrice || nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice || nonPromotedPriceIsNotInRangeOfMinMaxPrice)
+                return (problemToShow, messageText, takePicture, okText, cancelText);
+
+            problemToShow = false;
+            messageText = null;
+            takePicture = false;
+            okText = null;
+            cancelText = null;
+
+            return (problemToShow, messageText, takePicture, okText, cancelText);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace ZenbeFen.Services;
+
+public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository, IDisposable
+{
+}
