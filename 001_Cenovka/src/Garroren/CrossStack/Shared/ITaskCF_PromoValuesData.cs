@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
     /// <summary>
     /// Integer promo values, three per promo type, for promo types 1 to 3.

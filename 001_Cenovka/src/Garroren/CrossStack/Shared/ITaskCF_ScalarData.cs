@@ -1,6 +1,6 @@
 using System;
 
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
     /// <summary>
     /// Scalar values collected for one task: prices, validity ranges, product attributes, photos

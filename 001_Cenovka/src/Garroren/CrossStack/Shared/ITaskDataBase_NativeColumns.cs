@@ -1,6 +1,6 @@
 using System;
 
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
 	public interface ITaskDataBase_NativeColumns
     {

@@ -1,4 +1,4 @@
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
 	/// <summary>
 	/// Same member as ITaskDataBase_NativeColumns, but declared as a string for SQLite storage.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
 	/// <summary>
 	/// Foreign keys from a task to related codes and catalog items, as nullable Guids.

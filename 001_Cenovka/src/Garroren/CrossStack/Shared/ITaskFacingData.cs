@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
     /// <summary>
     /// Facing dimensions and counts for one task; every value is nullable, so null means not

@@ -1,6 +1,6 @@
 using System;
 
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
     /// <summary>
     /// Joins the facing values with their foreign keys so entities and DTOs share one shape, keyed

@@ -1,6 +1,6 @@
 using System;
 
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
     /// <summary>
     /// Spreadsheet row shape. It adds three calculated decimals per promo type to the shared task

@@ -1,4 +1,4 @@
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
     /// <summary>
     /// Represents the possible actions for a task when only confirmation is needed (e.g. on iPad/DeviceClientApp/AuditHelios2)

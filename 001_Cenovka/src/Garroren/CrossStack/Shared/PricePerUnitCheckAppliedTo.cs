@@ -1,4 +1,4 @@
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
     /// <summary>
     /// Value specifying to which price type the Price/Unit check was applied and set against (used for single fetch validation)

@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace Garroren.CrossStack.Shared
+namespace Cenovka.CrossStack.Shared
 {
     public enum PriceStatus
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Garroren.CrossStack.Shared.DTO
+namespace Cenovka.CrossStack.Shared.DTO
 {
     /// <summary>
     /// Shape of a dropdown entry: an Id with the label shown to the user.

@@ -1,4 +1,4 @@
-namespace Garroren.CrossStack.Shared.DTO
+namespace Cenovka.CrossStack.Shared.DTO
 {
     /// <summary>
     /// Marks a DTO with a hidden flag.

@@ -1,4 +1,4 @@
-namespace Garroren.CrossStack.Shared.Utils
+namespace Cenovka.CrossStack.Shared.Utils
 {
     /// <summary>
     /// Converts promo values between the decimal form and the stored integer form, once for each of

@@ -1,4 +1,4 @@
-namespace Garroren.CrossStack.Shared.Utils
+namespace Cenovka.CrossStack.Shared.Utils
 {
     /// <summary>
     /// Interface used to crate a promo type calculator
