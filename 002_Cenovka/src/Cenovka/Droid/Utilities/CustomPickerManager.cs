@@ -1,4 +1,5 @@
 using Android.Views;
+using View = Android.Views.View;
 using Microsoft.Maui.Controls.Compatibility.Platform.Android;
 using ZenbeFen.Utilities;
 using AndroidX.Lifecycle;
