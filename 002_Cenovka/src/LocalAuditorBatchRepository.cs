@@ -6,16 +6,11 @@ using SQLite;
 using System.Diagnostics;
 using mikonboard.shared.xapps;
 using Cenovka.CrossStack.Shared.DTO;
-using Cenovka.Model.Receipt;
-using Cenovka.Model.MasterData;
-using Cenovka.CrossStack.Shared.DTO.CatalogDto;
 using Newtonsoft.Json;
-using Cenovka.CrossStack.Shared.DTO.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Cenovka.Model.StockTaking;
 
 namespace
     ZenbeFen.Services;

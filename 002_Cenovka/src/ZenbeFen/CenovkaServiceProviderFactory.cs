@@ -12,7 +12,6 @@ using mikonboard.shared.xapps.Modules;
 using Cenovka.Modules;
 using Cenovka.Profiles;
 using AutoMapper;
-using Cenovka.XAppResource.Web;
 using Cenovka.Utilities;
 
 namespace ZenbeFen

@@ -9,20 +9,13 @@ using AndroidX.Core.Content;
 using Autofac;
 using Autofac.Core;
 using AutoMapper;
-using ZenbeFen.Application.Mobile;
-using Cenovka.Application.Services;
-using Cenovka.Logic.Services;
-using Cenovka.Logic.Web;
-using Cenovka.Models;
 using Cenovka.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
-using mikonboard.models;
 using mikonboard.shared.logic;
 using mikonboard.shared.xapps;
 using mikonboard.shared.xapps.support;
 using mikonboard.shared.xapps.views;
 using XApp.Database;
-using ZenbeFen.ResourceWeb;
 
 namespace ZenbeFen
 {

@@ -7,16 +7,18 @@ using mikonboard.shared.xapps;
 namespace ZenbeFen;
 
 
-public interface IZenbeFenSettings
+public interface IZenbeFenSettings : IAppSettingsBase
 {
     string AssociatedCenovkaCluster { get; set; }
+    bool EnableAutomaticProjectAssignment { get; }
     int SkippedTaskUploadGroupSize { get; }
     int CompletedTaskUploadGroupSize { get; }
 }
 
-public interface IZenbeFenSettingsSetter
+public interface IZenbeFenSettingsSetter : IAppSettingsBase
 {
-
+    string AssociatedCenovkaCluster { get; set; }
+    bool EnableAutomaticProjectAssignment { get; set; }
 }
 
 
@@ -31,6 +33,12 @@ public abstract class ZenbeFenSettings : AppSettingsBase, IZenbeFenSettings, IZe
     {
         get => GetValueOrDefaultStringInternal(nameof(AssociatedCenovkaCluster)); 
         set => SetStringValueInternal(value, nameof(AssociatedCenovkaCluster));
+    }
+
+    public bool EnableAutomaticProjectAssignment
+    {
+        get => GetValueOrDefaultBoolInternal(nameof(EnableAutomaticProjectAssignment));
+        set => SetBoolValueInternal(value, nameof(EnableAutomaticProjectAssignment));
     }
     /// <summary>
     /// Fixed at 500 and not backed by the settings store, so these never change at runtime.

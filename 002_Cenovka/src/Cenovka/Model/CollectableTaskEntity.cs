@@ -1,15 +1,10 @@
 using Cenovka.CrossStack.Shared;
 using Cenovka.CrossStack.Shared.DTO;
-using Cenovka.CrossStack.Shared.Json;
-using ZenbeFen.Model;
 using SQLite;
 using System.Globalization;
 
 using dalvetec.shared.xapps;
 using System.ComponentModel.DataAnnotations;
-using ZenbeFen.Application;
-using ZenbeFen.ResponseDTO;
-using ZenbeFen.Services.Db;
 
 namespace Cenovka.Model
 {

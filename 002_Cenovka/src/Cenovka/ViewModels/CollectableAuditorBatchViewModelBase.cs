@@ -1,6 +1,4 @@
-using Cenovka.Cache;
 using Cenovka.Model;
-using Cenovka.Services;
 using Cenovka.Utilities;
 using mikonboard.shared.xapps;
 

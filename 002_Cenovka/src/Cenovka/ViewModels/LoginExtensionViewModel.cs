@@ -88,7 +88,7 @@ namespace Cenovka.ViewModels
 
 			try
 			{
-                (string uri, string token, string callbackUrl) = _cenovkaAuthUtilities.GetAuthorizeUriForLogin();
+                (string uri, string token, string callbackUrl) = _cenovkaAuthUtilities.GetAuthorizeUriForLogin(true);
 
 				__lastLoginOperationCsfrToken = token;
 

@@ -3,9 +3,7 @@ using System.Threading.Tasks;
 using Cenovka.CrossStack.Shared.DTO;
 using Cenovka.Utilities;
 using ZenbeFen;
-using ZenbeFen.Scenes.Router;
 using ZenbeFen.Services;
-using ZenbeFen.ViewModels;
 using dalvetec.shared.xapps;
 using Microsoft.AppCenter.Crashes;
 
@@ -86,7 +84,7 @@ namespace Cenovka.ViewModels
 
 			try
 			{
-                (string uri, string token, string callbackUrl) = _cenovkaAuthUtilities.GetAuthorizeUriForLogin();
+                (string uri, string token, string callbackUrl) = _cenovkaAuthUtilities.GetAuthorizeUriForLogin(false);
 
 				__lastLoginOperationCsfrToken = token;
 

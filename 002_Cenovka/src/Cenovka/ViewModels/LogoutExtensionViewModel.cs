@@ -77,7 +77,7 @@ namespace Cenovka.ViewModels
 
 			try
 			{
-                (string uri, string token, string callbackUrl) = _cenovkaAuthUtilities.GetAuthorizeUriForLogout();
+                (string uri, string token, string callbackUrl) = _cenovkaAuthUtilities.GetAuthorizeUriForLogout(true);
 
 				__lastLogoutOperationCsfrToken = token;
 

@@ -10,7 +10,6 @@ using System.Text;
 using ZenbeFen;
 using ZenbeFen.Services;
 using Microsoft.Maui.Controls;
-using ZenbeFen.Models;
 using Microsoft.Maui.Devices;
 using ZenbeFen.Views;
 

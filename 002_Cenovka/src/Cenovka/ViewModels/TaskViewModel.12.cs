@@ -1,16 +1,8 @@
 using AutoMapper;
-using Cenovka.Application.Common.Settings;
 using Microsoft.Maui.Controls;
-using Cenovka.Application.Enums;
-using Cenovka.Application.Interfaces.Data;
-using Cenovka.Application.Interfaces.Services;
-using Cenovka.Application.Mapping;
 using Cenovka.CrossStack.Shared;
-using Cenovka.Helpers;
-using Cenovka.Services;
 using Newtonsoft.Json;
 using mikonboard.shared.xapps;
-using Cenovka.Enums;
 using System;
 using System.Threading.Tasks;
 

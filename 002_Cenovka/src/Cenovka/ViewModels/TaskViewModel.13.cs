@@ -1,6 +1,4 @@
 using Cenovka.Model;
-using Cenovka.Services;
-using Cenovka.Utils;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls;
 using CrossStack = Cenovka.CrossStack.Shared;
@@ -8,7 +6,6 @@ using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
-using static Cenovka.Utils.Constants;
 using System.Security.Claims;
 
 namespace Cenovka.ViewModels

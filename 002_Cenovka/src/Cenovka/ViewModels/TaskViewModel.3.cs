@@ -1,11 +1,6 @@
 using AutoMapper;
 using Cenovka.CrossStack.Shared;
-using Cenovka.Helpers;
-using Cenovka.Helpers.SDCardStorage;
-using Cenovka.Managers;
-using Cenovka.Services.Logging;
 using Cenovka.Utilities;
-using Cenovka.ViewModels.Dtos;
 using dalvetec.shared.xapps;
 using Microsoft.Maui.Graphics;
 

@@ -1,31 +1,5 @@
 using AutoMapper;
 using Cenovka.CrossStack.Shared;
-using Cenovka.CrossStack.Shared.Extensions;
-using Cenovka.DataAccess;
-using Cenovka.DataAccess.TaskCollectDatas;
-using Cenovka.DataAccess.TaskCollectValues;
-using Cenovka.DataAccess.TaskCollectValues.V2;
-using Cenovka.DataLayer;
-using Cenovka.DataLayer.DatabaseQueries.TaskCollectValues;
-using Cenovka.DataLayer.DTO.Termin;
-using Cenovka.DataLayer.DTO.TermingSklad;
-using Cenovka.DataLayer.Entities;
-using Cenovka.DataLayer.Entities.ListOfDefault;
-using Cenovka.DataLayer.TaskCollectDatas;
-using Cenovka.DataLayer.TaskCollectValues;
-using Cenovka.DataLayer.TaskCollectValues.V2;
-using Cenovka.Services.DTO.ProjectCollectData;
-using Cenovka.Services.DTO.ScanEanHistoryLocals.Response;
-using Cenovka.ViewModels.Converters;
-using Cenovka.ViewModels.DataTransferObject;
-using Cenovka.ViewModels.Entities;
-using Cenovka.ViewModels.Extensions;
-using Cenovka.ViewModels.Parameters;
-using Cenovka.ViewModels.ProjectPriceCollectDatas;
-using Cenovka.ViewModels.Projects;
-using Cenovka.ViewModels.ReturnValues;
-using Cenovka.ViewModels.Suppliers;
-using Cenovka.ViewModels.Tasks.Parameters;
 using CommunityToolkit.Maui.Core.Extensions;
 using Microsoft.Maui.ApplicationModel;
 using dalvetec.shared.xapps;
@@ -35,8 +9,6 @@ using System.Diagnostics;
 using System.Reflection.PortableExecutable;
 using System.Timers;
 using System.Web;
-using static Cenovka.ViewModels.BatchCameraListViewModel;
-using static Cenovka.ViewModels.CameraScanViewModelV2;
 using static System.Net.Mime.MediaTypeNames;
 
 
@@ -44,22 +16,13 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Net.Http;
-using Cenovka.ViewModels.Parameters.ReturnModels;
 using Nito.AsyncEx;
-using static Cenovka.ViewModels.Dialogs.ConfirmationDialogViewModel;
-using Cenovka.ViewModels.Dialogs;
-using Cenovka.Services.DTO.ScanEanHistoryLocals.Request;
 using Microsoft.Maui.Controls;
 using Plugin.Media.Abstractions;
 using dalvetec.shared;
-using Cenovka.Services;
-using Cenovka.Services.DTO.ScanEanHistoryGlobals.Request;
 using EventArgs = System.EventArgs;
 using Debug = System.Diagnostics.Debug;
 using Intent = Android.Content.Intent;
-using Cenovka.ViewModels.ProjectSetups;
-using Cenovka.CrossStack.Shared.Models;
-using Cenovka.CrossStack.Shared.Parameters;
 
 namespace Cenovka.ViewModels
 {

@@ -1,13 +1,5 @@
 using Cenovka.CrossStack.Shared;
-using Cenovka.CrossStack.Shared.Contracts.DTOs;
-using Cenovka.CrossStack.Shared.Helpers;
 using Cenovka.Model;
-using ZenbeFen.Core.Contracts;
-using ZenbeFen.Core.Helpers;
-using ZenbeFen.Core.Models;
-using ZenbeFen.Core.RestClient;
-using ZenbeFen.Helpers;
-using ZenbeFen.Repository;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using Cenovka.CrossStack.Shared;
-using Cenovka.CrossStack.Shared.Actions;
 using Cenovka.Model;
 using System;
 using System.Linq;

@@ -10,12 +10,7 @@ using System.Threading.Tasks;
 using Cenovka.ViewModels;
 using AutoMapper;
 using Cenovka.Model;
-using Cenovka.Contracts;
-using Cenovka.Services;
-using Cenovka.Services.Qr;
 using System.Runtime.InteropServices;
-using Cenovka.Helpers;
-using Cenovka.Model.RemoteApps;
 
 namespace ZenbeFen.Services
 {

@@ -1,7 +1,6 @@
 using AutoMapper;
 using Cenovka.CrossStack.Shared;
 using Cenovka.CrossStack.Shared.DTO;
-using Cenovka.Helpers;
 using Cenovka.Model;
 using Cenovka.ViewModels;
 using mikonboard.shared.xapps;

@@ -1,8 +1,6 @@
 using AutoMapper;
 using Cenovka.Model;
 using Cenovka.ViewModels;
-using ZenbeFen.Helpers;
-using ZenbeFen.NLog;
 using Nito.AsyncEx;
 using SQLite;
 using System;

@@ -2,8 +2,6 @@ using AutoMapper;
 using Cenovka.CrossStack.Shared.DTO;
 using Cenovka.Model;
 using Cenovka.ViewModels;
-using ZenbeFen.Model;
-using ZenbeFen.Models;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading;

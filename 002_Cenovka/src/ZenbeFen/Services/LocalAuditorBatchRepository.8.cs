@@ -1,5 +1,4 @@
 using Cenovka.Model;
-using Cenovka.Services;
 using SQLite;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using ZenbeFen.Models;
-using ZenbeFen.Models.GraphQL;
 using Cenovka.CrossStack.Shared;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;

@@ -1,5 +1,4 @@
 using Cenovka.CrossStack.Shared;
-using Cenovka.CrossStack.Shared.Configuration;
 using Cenovka.CrossStack.Shared.DTO;
 using mikonboard.shared.xapps;
 using Nito.AsyncEx;

@@ -1,5 +1,4 @@
 using Cenovka.CrossStack.Shared;
-using ZenbeFen.DesignTime;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;

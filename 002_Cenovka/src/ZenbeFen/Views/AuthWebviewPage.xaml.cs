@@ -364,8 +364,8 @@ namespace ZenbeFen.Views
             _zenbeFenSettingsSetter.ActiveUserLastUpdateInternalTimestamp = null;
 
             var authorizeTuple = _cenovkaAuthUtilities.GetAuthorizeUriForLogin(false);
-            var AuthorizeUriLocal = authorizeTuple.uri;
-            _currentCsrfToken = authorizeTuple.csrfToken;
+            var AuthorizeUriLocal = authorizeTuple.authorizeUri;
+            _currentCsrfToken = authorizeTuple.nonce;
 
             WvLogin.Source = new HtmlWebViewSource
             {

@@ -1,6 +1,4 @@
 using Cenovka.ViewModels;
-using ZenbeFen.Controls.PopUps;
-using ZenbeFen.ViewModels;
 using Microsoft.Maui.Controls.Xaml;
 using dalvetec.shared;
 

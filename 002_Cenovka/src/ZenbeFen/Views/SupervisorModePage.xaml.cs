@@ -1,5 +1,4 @@
 using System;
-using Cenovka.Interfaces;
 using Cenovka.Utilities;
 using Cenovka.ViewModels;
 using mikonboard.shared.xapps;

@@ -1,5 +1,5 @@
-using Garroren.Utilities;
-using Garroren.ViewModels;
+using Cenovka.Utilities;
+using Cenovka.ViewModels;
 using dalvetec.shared.xapps;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.ApplicationModel;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Cenovka.Utilities;
-using Cenovka.Utilities.Scanner;
 using Cenovka.ViewModels;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -12,10 +11,7 @@ using Microsoft.Maui.Graphics;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using mikonboard.shared.xapps.ResourceFiles;
-using Cenovka.Constants;
-using Cenovka.Models;
 using Cenovka.Views.Collectables;
-using Cenovka.Views.TaskPageSpecial;
 using mikonboard.shared.xapps;
 
 namespace ZenbeFen.Views;

@@ -1,10 +1,4 @@
-using Cenovka.Common.Dto.Collectables;
-using Cenovka.CrossStack.Shared.Enums;
-using Cenovka.CrossStack.Shared.Enums.Collectables;
-using Cenovka.Services.Abstractions.Collectables;
 using ZenbeFen;
-using ZenbeFen.Models.DataModels;
-using Welvavan.Cenovka.DataModels.Interfaces;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
@@ -12,7 +6,6 @@ using Microsoft.Maui.Graphics;
 using Microsoft.Extensions.Logging;
 using NLog;
 using System;
-using Cenovka.CrossStack.Shared.Tools;
 
 namespace Cenovka.Views.Collectables;
 

@@ -1,4 +1,3 @@
-using Cenovka.Shared.Extensions;
 
 namespace Cenovka.Views.Collectables;
 

@@ -1,6 +1,4 @@
-using Cenovka.Data;
 using Cenovka.ViewModels;
-using Cenovka.ViewModels.Events;
 using ZenbeFen;
 using ZenbeFen.Services;
 using Microsoft.Maui.Controls;

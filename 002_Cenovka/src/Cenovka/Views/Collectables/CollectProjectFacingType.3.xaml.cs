@@ -1,4 +1,3 @@
-using Cenovka.Crosscutting.Helpers;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 

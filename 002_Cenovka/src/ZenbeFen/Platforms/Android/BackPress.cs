@@ -1,8 +1,6 @@
 using Android.App;
 using Android.OS;
 using AndroidX.Activity;
-using Cenovka.CrossStack.Shared.Utilities;
-using Cenovka.CrossStack.Shared.ViewModels;
 using Cenovka.Utilities;
 using ZenbeFen.Views;
 using Microsoft.Maui.Controls;

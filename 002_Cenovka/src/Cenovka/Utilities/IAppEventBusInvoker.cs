@@ -1,0 +1,9 @@
+namespace Cenovka.Utilities;
+
+/// <summary>
+/// Raises the events of IAppEventBus.
+/// </summary>
+public interface IAppEventBusInvoker
+{
+    void RaiseUserTokenChanged();
+}

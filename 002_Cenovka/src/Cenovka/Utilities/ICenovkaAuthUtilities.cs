@@ -1,0 +1,11 @@
+namespace Cenovka.Utilities;
+
+/// <summary>
+/// Builds the OpenID Connect authorize URLs for login and logout.
+/// </summary>
+public interface ICenovkaAuthUtilities
+{
+    (string authorizeUri, string nonce, string redirectUri) GetAuthorizeUriForLogin(bool useLoginExtension);
+
+    (string authorizeUri, string nonce, string redirectUri) GetAuthorizeUriForLogout(bool useLoginExtension);
+}
