@@ -1,11 +1,14 @@
 // Stand-in for the Android API (Android.App), written from the app's callers:
 // MainApplication ([Android.App.Application]), BackPress (Activity.FinishAndRemoveTask) and
-// WebAuthenticationCallbackActivity ([Activity], [IntentFilter], OnCreate, OnResume, Intent).
+// WebAuthenticationCallbackActivity ([Activity], [IntentFilter], OnCreate, OnResume, Intent),
+// MainActivity (OnKeyDown, OnBackPressedDispatcher) and ForceKeyboardDismissOrOpenService (CurrentFocus).
 // There is deliberately no Android.App.Application class: files that import Android.App next to
 // MAUI would then find two `Application`s.
 using System;
 using Android.Content;
 using Android.OS;
+using Android.Views;
+using AndroidX.Activity;
 
 namespace Android.App
 {
@@ -15,6 +18,11 @@ namespace Android.App
         /// <summary>The intent that started this activity (its <see cref="Intent.Data"/> carries the address).</summary>
         public Intent? Intent { get; set; }
 
+        public OnBackPressedDispatcher OnBackPressedDispatcher { get; } = new OnBackPressedDispatcher();
+
+        /// <summary>The view that has the focus; a device without a focused view answers null.</summary>
+        public View? CurrentFocus { get; set; }
+
         protected virtual void OnCreate(Bundle? savedInstanceState)
         {
         }
@@ -22,6 +30,9 @@ namespace Android.App
         protected virtual void OnResume()
         {
         }
+
+        /// <summary>A key the activity does not handle is not consumed.</summary>
+        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent? e) => false;
 
         /// <summary>Finishes the activity and removes its task; with no task list here, there is nothing to remove.</summary>
         public void FinishAndRemoveTask()
@@ -42,6 +53,8 @@ namespace Android.App
         public string? Label { get; set; }
 
         public bool Exported { get; set; }
+
+        public bool MainLauncher { get; set; }
     }
 
     /// <summary>Declares which intents start the activity it is placed on.</summary>

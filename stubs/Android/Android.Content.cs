@@ -1,6 +1,7 @@
 // Stand-in for the Android API (Android.Content, Android.Content.Res, Android.Content.PM), written
 // from the app's callers: WebAuthenticationCallbackActivity and TaskViewModel.4 (Intent),
-// CustomSearchBarRenderer (Context.Resources.GetIdentifier), MainApplication and
+// CustomSearchBarRenderer (Context.Resources.GetIdentifier), WifiManagerAccessor
+// (GetSystemService(WifiService)), MainApplication and
 // WebAuthenticationCallbackActivity (`using Android.Content.PM;` only).
 using Android.Content.Res;
 
@@ -20,7 +21,18 @@ namespace Android.Content
     /// <summary>What an application or activity is run in; here it only offers its resources.</summary>
     public abstract class Context
     {
+        public const string WifiService = "wifi";
+
+        private readonly global::Android.Net.Wifi.WifiManager _wifiManager = new();
+
         public Resources Resources { get; } = new Resources();
+
+        /// <summary>The device's service of that name, or null when the device has none.</summary>
+        public object? GetSystemService(string name) => name switch
+        {
+            WifiService => _wifiManager,
+            _ => null,
+        };
     }
 }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Android API (Android.Views), written from the app's callers:
 // CustomPickerManager (View, View.IOnClickListener, View.KeyEventArgs, KeyEvent.ScanCode, Keycode,
 // MotionEvent.Action, MotionEventActions.Up, View.Parent.Parent, CallOnClick) and TaskPage
-// (OnPageKeyDown(Keycode, KeyEvent)). Nothing here draws or produces input by itself.
+// (OnPageKeyDown(Keycode, KeyEvent)), ForceKeyboardDismissOrOpenService (ClearFocus). Nothing here draws or produces input by itself.
 using System;
 using Android.Graphics.Drawables;
 
@@ -69,6 +69,8 @@ namespace Android.Views
             onClickListener.OnClick(this);
             return true;
         }
+
+        public void ClearFocus() => IsFocused = false;
 
         public bool RequestFocus()
         {

@@ -1,7 +1,8 @@
 // Stand-in for the Android-only part of .NET MAUI (Microsoft.Maui.Authentication
 // .WebAuthenticatorCallbackActivity and Microsoft.Maui.ApplicationModel.Platform.OnResume),
 // written from the app's callers: WebAuthenticationCallbackActivity (derives from it, overrides
-// OnCreate(Bundle?) and OnResume(), calls `Platform.OnResume(null)` through an alias).
+// OnCreate(Bundle?) and OnResume(), calls `Platform.OnResume(null)` through an alias) and
+// ForceKeyboardDismissOrOpenService (Platform.CurrentActivity).
 // On Android this base hands the callback address back to a pending WebAuthenticator
 // .AuthenticateAsync; here the one who plays the browser does that, so it is a plain activity.
 using Android.App;

@@ -5,5 +5,12 @@ namespace Microsoft.Maui
 {
     public class MauiAppCompatActivity : global::Android.App.Activity
     {
+        internal static MauiAppCompatActivity? Current { get; private set; }
+
+        protected override void OnCreate(global::Android.OS.Bundle? savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            Current = this;
+        }
     }
 }
