@@ -14,7 +14,7 @@ public partial class MenuPage : ContentPage
     {
         InitializeComponent();
 
-        string title = Utilities.Translator.GetText("Menu");
+        string title = Cenovka.Utilities.Translator.GetText("Menu");
 
         BindingContext = XAppsServiceLocator.ViewModelResolver.ResolveForView<MenuPage>();
 
@@ -30,6 +30,6 @@ public partial class MenuPage : ContentPage
     /// </summary>
     private async void VM_UserLoggedOutWarning(object sender, EventArgs e)
     {
-        await DisplayAlert(Utilities.Translator.GetText("UserLoginNeededTitle"), Utilities.Translator.GetText("UserLoginNeededMessage"), Utilities.Translator.GetText("Ok"));
+        await DisplayAlert(Cenovka.Utilities.Translator.GetText("UserLoginNeededTitle"), Cenovka.Utilities.Translator.GetText("UserLoginNeededMessage"), Cenovka.Utilities.Translator.GetText("Ok"));
     }
 }

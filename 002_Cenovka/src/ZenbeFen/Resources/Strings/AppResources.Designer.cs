@@ -2514,5 +2514,29 @@ namespace ZenbeFen.Resources.Strings {
                 return ResourceManager.GetString("Z", resourceCulture);
             }
         }
+        
+        internal static string ConfirmAddingEnteredData {
+            get {
+                return ResourceManager.GetString("ConfirmAddingEnteredData", resourceCulture);
+            }
+        }
+        
+        internal static string ConfirmResettingEnteredData {
+            get {
+                return ResourceManager.GetString("ConfirmResettingEnteredData", resourceCulture);
+            }
+        }
+        
+        internal static string ProductFoundDialog {
+            get {
+                return ResourceManager.GetString("ProductFoundDialog", resourceCulture);
+            }
+        }
+        
+        internal static string SelectedSearchableCatalogItem {
+            get {
+                return ResourceManager.GetString("SelectedSearchableCatalogItem", resourceCulture);
+            }
+        }
     }
 }
