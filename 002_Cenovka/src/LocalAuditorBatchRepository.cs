@@ -142,7 +142,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
             {
                 _screenLockService.DisableKeepScreenOn();
             }
-        }, withDbMutex: true, doingWhat: nameof(GenerateTasksAndComplete), timeoutInSeconds: 30,
+        }, ensureInitialized: true, caller: nameof(GenerateTasksAndComplete), timeoutInSec: 30,
             cancellationToken: cancellationToken);
     }
 
@@ -179,55 +179,36 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                 };
 
                 time("inside - start");
-                var tasksViewModels = await conn.Table<TaskViewModel>()
+                var collectableTasks = await conn.Table<CollectableTaskEntity>()
                     .Where(a => a.AuditorBatchId == activeBatchViewModel.Id && a.SerializedCompletedAt != null)
                     .ToListAsync();
-                if (tasksViewModels.Count > countOfTheTask)
+                if (collectableTasks.Count > countOfTheTask)
                 {
                     time("checkpoint 1");
                     // Take is deferred. tasksToUpdate re-enumerates the same list that was already
                     // loaded, so the objects changed in the loop are the same ones passed to
                     // UpdateAllAsync.
-                    var tasksToUpdate = tasksViewModels.Take(countOfTheTask);
+                    var tasksToUpdate = collectableTasks.Take(countOfTheTask);
                     
                     foreach (var taskToUpdate in tasksToUpdate)
                     {
-                        // Called first, before the explicit field assignments that follow. Any
-                        // values it sets on these fields are then overwritten.
-                        await taskToUpdate.AfterProductSelectionChanged();
-                        time("finish step 1");
-
-                        taskToUpdate.CF_Status = "Ok";
-                        taskToUpdate.CF_IsEntryAProductOffer = true;
-                        taskToUpdate.CF_CatalogStateIfNotProductOffer =
-                            CatalogStateIfNotProduct.WithoutAnyCatalogStateValueOrFutureUse;
-
-                        taskToUpdate.CF_MasterLocationStateVirtualMasterLocationCategoryLabel2 = "Manna";
-
-                        taskToUpdate.CF_Unit = "pcs";
                         taskToUpdate.CF_Description = "item";
                         taskToUpdate.CF_ActualPrice = 100;
                         taskToUpdate.CF_IsPromoPrice = false;
                         taskToUpdate.CF_RegularPrice = 150;
 
-                        // Stored as a JSON string in a single column, built from an
-                        // UnknownProductGroupDto.
-                        taskToUpdate.SerializedUnknownProductGroupStringIfPossible = JsonConvert.SerializeObject(
-                            new UnknownProductGroupDto
-                            {
-                                L2 = new List<string> { "Milk" },
-                                VirtualL2 = new List<string> { "vMilk" },
-                            }
-                        );
-
-
                         taskToUpdate.CF_PromoType1Id = null;
                         taskToUpdate.CF_PromoType1NumericValue = 2;
                         taskToUpdate.CF_PromoType2NumericValue = 150;
 
-                        // Called after all fields are set, so the completion state is applied to
-                        // the final values.
-                        taskToUpdate.SetIsCompletedTrue();
+                        // Completed again after all fields are set, and flagged so that the next
+                        // upload sends the new values.
+                        taskToUpdate.CF_CompletedAt = DateTimeOffset.Now;
+                        taskToUpdate.CF_CompletedBy = activeBatchViewModel.ActiveUsername ?? "#N/A";
+                        taskToUpdate.CF_CompletedByApplicationVersion = activeBatchViewModel.ApplicationVersion;
+                        taskToUpdate.CF_LastUpdatedAt = DateTimeOffset.Now;
+                        taskToUpdate.CF_LastUpdatedBy = _activeUserInfo.ActiveUsername;
+                        taskToUpdate.WasChangedSinceLastUpload = true;
                     }
 
                     time("checkpoint 2");
@@ -247,7 +228,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
             {
                 _screenLockService.DisableKeepScreenOn();
             }
-        }, withDbMutex: true, doingWhat: nameof(GetAndUpdateCompletedTasks), timeoutInSeconds: 30,
+        }, ensureInitialized: true, caller: nameof(GetAndUpdateCompletedTasks), timeoutInSec: 30,
             cancellationToken: cancellationToken);
     }
 
@@ -286,7 +267,67 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
             {
                 _screenLockService.DisableKeepScreenOn();
             }
-        }, withDbMutex: true, doingWhat: nameof(ForceAllItemsToBeSynchronizedForCurrentBatch), timeoutInSeconds: 30,
+        }, ensureInitialized: true, caller: nameof(ForceAllItemsToBeSynchronizedForCurrentBatch), timeoutInSec: 30,
+            cancellationToken: cancellationToken);
+    }
+
+    /// <summary>
+    /// Marks every open task of the batch as skipped and completed, then completes the batch. All
+    /// of them are flagged as changed since the last upload, so the next synchronization sends
+    /// them.
+    /// </summary>
+    public async Task SkipAllUncompletedTasksAndCompleteTheBatch(ActiveBatchViewModel activeBatchViewModel,
+        CancellationToken cancellationToken = default)
+    {
+        await ExecuteAsync(async (conn, ct) =>
+        {
+            var batchEntity = await conn.FindAsync<CollectableAuditorBatchEntity>(activeBatchViewModel.Id);
+            if (batchEntity == null)
+            {
+                throw new
+                    InvalidOperationException($"There is no {nameof(ActiveBatchViewModel)} with id {activeBatchViewModel.Id} ");
+            }
+
+            try
+            {
+                _screenLockService.EnableKeepScreenOn();
+
+                var completedAt = DateTimeOffset.Now;
+                var completedBy = activeBatchViewModel.ActiveUsername ?? "#N/A";
+
+                var uncompletedTasks = await conn.Table<CollectableTaskEntity>()
+                    .Where(a => a.AuditorBatchId == activeBatchViewModel.Id && a.SerializedCompletedAt == null)
+                    .ToListAsync();
+                foreach (var taskEntity in uncompletedTasks)
+                {
+                    taskEntity.CF_WasSkipped = true;
+                    taskEntity.CF_CompletedAt = completedAt;
+                    taskEntity.CF_CompletedBy = completedBy;
+                    taskEntity.CF_CompletedByApplicationVersion = activeBatchViewModel.ApplicationVersion;
+                    taskEntity.CF_LastUpdatedAt = completedAt;
+                    taskEntity.CF_LastUpdatedBy = _activeUserInfo.ActiveUsername;
+                    taskEntity.WasChangedSinceLastUpload = true;
+                }
+
+                await conn.UpdateAllAsync(uncompletedTasks);
+
+                batchEntity.CF_CompletedAt = completedAt;
+                batchEntity.CF_CompletedBy = completedBy;
+                batchEntity.WasChangedSinceLastUpload = true;
+                await conn.UpdateAsync(batchEntity);
+
+                // The view model gets the same completion, so a later save of the batch keeps it.
+                activeBatchViewModel.CF_CompletedAt = completedAt;
+                activeBatchViewModel.CF_CompletedBy = completedBy;
+                activeBatchViewModel.WasChangedSinceLastUpload = true;
+
+                TouchLastUpdateOfTaskOrBatchFromViewModel_WithDbMutex();
+            }
+            finally
+            {
+                _screenLockService.DisableKeepScreenOn();
+            }
+        }, ensureInitialized: true, caller: nameof(SkipAllUncompletedTasksAndCompleteTheBatch), timeoutInSec: 30,
             cancellationToken: cancellationToken);
     }
 
@@ -309,7 +350,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
             result += await conn.CreateIndexAsync("IX_Facing_TaskDefinitionId", "CollectableTaskFacingEntity", "TaskDefinitionId");
 
             return result;
-        }, withDbMutex: true, doingWhat: nameof(CreateBatchIdIndexAsync), timeoutInSeconds: 30,
+        }, ensureInitialized: true, caller: nameof(CreateBatchIdIndexAsync), timeoutInSec: 30,
             cancellationToken: cancellationToken);
     }
 
@@ -351,14 +392,17 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
         var earliestClosingTimeWhenDataIsConsideredStale = GetEarliestClosingTimeWhenDataIsConsideredStale();
         var candidateBatches = await ExecuteAsync(async (conn, ct) =>
         {
-            // Get batches where closing time is less than (older than) earliestClosingTimeWhenDataIsConsideredStale
-            var oldBatches = await conn.Table<CollectableAuditorBatchEntity>()
-                .Where(b => b.SerializedRequestedClosingTimeOnServer != null &&
-                            b.SerializedRequestedClosingTimeOnServer < earliestClosingTimeWhenDataIsConsideredStale)
-                .ToListAsync();
+            // Get batches where closing time is less than (older than) earliestClosingTimeWhenDataIsConsideredStale.
+            // The closing time is stored as text, so it is compared in memory after the query.
+            var oldBatches = (await conn.Table<CollectableAuditorBatchEntity>()
+                .Where(b => b.SerializedServerClosedAt != null)
+                .ToListAsync())
+                .Where(b => b.ServerClosedAt != null &&
+                            b.ServerClosedAt < earliestClosingTimeWhenDataIsConsideredStale)
+                .ToList();
 
-            return oldBatches.Select(AuditorBatchBasicInfoAndLocalDataDto.FromEntity).ToList();
-        }, withDbMutex: true, doingWhat: nameof(GetStaleUploadedDataBatchesAsync), timeoutInSeconds: 30,
+            return _mapper.Map<List<AuditorBatchBasicInfoAndLocalDataDto>>(oldBatches);
+        }, ensureInitialized: true, caller: nameof(GetStaleUploadedDataBatchesAsync), timeoutInSec: 30,
             cancellationToken: cancellationToken) ?? new List<AuditorBatchBasicInfoAndLocalDataDto>();
         return candidateBatches;
     }
@@ -376,8 +420,8 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
         var deletedEntityCounts = await ExecuteAsync(async (conn, ct) =>
         {
             return await ClearStaleBatchDataItemsAsync(conn, id, earliestClosingTimeWhenDataIsConsideredStale);
-        }, withDbMutex: true, doingWhat: nameof(ClearStaleBatchDataAsync),
-            timeoutInSeconds: 30,
+        }, ensureInitialized: true, caller: nameof(ClearStaleBatchDataAsync),
+            timeoutInSec: 30,
             cancellationToken: cancellationToken) ?? new Dictionary<string, string>();
         return deletedEntityCounts;
 
@@ -405,44 +449,24 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                 var oneBatchId = batch[0].Id;
 
                 //Note: paranoic check verify the batch is stale!!
-                if (!batch[0].SerializedRequestedClosingTimeOnServer.HasValue || 
-                    batch[0].SerializedRequestedClosingTimeOnServer.Value >=
+                if (!batch[0].ServerClosedAt.HasValue || 
+                    batch[0].ServerClosedAt.Value >=
                     closingTimeLessThanThis)
                 {
                     // Re-checks staleness against the cutoff before anything is deleted, even if
-                    // the caller already filtered. The message prints LastUpdatedAt, not the
-                    // closing time.
+                    // the caller already filtered. The message prints ServerLastGeneratedOrUpdatedAt,
+                    // not the closing time.
                     returnVal["Failed"] = 
-                        $"ClearStaleBatchDataItemsAsync was called for batch {oneBatchId} that is not stale {batch[0].LastUpdatedAt}";
+                        $"ClearStaleBatchDataItemsAsync was called for batch {oneBatchId} that is not stale {batch[0].ServerLastGeneratedOrUpdatedAt}";
                     return returnVal;
                 }
 
-                // Child rows (facings, issues, shares, ad-hoc tasks) are deleted before the task
-                // rows they belong to.
+                // Child rows (facings) are deleted before the task rows they belong to.
                 var facingsToDelete = await conn.Table<CollectableTaskFacingEntity>()
                     .Where(f => f.AuditorBatchId == oneBatchId).ToListAsync();
                 returnVal[nameof(CollectableTaskFacingEntity)] = facingsToDelete.Count.ToString();
 
                 await conn.DeleteAllAsync(facingsToDelete);
-
-
-                var issuesToDelete = await conn.Table<CollectableTaskIssueEntity>()
-                    .Where(f => f.AuditorBatchId == oneBatchId).ToListAsync();
-                returnVal[nameof(CollectableTaskIssueEntity)] = issuesToDelete.Count.ToString();
-
-                await conn.DeleteAllAsync(issuesToDelete);
-
-                var sharesToDelete = await conn.Table<CollectableTaskShareEntity>()
-                    .Where(f => f.AuditorBatchId == oneBatchId).ToListAsync();
-                returnVal[nameof(CollectableTaskShareEntity)] = sharesToDelete.Count.ToString();
-
-                await conn.DeleteAllAsync(sharesToDelete);
-
-                var adhocTasksToDelete = await conn.Table<CollectableAdhocTaskEntity>()
-                    .Where(f => f.AuditorBatchId == oneBatchId).ToListAsync();
-                returnVal[nameof(CollectableAdhocTaskEntity)] = adhocTasksToDelete.Count.ToString();
-
-                await conn.DeleteAllAsync(adhocTasksToDelete);
 
                 var tasksToDelete = await conn.Table<CollectableTaskEntity>()
                     .Where(f => f.AuditorBatchId == oneBatchId).ToListAsync();
@@ -485,7 +509,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
         var itemCounts = await ExecuteAsync(async (conn, ct) =>
         {
             return await GetBatchItemCountsAsync(conn, id, earliestClosingTimeWhenDataIsConsideredStale);
-        }, withDbMutex: true, doingWhat: nameof(GetBatchDataSummaryAsync), timeoutInSeconds: 30,
+        }, ensureInitialized: true, caller: nameof(GetBatchDataSummaryAsync), timeoutInSec: 30,
                 cancellationToken: cancellationToken) ?? new Dictionary<string, string>();
         return itemCounts;
 
@@ -514,12 +538,12 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                 }
 
                 //Note: paranoic check verify the batch is stale!!
-                if (!batch[0].SerializedRequestedClosingTimeOnServer.HasValue ||
-                    batch[0].SerializedRequestedClosingTimeOnServer.Value >= closingTimeLessThanThis)
+                if (!batch[0].ServerClosedAt.HasValue ||
+                    batch[0].ServerClosedAt.Value >= closingTimeLessThanThis)
                 {
                     // The message names the clear method even though this is the count path.
                     returnVal["Failed"] =
-                        $"ClearStaleBatchDataItemsAsync was called for batch that is not stale {batch[0].LastUpdatedAt}";
+                        $"ClearStaleBatchDataItemsAsync was called for batch that is not stale {batch[0].ServerLastGeneratedOrUpdatedAt}";
                     return returnVal;
                 }
 
@@ -527,21 +551,6 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                 var facingsCount = await conn.Table<CollectableTaskFacingEntity>()
                     .Where(f => f.AuditorBatchId == batchIdString).CountAsync();
                 returnVal[nameof(CollectableTaskFacingEntity)] = facingsCount.ToString();
-
-                // Count issues
-                var issuesCount = await conn.Table<CollectableTaskIssueEntity>()
-                    .Where(f => f.AuditorBatchId == batchIdString).CountAsync();
-                returnVal[nameof(CollectableTaskIssueEntity)] = issuesCount.ToString();
-
-                // Count shares
-                var sharesCount = await conn.Table<CollectableTaskShareEntity>()
-                    .Where(f => f.AuditorBatchId == batchIdString).CountAsync();
-                returnVal[nameof(CollectableTaskShareEntity)] = sharesCount.ToString();
-
-                // Count adhoc tasks
-                var adhocTasksCount = await conn.Table<CollectableAdhocTaskEntity>()
-                    .Where(f => f.AuditorBatchId == batchIdString).CountAsync();
-                returnVal[nameof(CollectableAdhocTaskEntity)] = adhocTasksCount.ToString();
 
                 // Count tasks
                 var tasksCount = await conn.Table<CollectableTaskEntity>()

@@ -31,7 +31,7 @@ namespace Cenovka.Model
                 RequiresNumericField2 = (promoTypeDto.RequiresNumericField2 == true) ? true : false,
                 RequiresNumericField3 = (promoTypeDto.RequiresNumericField3 == true) ? true : false,
                 MandatoryRequiredNumericValues = (promoTypeDto.MandatoryRequiredNumericValues == true) ? true : false,
-                IsPromoPriceAlgorithmUsed = (promoTypeDto.PromoPriceAlgorithm ?? PromoPriceAlgorithm.NotUsed) != PromoPriceAlgorithm.NotUsed,
+                IsPromoPriceAlgorithmUsed = (promoTypeDto.PromoPriceAlgorithm ?? PromoPriceAlgorithm.None) != PromoPriceAlgorithm.None,
                 IsHidden = promoTypeDto.IsHidden,
                 PromoPriceAlgorithmValue = promoTypeDto.PromoPriceAlgorithm.GetHashCode(),
                 UploadOrderIndex = promoTypeDto.UploadOrderIndex,

@@ -131,7 +131,7 @@ namespace Cenovka.ViewModels
                 RaisePropertyChanged(); 
             } 
         }
-        public bool EnableFreeItemCollection { get => _activeBatchViewModel.EnableFreeItemCollection; }
+        public bool EnableFreeItemCollection { get => _activeBatchViewModel.EnableFreeItemCollection == true; }
 
         /// <summary>
         /// Created lazily on first access and cached in the public field, so later reads return the

@@ -19,6 +19,7 @@ namespace Cenovka.ViewModels
         private readonly ISupervisorCodeService _supervisorCodeService;
         private readonly IZenbeFenSettings _zenbeFenSettings;
         private readonly IZenbeFenSessionSetter _appSessionSetter;
+        private readonly ILocalAuditorBatchRepository _localAuditorBatchRepository;
         private Command _verifyCommand;
         private Command _CancelSupervisorModeCommand;
         private string _SupervisorCode;
@@ -26,11 +27,13 @@ namespace Cenovka.ViewModels
         public SupervisorModeViewModel(
             ISupervisorCodeService supervisorCodeService,
             IZenbeFenSettings zenbeFenSettings,
-            IZenbeFenSessionSetter appSessionSetter)
+            IZenbeFenSessionSetter appSessionSetter,
+            ILocalAuditorBatchRepository localAuditorBatchRepository)
         {
             _supervisorCodeService = supervisorCodeService;
             _zenbeFenSettings = zenbeFenSettings;
             _appSessionSetter = appSessionSetter;
+            _localAuditorBatchRepository = localAuditorBatchRepository;
             // Raised from the constructor, when no handler can yet be subscribed.
             RaisePropertyChangedByName(nameof(TodayAsString));
         }
@@ -90,6 +93,19 @@ namespace Cenovka.ViewModels
 
                 _SupervisorCode = value;
                 RaisePropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// Clears the local data of every batch the repository reports as stale; a batch that
+        /// cannot be cleared is reported in the repository's result and does not stop the others.
+        /// </summary>
+        public async Task ClearOldBatches()
+        {
+            var staleBatches = await _localAuditorBatchRepository.GetStaleUploadedDataBatchesAsync();
+            foreach (var staleBatch in staleBatches)
+            {
+                await _localAuditorBatchRepository.ClearStaleBatchDataAsync(staleBatch.Id, CancellationToken.None);
             }
         }
 

@@ -713,7 +713,9 @@ namespace ZenbeFen.Services
             if (batchDto == null) throw new ArgumentNullException(nameof(batchDto));
             var batchDtoId = batchDto.Id;
 
-            var uri = AuditorBatchControllerRoutes.GetUriForUploadBatch(projectId, batchDto.Id);
+            // The route helper fills project and batch only; the auditor is the signed-in user.
+            var uri = AuditorBatchControllerRoutes.GetUriForUploadBatch(projectId, batchDto.Id)
+                .Replace("{auditorId}", _zenbeFenSettings.ActiveUserId);
             HttpResponseMessage result;
 
             try

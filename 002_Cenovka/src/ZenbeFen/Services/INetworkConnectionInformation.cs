@@ -1,3 +1,5 @@
+using Cenovka.CrossStack.Shared;
+
 namespace ZenbeFen.Services;
 
 public interface INetworkConnectionInformation

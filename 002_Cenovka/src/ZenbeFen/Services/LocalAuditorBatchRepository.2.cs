@@ -257,45 +257,43 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                 // since the last upload.
                 updatedEntity.WasChangedSinceLastUpload = false;
 
-                await conn.RunInTransactionAsync(
-                    async c =>
+                // The batch row and its lookup lists are written one after another and each write
+                // is awaited, so the call ends only when all of them are stored. The database
+                // mutex held by ExecuteAsync keeps other repository calls from reading a
+                // half-replaced batch.
+                await conn.InsertOrReplaceAsync(updatedEntity);
+
+                await SyncDtosToEntities<PromoTypeEntity, PromoTypeDto>(conn, batchId, dto.PromoTypeDtos, PromoTypeEntity.FromDTO);
+                await SyncDtosToEntities<CategoryL3Entity, CategoryL3Dto>(conn, batchId, dto.CategoryL3Dtos, CategoryL3Entity.FromDTO);
+                await SyncDtosToEntities<CategoryL2Entity, CategoryL2Dto>(conn, batchId, dto.CategoryL2Dtos, CategoryL2Entity.FromDTO);
+                await SyncDtosToEntities<CategoryL1Entity, CategoryL1Dto>(conn, batchId, dto.CategoryL1Dtos, CategoryL1Entity.FromDTO);
+                await SyncDtosToEntities<CountryEntity, CountryDto>(conn, batchId, dto.CountryDtos, CountryEntity.FromDTO);
+                await SyncDtosToEntities<PackageTypeEntity, PackageTypeDto>(conn, batchId, dto.PackageTypeDtos, PackageTypeEntity.FromDTO);
+                await SyncDtosToEntities<QualityCodeEntity, QualityCodeDto>(conn, batchId, dto.QualityItemDtos, QualityCodeEntity.FromDTO);
+                await SyncDtosToEntities<ProjectUnitEntity, ProjectUnitDto>(conn, batchId, dto.ProjectUnitDtos, ProjectUnitEntity.FromDTO);
+
+                await SyncDtosToEntities<FacingTypeEntity, FacingTypeDto>(conn, batchId, dto.FacingTypeDtos, FacingTypeEntity.FromDTO);
+                await SyncDtosToEntities<FacingLocationEntity, FacingLocationDto>(conn, batchId, dto.FacingLocationDtos, FacingLocationEntity.FromDTO);
+
+                await SyncDtosToEntities<AreaNameEntity, AreaNameDto>(conn, batchId, dto.AreaNameDtos, AreaNameEntity.FromDTO);
+                await SyncDtosToEntities<AreaIndexEntity, AreaIndexDto>(conn, batchId, dto.AreaIndexDtos, AreaIndexEntity.FromDTO);
+
+                await SyncDtosToEntities<CustomCollectableDropdownOptionEntity, CustomCollectableDropdownOptionDto>(conn, batchId, dto.CustomCollectableDropdownOptionDtos, CustomCollectableDropdownOptionEntity.FromDTO);
+
+                // Catalog items use their own sync routine instead of the generic
+                // SyncDtosToEntities.
+                await SyncCatalogItemDtosToEntities(conn, batchId, dto.SearchableCatalogItemDtos, SearchableCatalogItemEntity.FromDTO);
+
+                // A null list of promo types is skipped, so no promo type rows are written
+                // from it.
+                if (dto.PromoTypeDtos != null)
+                {
+                    foreach (var promoTypeDto in dto.PromoTypeDtos)
                     {
-                        // The batch row and its lookup lists are written inside one transaction,
-                        // so readers should not see a half-replaced batch.
-                        c.InsertOrReplace(updatedEntity);
-
-                        await SyncDtosToEntities<PromoTypeEntity, PromoTypeDto>(conn, batchId, dto.PromoTypeDtos, PromoTypeEntity.FromDTO);
-                        await SyncDtosToEntities<CategoryL3Entity, CategoryL3Dto>(conn, batchId, dto.CategoryL3Dtos, CategoryL3Entity.FromDTO);
-                        await SyncDtosToEntities<CategoryL2Entity, CategoryL2Dto>(conn, batchId, dto.CategoryL2Dtos, CategoryL2Entity.FromDTO);
-                        await SyncDtosToEntities<CategoryL1Entity, CategoryL1Dto>(conn, batchId, dto.CategoryL1Dtos, CategoryL1Entity.FromDTO);
-                        await SyncDtosToEntities<CountryEntity, CountryDto>(conn, batchId, dto.CountryDtos, CountryEntity.FromDTO);
-                        await SyncDtosToEntities<PackageTypeEntity, PackageTypeDto>(conn, batchId, dto.PackageTypeDtos, PackageTypeEntity.FromDTO);
-                        await SyncDtosToEntities<QualityCodeEntity, QualityCodeDto>(conn, batchId, dto.QualityItemDtos, QualityCodeEntity.FromDTO);
-                        await SyncDtosToEntities<ProjectUnitEntity, ProjectUnitDto>(conn, batchId, dto.ProjectUnitDtos, ProjectUnitEntity.FromDTO);
-
-                        await SyncDtosToEntities<FacingTypeEntity, FacingTypeDto>(conn, batchId, dto.FacingTypeDtos, FacingTypeEntity.FromDTO);
-                        await SyncDtosToEntities<FacingLocationEntity, FacingLocationDto>(conn, batchId, dto.FacingLocationDtos, FacingLocationEntity.FromDTO);
-
-                        await SyncDtosToEntities<AreaNameEntity, AreaNameDto>(conn, batchId, dto.AreaNameDtos, AreaNameEntity.FromDTO);
-                        await SyncDtosToEntities<AreaIndexEntity, AreaIndexDto>(conn, batchId, dto.AreaIndexDtos, AreaIndexEntity.FromDTO);
-
-                        await SyncDtosToEntities<CustomCollectableDropdownOptionEntity, CustomCollectableDropdownOptionDto>(conn, batchId, dto.CustomCollectableDropdownOptionDtos, CustomCollectableDropdownOptionEntity.FromDTO);
-
-                        // Catalog items use their own sync routine instead of the generic
-                        // SyncDtosToEntities.
-                        await SyncCatalogItemDtosToEntities(conn, batchId, dto.SearchableCatalogItemDtos, SearchableCatalogItemEntity.FromDTO);
-
-                        // A null list of promo types is skipped, so no promo type rows are written
-                        // from it.
-                        if (dto.PromoTypeDtos != null)
-                        {
-                            foreach (var promoTypeDto in dto.PromoTypeDtos)
-                            {
-                                var detachedEntity = PromoTypeEntity.FromDTO(dto.Id, promoTypeDto);
-                                c.InsertOrReplace(detachedEntity);
-                            }
-                        }
-                    });
+                        var detachedEntity = PromoTypeEntity.FromDTO(dto.Id, promoTypeDto);
+                        await conn.InsertOrReplaceAsync(detachedEntity);
+                    }
+                }
             },
             true,
             nameof(ReplaceBatchAndMarkAsJustUploadedAsync),
@@ -416,6 +414,63 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
         }
 
         await InsertOrReplaceTaskAsync(localDbId, updatedDto, cancellationToken);
+    }
+
+    /// <summary>
+    /// The first batch edited on the device since its last upload, with the tasks of that batch
+    /// edited since their last upload; null when no batch has pending changes.
+    /// </summary>
+    public async Task<CollectableAuditorBatchWithTasksDto> GetBatchesChangedSinceLastUploadAsync(CancellationToken cancellationToken = default)
+    {
+        return await ExecuteAsync(
+            async (conn, ct) =>
+            {
+                var batchEntity = await conn.Table<CollectableAuditorBatchEntity>().Where(a => a.WasChangedSinceLastUpload).FirstOrDefaultAsync();
+                if (batchEntity == null)
+                    return null;
+
+                var taskEntities = await conn.Table<CollectableTaskEntity>()
+                                             .Where(a => a.AuditorBatchId == batchEntity.Id && a.WasChangedSinceLastUpload)
+                                             .ToListAsync();
+
+                var batchDto = _mapper.Map<CollectableAuditorBatchWithTasksDto>(batchEntity);
+                batchDto.CollectableTaskDtos = _mapper.Map<List<CollectableTaskDto>>(taskEntities);
+                return batchDto;
+            },
+            true,
+            nameof(GetBatchesChangedSinceLastUploadAsync),
+            30,
+            cancellationToken);
+    }
+
+    public async Task<bool> ConfirmTaskUploadedAsync(string id, CancellationToken cancellationToken = default)
+    {
+        return await ExecuteAsync(
+            async (conn, ct) =>
+            {
+                var updatedRows = await conn.ExecuteAsync(
+                    $"update {SqlTableName<CollectableTaskEntity>()} set {SqlFieldName<CollectableTaskEntity>(a => a.WasChangedSinceLastUpload)}=0 where {SqlFieldName<CollectableTaskEntity>(a => a.Id)}=?", id);
+                return updatedRows == 1;
+            },
+            true,
+            nameof(ConfirmTaskUploadedAsync),
+            30,
+            cancellationToken);
+    }
+
+    public async Task<bool> ConfirmBatchUploadedAsync(string id, CancellationToken cancellationToken = default)
+    {
+        return await ExecuteAsync(
+            async (conn, ct) =>
+            {
+                var updatedRows = await conn.ExecuteAsync(
+                    $"update {SqlTableName<CollectableAuditorBatchEntity>()} set {SqlFieldName<CollectableAuditorBatchEntity>(a => a.WasChangedSinceLastUpload)}=0 where {SqlFieldName<CollectableAuditorBatchEntity>(a => a.Id)}=?", id);
+                return updatedRows == 1;
+            },
+            true,
+            nameof(ConfirmBatchUploadedAsync),
+            30,
+            cancellationToken);
     }
 
     public async Task<bool> CheckAnyLocalDataAlreadyAvailableAsync(CancellationToken cancellationToken = default)

@@ -98,7 +98,7 @@ namespace ZenbeFen.Services
             wasUpdated |= entity.CF_RegalNo != taskViewModel.CF_RegalNo;
             wasUpdated |= entity.CF_CategoryId != taskViewModel.CF_CategoryId;
             wasUpdated |= entity.CF_CategoryOtherText != taskViewModel.CF_CategoryOtherText;
-            wasUpdated |= entity.CF_RegularPriceIsMissing != taskViewModel.CF_RegularPriceIsMissing;
+            wasUpdated |= (entity.CF_RegularPriceIsMissing ?? false) != taskViewModel.CF_RegularPriceIsMissing;
             // Measurement fields go through WasUpdated instead of != so their comparison follows
             // that helper's rules rather than plain equality.
             wasUpdated |= WasUpdated(entity.CF_NoOfLinearMetersOfShelf, taskViewModel.CF_NoOfLinearMetersOfShelf);
@@ -156,6 +156,355 @@ namespace ZenbeFen.Services
         }
 
         /// <summary>
+        /// Measurement values come from parsed text, so two values closer than this count as equal.
+        /// </summary>
+        private const double MeasurementComparisonEpsilon = 0.000001;
+
+        /// <summary>
+        /// A value set on one side only counts as changed; two values count as changed when they
+        /// differ by more than MeasurementComparisonEpsilon.
+        /// </summary>
+        private static bool WasUpdated(double? entityValue, double? viewModelValue)
+        {
+            if (entityValue.HasValue != viewModelValue.HasValue) return true;
+            if (!entityValue.HasValue) return false;
+            return Math.Abs(entityValue.Value - viewModelValue!.Value) > MeasurementComparisonEpsilon;
+        }
+
+        /// <summary>
+        /// Copies every field compared by CheckIfViewModelUpdated_WithConnectionMutex, plus the
+        /// application version of the completion, from the view model into the entity.
+        /// </summary>
+        private static void UpdateEntityFromViewModel(TaskViewModel taskViewModel, CollectableTaskEntity entity)
+        {
+            entity.CF_IsSubstitute = taskViewModel.CF_IsSubstitute;
+            entity.CF_WasSkipped = taskViewModel.CF_WasSkipped;
+            entity.CF_ActualPrice = taskViewModel.CF_ActualPrice;
+            entity.CF_ActualPriceValidTo = taskViewModel.CF_ActualPriceValidTo;
+            entity.CF_ActualPriceValidFrom = taskViewModel.CF_ActualPriceValidFrom;
+            entity.CF_RegularPrice = taskViewModel.CF_RegularPrice;
+            entity.CF_PromoType1Id = taskViewModel.CF_PromoType1Id;
+            entity.CF_PromoType2Id = taskViewModel.CF_PromoType2Id;
+            entity.CF_PromoType3Id = taskViewModel.CF_PromoType3Id;
+            entity.CF_PromoType1NumericValue = taskViewModel.CF_PromoType1NumericValue;
+            entity.CF_PromoType2NumericValue = taskViewModel.CF_PromoType2NumericValue;
+            entity.CF_PromoType3NumericValue = taskViewModel.CF_PromoType3NumericValue;
+            entity.CF_PromoType1NumericValue2 = taskViewModel.CF_PromoType1NumericValue2;
+            entity.CF_PromoType2NumericValue2 = taskViewModel.CF_PromoType2NumericValue2;
+            entity.CF_PromoType3NumericValue2 = taskViewModel.CF_PromoType3NumericValue2;
+            entity.CF_PromoType1NumericValue3 = taskViewModel.CF_PromoType1NumericValue3;
+            entity.CF_PromoType2NumericValue3 = taskViewModel.CF_PromoType2NumericValue3;
+            entity.CF_PromoType3NumericValue3 = taskViewModel.CF_PromoType3NumericValue3;
+            entity.CF_PromoType1ValidFrom = taskViewModel.CF_PromoType1ValidFrom;
+            entity.CF_PromoType2ValidFrom = taskViewModel.CF_PromoType2ValidFrom;
+            entity.CF_PromoType3ValidFrom = taskViewModel.CF_PromoType3ValidFrom;
+            entity.CF_PromoType1ValidTo = taskViewModel.CF_PromoType1ValidTo;
+            entity.CF_PromoType2ValidTo = taskViewModel.CF_PromoType2ValidTo;
+            entity.CF_PromoType3ValidTo = taskViewModel.CF_PromoType3ValidTo;
+            entity.CF_PromoNote = taskViewModel.CF_PromoNote;
+            entity.CF_PromoTypeFreeText = taskViewModel.CF_PromoTypeFreeText;
+            entity.CF_IsPromoPrice = taskViewModel.CF_IsPromoPrice;
+            entity.CF_IsPresent = taskViewModel.CF_IsPresent;
+            entity.CF_Description = taskViewModel.CF_Description;
+            entity.CF_NoOfFacings = taskViewModel.CF_NoOfFacings;
+            entity.CF_ShelfNo = taskViewModel.CF_ShelfNo;
+            entity.CF_RegalNo = taskViewModel.CF_RegalNo;
+            entity.CF_CategoryId = taskViewModel.CF_CategoryId;
+            entity.CF_CategoryOtherText = taskViewModel.CF_CategoryOtherText;
+            entity.CF_RegularPriceIsMissing = taskViewModel.CF_RegularPriceIsMissing;
+            entity.CF_NoOfLinearMetersOfShelf = taskViewModel.CF_NoOfLinearMetersOfShelf;
+            entity.CF_Calibre = taskViewModel.CF_Calibre;
+            entity.CF_CalibreFreeText = taskViewModel.CF_CalibreFreeText;
+            entity.CF_Width = taskViewModel.CF_Width;
+            entity.CF_Height = taskViewModel.CF_Height;
+            entity.CF_Length = taskViewModel.CF_Length;
+            entity.CF_Size = taskViewModel.CF_Size;
+            entity.CF_SizeUnit = taskViewModel.CF_SizeUnit;
+            entity.CF_Volume = taskViewModel.CF_Volume;
+            entity.CF_VolumeUnit = taskViewModel.CF_VolumeUnit;
+            entity.CF_PackageType = taskViewModel.CF_PackageType;
+            entity.CF_PackageTypeCodeId = taskViewModel.CF_PackageTypeCodeId;
+            entity.CF_VolumeUnitCodeId = taskViewModel.CF_VolumeUnitCodeId;
+            entity.CF_Flavour = taskViewModel.CF_Flavour;
+            entity.CF_Colour = taskViewModel.CF_Colour;
+            entity.CF_Manufacturer = taskViewModel.CF_Manufacturer;
+            entity.CF_CountryOfOrigin = taskViewModel.CF_CountryOfOrigin;
+            entity.CF_CountryOfOriginCodeId = taskViewModel.CF_CountryOfOriginCodeId;
+            entity.CF_QualityCodeId = taskViewModel.CF_QualityCodeId;
+            entity.CF_EAN = taskViewModel.CF_EAN;
+            entity.CF_Note = taskViewModel.CF_Note;
+            entity.CF_IsPromoMaterialAvailableAtPOS = taskViewModel.CF_IsPromoMaterialAvailableAtPOS;
+            entity.CF_ImageFileName01 = taskViewModel.CF_ImageFileName01;
+            entity.CF_ImageFileName02 = taskViewModel.CF_ImageFileName02;
+            entity.CF_ImageFileName03 = taskViewModel.CF_ImageFileName03;
+            entity.CF_ImageFileName04 = taskViewModel.CF_ImageFileName04;
+            entity.CF_ImageFileName05 = taskViewModel.CF_ImageFileName05;
+            entity.CF_ImageFileName06 = taskViewModel.CF_ImageFileName06;
+            entity.CF_ImageFileName07 = taskViewModel.CF_ImageFileName07;
+            entity.CF_ImageFileName08 = taskViewModel.CF_ImageFileName08;
+            entity.CF_ImageFileName09 = taskViewModel.CF_ImageFileName09;
+            entity.CF_ImageFileName10 = taskViewModel.CF_ImageFileName10;
+            entity.CF_MandatoryImageFileName = taskViewModel.CF_MandatoryImageFileName;
+            entity.CF_CompletedAt = taskViewModel.CF_CompletedAt;
+            entity.CF_CompletedBy = taskViewModel.CF_CompletedBy;
+            entity.CF_CompletedByApplicationVersion = taskViewModel.CF_CompletedByApplicationVersion;
+            entity.CF_SearchableCatalogItemId = taskViewModel.CF_SearchableCatalogItemId;
+            entity.CF_CustomCollectableFreeTextField01 = taskViewModel.CF_CustomCollectableFreeTextField01;
+            entity.CF_CustomCollectableFreeTextField02 = taskViewModel.CF_CustomCollectableFreeTextField02;
+            entity.CF_CustomCollectableFreeTextField03 = taskViewModel.CF_CustomCollectableFreeTextField03;
+            entity.CF_CustomCollectableFreeTextField04 = taskViewModel.CF_CustomCollectableFreeTextField04;
+            entity.CF_CustomCollectableFreeTextField05 = taskViewModel.CF_CustomCollectableFreeTextField05;
+            entity.CF_CustomCollectableDropdownField01CodeId = taskViewModel.CF_CustomCollectableDropdownField01CodeId;
+            entity.CF_CustomCollectableDropdownField02CodeId = taskViewModel.CF_CustomCollectableDropdownField02CodeId;
+            entity.CF_CustomCollectableDropdownField03CodeId = taskViewModel.CF_CustomCollectableDropdownField03CodeId;
+            entity.CF_CustomCollectableDropdownField04CodeId = taskViewModel.CF_CustomCollectableDropdownField04CodeId;
+            entity.CF_CustomCollectableDropdownField05CodeId = taskViewModel.CF_CustomCollectableDropdownField05CodeId;
+            entity.CF_PricePerUnit = taskViewModel.CF_PricePerUnit;
+            entity.CF_TaskCollectionNumber = taskViewModel.CF_TaskCollectionNumber;
+        }
+
+        /// <summary>
+        /// Facings are matched to stored rows by id. A different count, a facing without a stored
+        /// row or a changed field counts as an update.
+        /// </summary>
+        private bool CheckIfCollectableFacingViewModelsUpdatedInternal(TaskViewModel taskViewModel,
+            List<CollectableTaskFacingEntity> entities)
+        {
+            var facingViewModels = taskViewModel.CollectableFacingViewModels?.ToList() ?? new List<CollectableFacingViewModel>();
+            if (facingViewModels.Count != entities.Count) return true;
+
+            var entitiesById = entities.ToDictionary(a => a.Id!);
+            return facingViewModels.Any(a => a.Id == null
+                                             || !entitiesById.TryGetValue(a.Id, out var entity)
+                                             || CheckIfViewModelUpdatedInternal(a, entity));
+        }
+
+        /// <summary>
+        /// Writes the task's facings: stored rows no longer on the task are deleted, new facings get
+        /// an id and a row, and changed ones are rewritten. Must run inside the database mutex.
+        /// </summary>
+        private async Task UpdateFacingEntitiesFromViewModel_InsideDbMutexTask(SQLiteAsyncConnection conn,
+            TaskViewModel taskViewModel, CollectableTaskEntity taskEntity, List<CollectableTaskFacingEntity> storedEntities)
+        {
+            var facingViewModels = taskViewModel.CollectableFacingViewModels?.ToList() ?? new List<CollectableFacingViewModel>();
+
+            var keptIds = facingViewModels.Where(a => a.Id != null).Select(a => a.Id).ToHashSet();
+            foreach (var removedEntity in storedEntities.Where(a => !keptIds.Contains(a.Id)))
+            {
+                await conn.DeleteAsync(removedEntity);
+            }
+
+            foreach (var facingViewModel in facingViewModels)
+            {
+                var entity = storedEntities.FirstOrDefault(a => a.Id == facingViewModel.Id);
+                var isNewFacing = entity == null;
+                if (isNewFacing)
+                {
+                    entity = new CollectableTaskFacingEntity
+                    {
+                        Id = facingViewModel.Id ?? Guid.NewGuid().ToString(),
+                        CF_CreatedAt = facingViewModel.CF_CreatedAt ?? DateTimeOffset.Now,
+                        CF_CreatedBy = _activeUserInfo.ActiveUsername,
+                    };
+                    facingViewModel.Id = entity.Id;
+                }
+                // The facing belongs to this task, so its ids follow the task's row.
+                facingViewModel.TaskDefinitionId = taskEntity.Id;
+                facingViewModel.AuditorBatchId = taskEntity.AuditorBatchId;
+
+                if (!isNewFacing && !CheckIfViewModelUpdatedInternal(facingViewModel, entity))
+                    continue;
+
+                entity.TaskDefinitionId = taskEntity.Id;
+                entity.AuditorBatchId = taskEntity.AuditorBatchId;
+                entity.ProjectFacingTypeId = facingViewModel.ProjectFacingTypeId;
+                entity.ProjectFacingLocationId = facingViewModel.ProjectFacingLocationId;
+                entity.ProjectAreaNameId = facingViewModel.ProjectAreaNameId;
+                entity.ProjectAreaIndexId = facingViewModel.ProjectAreaIndexId;
+                entity.FacingWidth = facingViewModel.FacingWidth;
+                entity.FacingHeight = facingViewModel.FacingHeight;
+                entity.FacingDepth = facingViewModel.FacingDepth;
+                entity.CF_FacingShare = facingViewModel.CF_FacingShare;
+                entity.CF_FacingTopShare = facingViewModel.CF_FacingTopShare;
+                entity.CF_CountOfFacings = facingViewModel.CF_CountOfFacings;
+                entity.CF_TotalStock = facingViewModel.CF_TotalStock;
+                entity.CF_LocationMandatoryImageFileName = facingViewModel.CF_LocationMandatoryImageFileName;
+                entity.CF_LastUpdatedAt = DateTimeOffset.Now;
+                entity.CF_LastUpdatedBy = _activeUserInfo.ActiveUsername;
+
+                await conn.InsertOrReplaceAsync(entity);
+            }
+        }
+
+        /// <summary>
+        /// Attaches facing view models to the task newest first, the order the task page shows.
+        /// </summary>
+        private static void AttachFacingViewModels(TaskViewModel taskViewModel, List<CollectableFacingViewModel> taskFacingViewModels)
+        {
+            foreach (var taskFacingViewModel in taskFacingViewModels.OrderByDescending(a => a.CF_CreatedAt))
+            {
+                // The parent task must be set before the facing is added to the collection
+                // that the UI binds to.
+                taskFacingViewModel.SetTaskViewModelForAlreadyCollectedFacingBeforeAttachingToBindingContext(taskViewModel);
+                taskViewModel.CollectableFacingViewModels.Add(taskFacingViewModel);
+            }
+        }
+
+        public async Task<bool> CheckIfViewModelUpdated(TaskViewModel taskViewModel, CancellationToken cancellationToken = default)
+        {
+            return await ExecuteAsync(async (conn, ct) =>
+                {
+                    var entity = await conn.FindAsync<CollectableTaskEntity>(taskViewModel.Id);
+                    // A task that was never stored differs from the store by definition.
+                    if (entity == null)
+                        return true;
+
+                    return CheckIfViewModelUpdated_WithConnectionMutex(taskViewModel, entity);
+                },
+                ensureInitialized: true,
+                caller: nameof(CheckIfViewModelUpdated),
+                timeoutInSec: 30,
+                cancellationToken: cancellationToken);
+        }
+
+        public async Task<bool> CheckIfCollectableFacingViewModelUpdated(TaskViewModel taskViewModel,
+            CancellationToken cancellationToken = default)
+        {
+            return await ExecuteAsync(async (conn, ct) =>
+                {
+                    var entities = await conn.Table<CollectableTaskFacingEntity>()
+                        .Where(a => a.TaskDefinitionId == taskViewModel.Id)
+                        .ToListAsync();
+
+                    return CheckIfCollectableFacingViewModelsUpdatedInternal(taskViewModel, entities);
+                },
+                ensureInitialized: true,
+                caller: nameof(CheckIfCollectableFacingViewModelUpdated),
+                timeoutInSec: 30,
+                cancellationToken: cancellationToken);
+        }
+
+        /// <summary>
+        /// Stores the task and its facings when they differ from the stored rows and flags the
+        /// task for the next upload. A task created on the device ("lgid:" id) gets its row on the
+        /// first call.
+        /// </summary>
+        public async Task CheckAndUpdateTaskEntityFromViewModelAsync(TaskViewModel taskViewModel,
+            CancellationToken cancellationToken = default)
+        {
+            await ExecuteAsync(async (conn, ct) =>
+                {
+                    var taskEntity = await conn.FindAsync<CollectableTaskEntity>(taskViewModel.Id);
+                    var isNewTask = taskEntity == null;
+                    if (isNewTask)
+                    {
+                        if (!taskViewModel.Id.StartsWith(CollectableTaskEntity.LocalGeneratedIdPrefix))
+                            throw new InvalidOperationException($"There is no {nameof(CollectableTaskEntity)} with id {taskViewModel.Id} ");
+
+                        taskEntity = new CollectableTaskEntity
+                        {
+                            Id = taskViewModel.Id,
+                            AuditorBatchId = taskViewModel.ActiveBatchViewModel.Id,
+                            CF_IsCreatedByAuditorApp = taskViewModel.CF_IsCreatedByAuditorApp,
+                            CF_CreatedByAuditorAppTaskGuid = taskViewModel.CF_CreatedByAuditorAppTaskGuid,
+                            CF_CreatedBy = taskViewModel.CF_CreatedBy,
+                            CF_CreatedAt = taskViewModel.CF_CreatedAt,
+                            BatchInsertOrderIndex = int.MaxValue, // the order of tasks created on the device is not known
+                        };
+                    }
+
+                    var facingEntities = await conn.Table<CollectableTaskFacingEntity>()
+                        .Where(a => a.TaskDefinitionId == taskViewModel.Id)
+                        .ToListAsync();
+
+                    var wasTaskUpdated = isNewTask || CheckIfViewModelUpdated_WithConnectionMutex(taskViewModel, taskEntity!);
+                    var wereFacingsUpdated = CheckIfCollectableFacingViewModelsUpdatedInternal(taskViewModel, facingEntities);
+                    if (!wasTaskUpdated && !wereFacingsUpdated)
+                        return;
+
+                    UpdateEntityFromViewModel(taskViewModel, taskEntity!);
+                    taskEntity!.CF_LastUpdatedAt = DateTimeOffset.Now;
+                    taskEntity.CF_LastUpdatedBy = _activeUserInfo.ActiveUsername;
+                    taskEntity.WasChangedSinceLastUpload = true;
+                    await conn.InsertOrReplaceAsync(taskEntity);
+
+                    await UpdateFacingEntitiesFromViewModel_InsideDbMutexTask(conn, taskViewModel, taskEntity, facingEntities);
+
+                    TouchLastUpdateOfTaskOrBatchFromViewModel_WithDbMutex();
+                },
+                ensureInitialized: true,
+                caller: nameof(CheckAndUpdateTaskEntityFromViewModelAsync),
+                timeoutInSec: 30,
+                cancellationToken: cancellationToken);
+        }
+
+        /// <summary>
+        /// Writes the batch's local data (its completion) when it differs from the stored row and
+        /// flags the batch for the next upload.
+        /// </summary>
+        public async Task CheckAndUpdateBatchEntityFromViewModelAsync(ActiveBatchViewModel activeBatchViewModel,
+            CancellationToken cancellationToken = default)
+        {
+            await ExecuteAsync(async (conn, ct) =>
+                {
+                    var batchEntity = await conn.FindAsync<CollectableAuditorBatchEntity>(activeBatchViewModel.Id);
+                    if (batchEntity == null)
+                        throw new InvalidOperationException($"There is no {nameof(ActiveBatchViewModel)} with id {activeBatchViewModel.Id} ");
+
+                    if (batchEntity.CF_CompletedAt == activeBatchViewModel.CF_CompletedAt &&
+                        batchEntity.CF_CompletedBy == activeBatchViewModel.CF_CompletedBy)
+                        return;
+
+                    batchEntity.CF_CompletedAt = activeBatchViewModel.CF_CompletedAt;
+                    batchEntity.CF_CompletedBy = activeBatchViewModel.CF_CompletedBy;
+                    batchEntity.WasChangedSinceLastUpload = true;
+                    await conn.UpdateAsync(batchEntity);
+
+                    activeBatchViewModel.WasChangedSinceLastUpload = true;
+                    TouchLastUpdateOfTaskOrBatchFromViewModel_WithDbMutex();
+                },
+                ensureInitialized: true,
+                caller: nameof(CheckAndUpdateBatchEntityFromViewModelAsync),
+                timeoutInSec: 30,
+                cancellationToken: cancellationToken);
+        }
+
+        /// <summary>
+        /// Puts the stored values of the task and its facings back into the view model when they
+        /// differ. A task that was never stored has nothing to go back to and counts as matching.
+        /// </summary>
+        public async Task<bool> ResetViewModelFromLocalRepositoryAsync(TaskViewModel taskViewModel,
+            CancellationToken cancellationToken = default)
+        {
+            return await ExecuteAsync(async (conn, ct) =>
+                {
+                    var taskEntity = await conn.FindAsync<CollectableTaskEntity>(taskViewModel.Id);
+                    if (taskEntity == null)
+                        return true;
+
+                    var facingEntities = await conn.Table<CollectableTaskFacingEntity>()
+                        .Where(a => a.TaskDefinitionId == taskViewModel.Id)
+                        .ToListAsync();
+
+                    if (!CheckIfViewModelUpdated_WithConnectionMutex(taskViewModel, taskEntity) &&
+                        !CheckIfCollectableFacingViewModelsUpdatedInternal(taskViewModel, facingEntities))
+                        return true;
+
+                    _mapper.Map(taskEntity, taskViewModel);
+
+                    taskViewModel.CollectableFacingViewModels.Clear();
+                    AttachFacingViewModels(taskViewModel, _mapper.Map<List<CollectableFacingViewModel>>(facingEntities));
+
+                    taskViewModel.RecalculateAllDependentAndCalculatedPropertiesAfterLoadedOrCreated();
+                    return false;
+                },
+                ensureInitialized: true,
+                caller: nameof(ResetViewModelFromLocalRepositoryAsync),
+                timeoutInSec: 30,
+                cancellationToken: cancellationToken);
+        }
+
+        /// <summary>
         /// Idempotent: inserts the user and batch pair only when no row with both values exists, so
         /// repeated calls leave a single association. A null userId is stored and matched as given.
         /// </summary>
@@ -187,10 +536,10 @@ namespace ZenbeFen.Services
                         await conn.InsertAsync(associationEntity);
                     }
                 }, 
-                shortCommand: true,
+                ensureInitialized: true,
                 cancellationToken: cancellationToken,
-                callerMemberName: nameof(EnsureBatchAssociatedWithUserAsync),
-                callerLineNumber: 30);
+                caller: nameof(EnsureBatchAssociatedWithUserAsync),
+                timeoutInSec: 30);
         }
 
         
@@ -276,13 +625,7 @@ namespace ZenbeFen.Services
 
 
                     // Attach facings to task view model - must attach in reverse order so they are newest first
-                    foreach (var taskFacingViewModel in taskFacingViewModels.OrderByDescending(a => a.CF_CreatedAt))
-                    {
-                        // The parent task must be set before the facing is added to the collection
-                        // that the UI binds to.
-                        taskFacingViewModel.SetTaskViewModelForAlreadyCollectedFacingBeforeAttachingToBindingContext(taskViewModel);
-                        taskViewModel.CollectableFacingViewModels.Add(taskFacingViewModel);
-                    }
+                    AttachFacingViewModels(taskViewModel, taskFacingViewModels);
 
                     log("Facings Attached");
 
@@ -301,10 +644,10 @@ namespace ZenbeFen.Services
                     
                     return taskViewModel;
                 }, 
-                shortCommand: true,
+                ensureInitialized: true,
                 cancellationToken: cancellationToken,
-                callerMemberName: nameof(GetTaskViewModelAsync),
-                callerLineNumber: 30);
+                caller: nameof(GetTaskViewModelAsync),
+                timeoutInSec: 30);
 
 
             // A null from ExecuteAsync is replaced with an empty TaskViewModel, so callers never

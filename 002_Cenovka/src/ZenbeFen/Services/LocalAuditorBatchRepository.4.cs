@@ -51,6 +51,7 @@ namespace ZenbeFen.Services
                     SkuOtherEans,
                     SkuNote,
                     SkuDescription,
+                    SkuUnit,
                     SkuExpectedPrice,
                     SkuActualPrice,
                     SkuRegularPrice,

@@ -7,6 +7,8 @@ using mikonboard.shared.xapps;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Storage;
 using SQLite;
+using System.Linq.Expressions;
+using System.Reflection;
 
 namespace ZenbeFen.Services;
 
@@ -52,13 +54,13 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
         {
             var taskCountByState = await GetBatchTasksStateStats(conn, batchId);
             return taskCountByState.incomplete;
-        }, readOnly: true, operationName: nameof(GetBatchIncompletedTasksCountAsync), cancellationToken: cancellationToken);
+        }, ensureInitialized: true, caller: nameof(GetBatchIncompletedTasksCountAsync), cancellationToken: cancellationToken);
     }
 
     public async Task<int> GetBatchCollectedFacingCountAsync(string batchId, CancellationToken cancellationToken = default)
         => await ExecuteAsync(
             (conn, ct) => GetBatchCollectedFacingCount_WithDbMutex(conn, batchId, cancellationToken),
-            readOnly: true, operationName: nameof(GetBatchCollectedFacingCountAsync), cancellationToken: cancellationToken);
+            ensureInitialized: true, caller: nameof(GetBatchCollectedFacingCountAsync), cancellationToken: cancellationToken);
 
     public async Task<int> GetBatchTasksCountAsync(string batchId, CancellationToken cancellationToken = default)
         => await ExecuteAsync(async (conn, ct) =>
@@ -68,7 +70,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
             // of the batch into exactly one state.
             var taskCount = taskCountByState.completed + taskCountByState.incomplete + taskCountByState.skipped;
             return taskCount;
-        }, readOnly: true, operationName: nameof(GetBatchTasksCountAsync), cancellationToken: cancellationToken);
+        }, ensureInitialized: true, caller: nameof(GetBatchTasksCountAsync), cancellationToken: cancellationToken);
 
     private static string GetSqlTextForCaseWhenTaskIncompleteAs0SkippedAs1AndCompleteAs2Items()
     {
@@ -81,6 +83,24 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                $" when CTE.{nameof(CollectableTaskEntity.SerializedCompletedAt)} is not null and CTE.{nameof(CollectableTaskEntity.CF_WasSkipped)}=1" +
                $" then {1}" +
                $" else {2} end";
+    }
+
+    /// <summary>
+    /// The table name sqlite-net uses for the entity: its [Table] name, else the class name.
+    /// </summary>
+    private static string SqlTableName<T>()
+        => typeof(T).GetCustomAttribute<TableAttribute>()?.Name ?? typeof(T).Name;
+
+    /// <summary>
+    /// The column name sqlite-net uses for the property the expression selects: its [Column]
+    /// name, else the property name. Value-typed properties arrive wrapped in a conversion to
+    /// object, which is unwrapped first.
+    /// </summary>
+    private static string SqlFieldName<T>(Expression<Func<T, object>> field)
+    {
+        var body = field.Body is UnaryExpression { NodeType: ExpressionType.Convert } conversion ? conversion.Operand : field.Body;
+        var member = ((MemberExpression)body).Member;
+        return member.GetCustomAttribute<ColumnAttribute>()?.Name ?? member.Name;
     }
 
     public async Task<(int completed, int skipped, int incomplete)> GetBatchTasksStateStats(SQLiteAsyncConnection sqliteConnection, string batchId)
@@ -181,7 +201,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
             List<string> batchAssociations = (await conn.Table<UserBatchAssociationEntity>().Where(a => a.UserId == userId).ToListAsync()).Select(a => a.AuditorBatchId).ToList();
 
             return await GetActiveBatchInfoViewModels_InsideDbMutexTask(conn, batchAssociations, cancellationToken);
-        }, readOnly: true, operationName: nameof(GetActiveBatchInfoViewModelsForUserAsync), cancellationToken: cancellationToken) ?? new List<CollectableAuditorBatchBasicInfoViewModel>();
+        }, ensureInitialized: true, caller: nameof(GetActiveBatchInfoViewModelsForUserAsync), cancellationToken: cancellationToken) ?? new List<CollectableAuditorBatchBasicInfoViewModel>();
     }
 
     /// <summary>
@@ -285,6 +305,10 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
         // ids or under the new id while still flagged as changed.
         var numberOfUpdatedItems = await sqliteConnection.ExecuteAsync($"update {SqlTableName<CollectableTaskEntity>()} set {SqlFieldName<CollectableTaskEntity>(a => a.WasChangedSinceLastUpload)}=0,"
                                                                         + $" {SqlFieldName<CollectableTaskEntity>(a => a.Id)}=? where {SqlFieldName<CollectableTaskEntity>(a => a.Id)}=?", serverTaskId.ToString(), localDbId);
+        // The task's facings follow it to the server id, as InsertOrReplaceTaskAsync does on the
+        // same change of id.
+        await sqliteConnection.ExecuteAsync($"update {SqlTableName<CollectableTaskFacingEntity>()} set {SqlFieldName<CollectableTaskFacingEntity>(a => a.TaskDefinitionId)}=?"
+                                            + $" where {SqlFieldName<CollectableTaskFacingEntity>(a => a.TaskDefinitionId)}=?", serverTaskId.ToString(), localDbId);
         if (numberOfUpdatedItems != 1)
         {
             // The report carries both the new server id and the old local id, so the row that
@@ -355,7 +379,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                 }
             }
 
-        }, readOnly: true, operationName: nameof(ProcessGroupUploadOperationV2ResultAsync), cancellationToken: cancellationToken);
+        }, ensureInitialized: true, caller: nameof(ProcessGroupUploadOperationV2ResultAsync), cancellationToken: cancellationToken);
     }
 
     /// <summary>
@@ -464,6 +488,6 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
         {
             _screenLockService.DisableKeepScreenOn();
         }
-        }, readOnly: true, operationName: nameof(GetUncompletedTasksAndComplete), cancellationToken: cancellationToken);
+        }, ensureInitialized: true, caller: nameof(GetUncompletedTasksAndComplete), cancellationToken: cancellationToken);
     }
 }

@@ -26,6 +26,8 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
 
     private readonly IMapper _mapper;
 
+    private static readonly NLog.ILogger logger = NLog.LogManager.GetCurrentClassLogger();
+
     public LocalAuditorBatchRepository(
         ICenovkaBatchesSqlLiteConnectionProvider cenovkaBatchesSqlLiteConnectionProvider,
         IActiveUserInfo activeUserInfo,
@@ -390,13 +392,11 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
             {
                 await conn.RunInTransactionAsync(tran =>
                 {
-                    // Deleting all tasks for the batch first removes tasks that are missing from
-                    // the new list; InsertOrReplace on its own would keep them.
-                    tran.Table<CollectableTaskEntity>().Where(a => a.BatchId == batchIdString).Delete();
-
+                    // The list holds only the tasks changed after the latest local timestamp, so
+                    // each of them replaces its own row and the other tasks of the batch stay.
                     foreach (var dto in tasksChangesAfter)
                     {
-                        var entity = CollectableTaskEntity.FromDto(batchId, dto);
+                        var entity = CollectableTaskEntity.FromDTO(dto);
                         tran.InsertOrReplace(entity);
                     }
 
@@ -404,8 +404,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                     // A missing batch row is skipped silently, and the tasks are still replaced.
                     if (batchEntity != null)
                     {
-                        batchEntity.SynchronizationStatus =
-                            CollectableAuditorBatchEntity.SyncStatus.RecentlyUploadedChanges;
+                        batchEntity.WasChangedSinceLastUpload = false;
                         tran.Update(batchEntity);
                     }
                 });

@@ -24,7 +24,7 @@ namespace ZenbeFen.Services
             if (connectections.Contains(ConnectionProfile.WiFi))
                 return NetworkConnectionType.WifiOrEthernet;
             if (connectections.Contains(ConnectionProfile.Cellular))
-                return NetworkConnectionType.Mobile;
+                return NetworkConnectionType.MobileOrOtherSlower;
             return NetworkConnectionType.NoConnection;
         }
     }
