@@ -219,19 +219,6 @@ public partial class ActiveBatchPage: ContentPage
     }
 
     /// <summary>
-    /// Page resources take precedence over application resources. A key missing from both makes the
-    /// application dictionary lookup throw.
-    /// </summary>
-    private object FindResource(string key)
-    {
-        if (Resources.TryGetValue(key, out var value))
-        {
-            return value;
-        }
-        return Application.Current.Resources[key];
-    }
-
-    /// <summary>
     /// The cast throws if the resource under the key is not a Style.
     /// </summary>
     private Style GetStyle(string key)

@@ -1,3 +1,5 @@
+using Cenovka.Utilities;
+using Cenovka.ViewModels;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -11,6 +13,119 @@ namespace ZenbeFen.Views
 {
     public partial class ActiveBatchPage : ContentPage
     {
+        private StackLayout hereIsNoItem;
+        private Entry SearchBar;
+        private CollectionView TaskCollectionView;
+
+        private ActiveBatchViewModel _eventsAttachedViewModel;
+
+        public ActiveBatchPage()
+        {
+            InitializeComponent();
+        }
+
+        private ActiveBatchViewModel VM => BindingContext as ActiveBatchViewModel;
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+
+            if (_eventsAttachedViewModel != null)
+                _eventsAttachedViewModel.WarningDialogRequested -= VM_WarningDialogRequested;
+            _eventsAttachedViewModel = VM;
+            if (_eventsAttachedViewModel != null)
+                _eventsAttachedViewModel.WarningDialogRequested += VM_WarningDialogRequested;
+        }
+
+        /// <summary>
+        /// The texts come as resource names; without a reject button the dialog has one button and
+        /// counts as accepted.
+        /// </summary>
+        private async void VM_WarningDialogRequested(object sender, WarningDialogRequestedEventArgs e)
+        {
+            var title = Translator.GetText(e.TitleResourceName);
+            var message = Translator.GetText(e.MessageResourceName);
+            var completeText = Translator.GetText(e.CompleteButtonResourceName);
+            var result = true;
+            if (e.RejectButtonResourceName == null)
+                await DisplayAlert(title, message, completeText);
+            else
+                result = await DisplayAlert(title, message, completeText, Translator.GetText(e.RejectButtonResourceName));
+            e.OnClosed?.Invoke(result);
+        }
+
+        private async void CollectionView_SelectionChanged(object? sender, SelectionChangedEventArgs e)
+        {
+            if (e.CurrentSelection.FirstOrDefault() is not TaskBasicInfoViewModel task)
+                return;
+            // Cleared so the same row can be opened again after coming back to the list.
+            TaskCollectionView.SelectedItem = null;
+            await VM.OpenTaskCommand.ExecuteAsync(task.Id);
+        }
+
+        /// <summary>
+        /// A swipe turns row selection off so it does not open the task; on Android a tap on a row
+        /// turns it on again.
+        /// </summary>
+        private void EnableSelectionTapGestureRecognizer_Tapped(object? sender, TappedEventArgs e)
+        {
+            TaskCollectionView.SelectionMode = SelectionMode.Single;
+        }
+
+        private void SwipeView_SwipeChanging(object? sender, SwipeChangingEventArgs e)
+        {
+            TaskCollectionView.SelectionMode = SelectionMode.None;
+        }
+
+        private void SwipeView_SwipeEnded(object? sender, SwipeEndedEventArgs e)
+        {
+            // Rows get the tap recognizer only on Android; elsewhere selection comes back here.
+            if (DeviceInfo.Platform != DevicePlatform.Android)
+                TaskCollectionView.SelectionMode = SelectionMode.Single;
+        }
+
+        private async void FilterButton_OnClicked(object? sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new CategoryFilterSettingsPage
+            {
+                BindingContext = new CategoryFilterSettingsViewModel(VM)
+            });
+        }
+
+        private async void Open_DevPage(object? sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new DevelopersPage(VM));
+        }
+
+        /// <summary>
+        /// The "..." menu; skipping all uncompleted tasks is offered only when the batch enables it
+        /// and is confirmed first.
+        /// </summary>
+        private async void OnActionSheetClicked(object? sender, EventArgs e)
+        {
+            var forceSynchronization = Translator.GetText("ForceAllItemToBeSynchronized");
+            var skipAllUncompletedTasks = VM.EnableSkipAllUncompletedTasks == true
+                ? Translator.GetText("SkipAllUncompletedTasksAndCompleteTheBatch")
+                : null;
+
+            var actionSheetResult = await DisplayActionSheet(null, Translator.GetText("Cancel"), null,
+                new[] { forceSynchronization, skipAllUncompletedTasks }.Where(a => !string.IsNullOrWhiteSpace(a)).ToArray());
+
+            if (actionSheetResult == forceSynchronization)
+            {
+                await VM.ForceAllItemsToBeSynchronizedAsync();
+            }
+
+            if (skipAllUncompletedTasks != null && actionSheetResult == skipAllUncompletedTasks)
+            {
+                var confirmed = await DisplayAlert(Translator.GetText("Sure"),
+                    Translator.GetText("SkipAllUncompletedTasksAndCompleteTheBatchDialog"),
+                    Translator.GetText("Yes"), Translator.GetText("No"));
+                if (confirmed)
+                    await VM.SkipAllUncompletedTasksAndCompleteTheBatchAsync();
+            }
+        }
+
         /// <summary>
         /// Builds the page in code: styles go into page resources before any lookup, because
         /// FindResource checks page resources first and then the application's. The keyed styles
@@ -64,7 +179,7 @@ namespace ZenbeFen.Views
             {
                 Setters =
                 {
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) },
+                    new Setter { Property = Microsoft.Maui.Controls.Layout.PaddingProperty, Value = new Thickness(0) },
                     new Setter { Property = View.MarginProperty, Value = new Thickness(0) }
                 }
             });
@@ -73,7 +188,7 @@ namespace ZenbeFen.Views
             {
                 Setters =
                 {
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) },
+                    new Setter { Property = Microsoft.Maui.Controls.Layout.PaddingProperty, Value = new Thickness(0) },
                     new Setter { Property = View.MarginProperty, Value = new Thickness(0) }
                 }
             });
@@ -82,7 +197,7 @@ namespace ZenbeFen.Views
             {
                 Setters =
                 {
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(5) },
+                    new Setter { Property = Microsoft.Maui.Controls.Layout.PaddingProperty, Value = new Thickness(5) },
                     new Setter { Property = View.MarginProperty, Value = new Thickness(3) }
                 }
             });
@@ -92,7 +207,7 @@ namespace ZenbeFen.Views
                 Setters =
                 {
                     new Setter { Property = VisualElement.BackgroundColorProperty, Value = Colors.White },
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) },
+                    new Setter { Property = Microsoft.Maui.Controls.Layout.PaddingProperty, Value = new Thickness(0) },
                     new Setter { Property = View.MarginProperty, Value = new Thickness(0) }
                 }
             });
@@ -102,7 +217,7 @@ namespace ZenbeFen.Views
                 Setters =
                 {
                     new Setter { Property = VisualElement.BackgroundColorProperty, Value = Colors.White },
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) },
+                    new Setter { Property = Microsoft.Maui.Controls.Layout.PaddingProperty, Value = new Thickness(0) },
                     new Setter { Property = View.MarginProperty, Value = new Thickness(5) }
                 }
             });
@@ -111,7 +226,7 @@ namespace ZenbeFen.Views
             {
                 Setters =
                 {
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(5) },
+                    new Setter { Property = Microsoft.Maui.Controls.Layout.PaddingProperty, Value = new Thickness(5) },
                     new Setter { Property = View.MarginProperty, Value = new Thickness(0) }
                 }
             });
@@ -149,8 +264,6 @@ namespace ZenbeFen.Views
                     new Setter { Property = Label.TextColorProperty, Value = FindResource("Gray900") }
                 }
             });
-
-            BindingContext = DesignTime.DesignTimeViewModelResolver.DesignTimeActiveBatchViewModel;
 
             var invertBooleanConverter = (IValueConverter)FindResource("InvertBooleanConverter");
 
@@ -424,7 +537,7 @@ namespace ZenbeFen.Views
                 BackgroundColor = Colors.White,
                 ItemsUpdatingScrollMode = ItemsUpdatingScrollMode.KeepScrollOffset,
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 1 },
-                ItemTemplate = new DataTemplate(LoadTaskItemTemplate)
+                ItemTemplate = new DataTemplate(CreateTaskItemView)
             };
             TaskCollectionView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("FilteredTasks", BindingMode.OneWay));
             TaskCollectionView.SelectionChanged += CollectionView_SelectionChanged;
