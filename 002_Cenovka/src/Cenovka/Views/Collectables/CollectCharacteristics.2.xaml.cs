@@ -12,9 +12,6 @@ namespace Cenovka.Views.Collectables;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class CollectCharacteristics : StackLayout
 {
-	public event Action<ActiveArea, string> OnSubmitted;
-	public event Action<ActiveArea, string> OnCanceled;
-
 	private readonly string _cultureForParse;
 
 	private static DataTemplate CreateCharacteristicTemplate()

@@ -1,7 +1,9 @@
 using Plugin.Media;
-using BatchSearchableCatalogItem = Cenovka.CrossStack.Shared.Models.BatchSearchableCatalogItem;
+using BatchSearchableCatalogItem = Cenovka.ViewModels.SearchableCatalogItemViewModel;
 using CommunityToolkit.Maui.Core.Extensions;
 using ZenbeFen;
+using ZenbeFen.Resources.Strings;
+using Cenovka.ViewModels;
 using Microsoft.Maui.Controls.Xaml;
 
 namespace Cenovka.Views.Collectables
@@ -10,6 +12,7 @@ namespace Cenovka.Views.Collectables
     {
         private StackLayout SearchableCatalogItemList;
         private CollectionView SearchableCatalogItemsCollectionView;
+        private TaskViewModel VM => BindingContext as TaskViewModel;
 
         public CollectCharacteristics()
         {
@@ -182,7 +185,7 @@ namespace Cenovka.Views.Collectables
             // SelectedItem is also bound to SelectedSearchableCatalogItem, so the same row feeds
             // the details panel and this handler.
             SearchableCatalogItemsCollectionView.SetBinding(SelectableItemsView.SelectedItemProperty, new Binding("SelectedSearchableCatalogItem"));
-            SearchableCatalogItemsCollectionView.ItemTemplate = new DataTemplate(LoadItemTemplate);
+            SearchableCatalogItemsCollectionView.ItemTemplate = CreateCharacteristicTemplate();
 
             SearchableCatalogItemList.Children.Add(SearchableCatalogItemsCollectionView);
             itemList.Children.Add(SearchableCatalogItemList);
@@ -250,6 +253,70 @@ namespace Cenovka.Views.Collectables
         private IValueConverter FindConverter(string key) =>
             (IValueConverter)(Resources.TryGetValue(key, out var value) ? value : Application.Current?.Resources[key]);
 
+        /// <summary>
+        /// A focused dropdown gets the options left by the current filters. With no filter set,
+        /// RecalculateCharacteristicFilter returns null and the batch's full list is offered.
+        /// </summary>
+        private void ProductGroup_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredProductGroupViewModels =
+                VM.RecalculateCharacteristicFilter<ProductGroupViewModel>(nameof(SearchableCatalogItemViewModel.ProductGroup), a => a.ProductGroup)
+                ?? VM.ActiveBatchViewModel.ProductGroupViewModels;
+
+        private void Module_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredModuleViewModels =
+                VM.RecalculateCharacteristicFilter<ModuleViewModel>(nameof(SearchableCatalogItemViewModel.Module), a => a.Module)
+                ?? VM.ActiveBatchViewModel.ModuleViewModels;
+
+        private void Characteristic1_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic1ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic1ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic1), a => a.Characteristic1)
+                ?? VM.ActiveBatchViewModel.Characteristic1ViewModels;
+
+        private void Characteristic2_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic2ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic2ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic2), a => a.Characteristic2)
+                ?? VM.ActiveBatchViewModel.Characteristic2ViewModels;
+
+        private void Characteristic3_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic3ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic3ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic3), a => a.Characteristic3)
+                ?? VM.ActiveBatchViewModel.Characteristic3ViewModels;
+
+        private void Characteristic4_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic4ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic4ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic4), a => a.Characteristic4)
+                ?? VM.ActiveBatchViewModel.Characteristic4ViewModels;
+
+        private void Characteristic5_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic5ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic5ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic5), a => a.Characteristic5)
+                ?? VM.ActiveBatchViewModel.Characteristic5ViewModels;
+
+        private void Characteristic6_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic6ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic6ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic6), a => a.Characteristic6)
+                ?? VM.ActiveBatchViewModel.Characteristic6ViewModels;
+
+        private void Characteristic7_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic7ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic7ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic7), a => a.Characteristic7)
+                ?? VM.ActiveBatchViewModel.Characteristic7ViewModels;
+
+        private void Characteristic8_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic8ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic8ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic8), a => a.Characteristic8)
+                ?? VM.ActiveBatchViewModel.Characteristic8ViewModels;
+
+        private void Characteristic9_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic9ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic9ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic9), a => a.Characteristic9)
+                ?? VM.ActiveBatchViewModel.Characteristic9ViewModels;
+
+        private void Characteristic10_Focused(object? sender, FocusEventArgs e) =>
+            VM.ActiveBatchViewModel.FilteredCharacteristic10ViewModels =
+                VM.RecalculateCharacteristicFilter<Characteristic10ViewModel>(nameof(SearchableCatalogItemViewModel.Characteristic10), a => a.Characteristic10)
+                ?? VM.ActiveBatchViewModel.Characteristic10ViewModels;
+
         private async void OnCollectionViewSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var collectionView = sender as CollectionView;
@@ -258,11 +325,11 @@ namespace Cenovka.Views.Collectables
             // other item type end here without a dialog.
             if (collectionView?.SelectedItem is not BatchSearchableCatalogItem searchableCatalogItem) return;
 
-            // The item's Ean is used to fetch the catalogue record again, so the key and
+            // The item's ServerId is used to fetch the catalogue record again, so the key and
             // description copied below come from that fetch and not from the list row.
-            var selectedEanItem = await Client.GetInstance.GetSearchableCatalogItem(searchableCatalogItem.Ean);
-            // No record found for this Ean ends the handler without a dialog, and the row stays
-            // selected.
+            var selectedEanItem = await Client.GetInstance.GetSearchableCatalogItem(searchableCatalogItem.ServerId);
+            // No record found for this ServerId ends the handler without a dialog, and the row
+            // stays selected.
             if (selectedEanItem is null) return;
 
             // DisplayAlert returns true for the accept button (ConfirmAddingEnteredData) and false

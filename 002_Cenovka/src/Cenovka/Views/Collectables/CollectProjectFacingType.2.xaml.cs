@@ -11,13 +11,11 @@ namespace Cenovka.Views.Collectables;
 /// </summary>
 public partial class CollectProjectFacingType : StackLayout
 {
-    /// <summary>
-    /// Constructor to set up CollectProjectFacingType.
-    /// </summary>
-    public CollectProjectFacingType()
-    {
-        InitializeComponent();
-    }
+    private Button AddNewFacingType, AddVisitedFacingType, DeleteFacing, ChangeFacing;
+    private Label FacingTypeLabel, AreaNameLabel, AreaNameReadonly, AreaIndexLabel, AreaIndexReadonly, FacingTypeReadonly;
+    private Picker AreNameDropdown, AreIndexDropdown, FacingTypeDropdown;
+    private Entry XDimension, FacingShare, FacingTopShare, CountOfFacings, TotalStock;
+    private CollectionView FacingTypesCollectionView;
 
     private void InitializeComponent()
     {
@@ -334,6 +332,54 @@ public partial class CollectProjectFacingType : StackLayout
         FacingTypesCollectionView.SetBinding(HeightRequestProperty, new Binding("RowHeight"));
         FacingTypesCollectionView.ItemTemplate = new DataTemplate(LoadDataTemplate);
         Children.Add(FacingTypesCollectionView);
+    }
+
+    /// <summary>
+    /// One row per collected facing: its type, location and width (the width is what the total
+    /// adds up), then its area name and index, and a separator line.
+    /// </summary>
+    private static object LoadDataTemplate()
+    {
+        var rowGrid = new Grid
+        {
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(new GridLength(4, GridUnitType.Star)),
+                new ColumnDefinition(new GridLength(4, GridUnitType.Star)),
+                new ColumnDefinition(new GridLength(2, GridUnitType.Star))
+            },
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Auto)
+            }
+        };
+
+        rowGrid.Children.Add(CreateRowLabel("SelectedFacingType.EntryLabel", 0, 0, FontAttributes.Bold));
+        rowGrid.Children.Add(CreateRowLabel("SelectedFacingLocation.EntryLabel", 0, 1));
+        rowGrid.Children.Add(CreateRowLabel("FacingWidth", 0, 2));
+        rowGrid.Children.Add(CreateRowLabel("SelectedAreaName.EntryLabel", 1, 0));
+        rowGrid.Children.Add(CreateRowLabel("SelectedAreaIndex.EntryLabel", 1, 1));
+
+        var separator = new BoxView
+        {
+            Margin = new Thickness(0, 5, 0, 0),
+            HeightRequest = 1,
+            BackgroundColor = Colors.Gray
+        };
+        Place(separator, 2, 0, 3);
+        rowGrid.Children.Add(separator);
+
+        return rowGrid;
+    }
+
+    private static Label CreateRowLabel(string textPath, int row, int column, FontAttributes fontAttributes = FontAttributes.None)
+    {
+        var label = new Label { VerticalOptions = LayoutOptions.Center, FontAttributes = fontAttributes };
+        Place(label, row, column);
+        label.SetBinding(Label.TextProperty, new Binding(textPath));
+        return label;
     }
 
     private static object Translate(string key)
