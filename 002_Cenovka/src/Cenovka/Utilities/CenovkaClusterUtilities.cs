@@ -141,7 +141,13 @@ public class CenovkaClusterUtilities : ICenovkaClusterUtilities
             var cluster = GetVerifiedAssociateCenovkaCluster();
             // .Result blocks the calling thread. The fallback to the default URL is never used,
             // because the call above throws instead of returning null.
-            var stringConfig = httpClient.GetStringAsync(cluster != null ? cluster.ConfigFileUrl : CenovkaCluster.Default.ConfigFileUrl).Result;
+            var configFileUrl = cluster != null ? cluster.ConfigFileUrl : CenovkaCluster.Default.ConfigFileUrl;
+            // The setting CENOVKA_CLUSTER_CONFIG_HOST takes the download to another host; the
+            // file's path stays.
+            var configHost = Environment.GetEnvironmentVariable("CENOVKA_CLUSTER_CONFIG_HOST");
+            if (!string.IsNullOrEmpty(configHost))
+                configFileUrl = new Uri(new Uri(configHost), new Uri(configFileUrl).AbsolutePath).ToString();
+            var stringConfig = httpClient.GetStringAsync(configFileUrl).Result;
 
 
             this._cenovkaClusterConfiguration = JsonConvert.DeserializeObject<CenovkaClusterConfiguration>(stringConfig);
