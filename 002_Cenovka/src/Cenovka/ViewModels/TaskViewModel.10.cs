@@ -20,7 +20,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ContinueActualPriceHigherThanRegularPriceForActualProcessing();
+         await ayx.CheckIfFacingIsExistAsync();
      }
  }
  
@@ -29,7 +29,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ContinueActualPriceHigherThanRegularPriceForRegularProcessing();
+         await ayx.CheckIfFacingIsExistAsync();
      }
  }
  
@@ -38,7 +38,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ContinueSubstituteForActualProcessing();
+         await ayx.CheckAndConfirm_RequireAtLeastOnePictureForNewItem();
      }
  }
  
@@ -47,7 +47,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ContinueMissingBarcodesForActualProcessing();
+         await ayx.DoShowingAlertAboutPriceDifferenceAgainstStatedOldPrice();
      }
  }
  
@@ -70,7 +70,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ContinueNewItemPicture();
+         await ayx.CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
      }
  }
  
@@ -79,7 +79,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ContinueCategoryRemainingCount();
+         await ayx.CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
      }
  }
  
@@ -88,7 +88,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ContinueAdditionalDialog();
+         await ayx.CheckAndConfirm_TakeMandatoryPictureForEditedLocationsStage();
      }
  }
  
@@ -97,7 +97,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ContinueFinalDialog();
+         await ayx.GoToSaving();
      }
  }
  
@@ -128,7 +128,7 @@
          return;
      }
  
-     await ForceActualPriceHigherThanRegularPricePicture();
+     await ayx.RequestCapturingOfThePicture();
  }
  
  internal async void RequirePictureForSubstitute_Forced(bool unableToTakePictureAndConfirmed)
@@ -138,7 +138,7 @@
          return;
      }
  
-     await ForceSubstitutePicture();
+     await ayx.RequestCapturingOfThePicture();
  }
  
  internal async void RequirePictureForMissingBarcodes_Forced(bool unableToTakePictureAndConfirmed)
@@ -148,7 +148,7 @@
          return;
      }
  
-     await ForceMissingBarcodesPicture();
+     await ayx.RequestCapturingOfThePicture();
  }
  
  internal async Task ActualBiggerThanRegularPrice_Completed(bool result)
@@ -157,7 +157,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ContinueAfterActualBiggerThanRegularPriceAsync();
+         await ayx.CheckIfFacingIsExistAsync();
      }
      else
      {
@@ -177,7 +177,7 @@
      takeMandatoryPicture |= result && !(ayx.ActiveBatchViewModel?.RequireOnlyConfirmationForPriceDifference ?? false);
      if (result)
      {
-         await ContinueAfterPriceDifferenceAsync();
+         await ayx.GetContinueWithOtherValidationAfterPriceDifferenceIsWithinLimitOrConfirmed();
      }
      else
      {
@@ -195,7 +195,7 @@
      takeMandatoryPicture |= result && (ayx.ActiveBatchViewModel?.RequirePictureForSubstitute ?? false);
      if (result)
      {
-         await ContinueAfterSubstituteAsync();
+         await ayx.CheckAndConfirm_RequireAtLeastOnePictureForNewItem();
      }
  }
  
@@ -208,7 +208,7 @@
      takeMandatoryPicture |= result && (ayx.ActiveBatchViewModel?.RequirePictureForMissingPrice ?? false);
      if (result)
      {
-         await ContinueAfterMissingPriceAsync();
+         await ayx.CheckAndConfirm_IsVolumeDifferentAndPictureIsMandatory();
      }
      else
      {
@@ -225,7 +225,7 @@
      takeMandatoryPicture |= result && !(ayx.ActiveBatchViewModel?.RequireOnlyConfirmationForVolumeDifference ?? false);
      if (result)
      {
-         await ContinueAfterVolumeDifferenceAsync();
+         await ayx.CheckAndConfirm_IsVolumeMissingAndPictureIsMandatory();
      }
      else
      {
@@ -241,7 +241,7 @@
      takeMandatoryPicture |= result && (ayx.ActiveBatchViewModel?.RequirePictureForMissingVolume ?? false);
      if (result)
      {
-         await ContinueAfterMissingVolumeAsync();
+         await ayx.CheckAndConfirm_IfDifferentFacingsAreCollected();
      }
      else
      {
@@ -260,7 +260,7 @@
      takeMandatoryPicture |= result && (ayx.ActiveBatchViewModel?.RequireAtLeastOnePictureForNewItem ?? false);
      if (result)
      {
-         await ContinueAfterNewItemPictureAsync();
+         await ayx.CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
      }
  }
          }

@@ -39,7 +39,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
         //2. then only we update the task validations etc
         takeMandatoryPicture |= result && ActiveBatchViewModel?.RequireOnlyConfirmationForNonPromotedPriceVsCalculatedPromoPriceDifference != true;
         if (result) {
-            await CheckAndConfirm_AfterNonPromotedPriceDifferenceStage();
+            await CheckAndConfirm_IsPriceMissingAndPictureIsMandatory();
         } else {
             RaisePriceFocusRequested();
         }
@@ -119,7 +119,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
             if (IsNonPromotedPriceVsCalculatedPromoPriceDifferenceConfirmed && ActiveBatchViewModel?.RequireOnlyConfirmationForNonPromotedPriceVsCalculatedPromoPriceDifference != true) {
                 takeMandatoryPicture = true;
             }
-            await CheckAndConfirm_AfterNonPromotedPriceDifferenceStage();
+            await CheckAndConfirm_IsPriceMissingAndPictureIsMandatory();
         }
     }
 
@@ -137,7 +137,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
         }
     }
 
-    async Task CheckAndConfirm_PromotedAndNonPromotedPricesCalculatedPriceLowerCheckStage() {
+    async Task CheckAndConfirm_SecondStageStandardDialog() {
         var resultOfChecks = CheckIfPromotedOrNonPromotedPriceIsLowerThanCalculatedPrice();
         // A failed check with blank error text is treated as passed, so no dialog with an empty
         // message is shown.
@@ -189,7 +189,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
         }
     }
 
-    async Task CheckAndConfirm_FacingValuesBiggerThanMaximumCheckStage() {
+    async Task CheckAndConfirm_IfDifferentFacingsAreCollected() {
         var (checkFailed, errorText, _, acceptText, cancelText) = CheckIfFacingValuesAreBiggerThanMaximumValues();
         // A failed check with blank error text is treated as passed, so no dialog with an empty
         // message is shown.
@@ -199,7 +199,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
                 acceptText, cancelText, "MaxFacingValues");
             RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
         } else {
-            await CheckAndConfirm_AfterFacingValuesMaximumCheckStage();
+            await CheckAndConfirm_EmptyFacingTypesCheckStage();
         }
     }
 
@@ -209,11 +209,11 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
         // past.
         if (checkFailed && !string.IsNullOrWhiteSpace(errorText)) {
             confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("Warning",
-                errorText, betweenDialogsAction_EmptyFacingTypes,
+                errorText, OkButtonAction,
                 null, "Close", "EmptyFacingTypeValue");
             RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
         } else {
-            await CheckAndConfirm_AfterEmptyFacingTypesCheckStage();
+            await CheckAndConfirm_EmptyPriceOrPromoValiditiesCheckStage();
         }
     }
 
@@ -223,11 +223,11 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
         // past.
         if (checkFailed && !string.IsNullOrWhiteSpace(errorText)) {
             confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("Warning",
-                errorText, betweenDialogsAction_EmptyPriceOrPromoValidities,
+                errorText, OkButtonAction,
                 null, "Close", "PriceOrPromoValidity");
             RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
         } else {
-            await CheckAndConfirm_AfterEmptyPriceOrPromoValiditiesCheckStage();
+            await CheckIfVolumeAndUnitAreMandatoryForSubstituteAsync();
         }
     }
 

@@ -36,7 +36,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 			}
 			else
 			{
-				await GetContinueWithOtherValidationAfterVolumeAndUnitAreCheckedForSubstitute();
+				await CheckIfFacingIsNotSelected();
 			}
 		}
 
@@ -62,7 +62,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 			}
 			else
 			{
-				await GetContinueWithOtherValidationAfterFacingTypeIsChecked();
+				await CheckIfAll3CategoriesAreChosenAsync();
 			}
 		}
 
@@ -75,7 +75,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs(
 					"RequiredAllGategories",
 					"ChooseAll3Categories",
-					CloseButtonAction,
+					_dialogState.RequireAllCategoriesConfirmed_Completed,
 					null,
 					"Close");
 
@@ -83,7 +83,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 			}
 			else
 			{
-				await GetContinueWithOtherValidationAfterAll3CategoriesAreChosen();
+				await CheckIfActualPriceLessThanRegularPriceOrDifferenceWasConfirmedAsync();
 			}
 		}
 
@@ -96,7 +96,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs(
 					"RegularLessThanActual",
 					"GivenActualPriceIsBigger",
-					PriceViaActionAction,
+					_dialogState.ActualBiggerThanRegularPrice_Completed,
 					"ConfirmRegPrice",
 					"Change");
 
@@ -104,7 +104,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 			}
 			else
 			{
-				await GetContinueWithOtherValidationInCaseThatActualPriceLessThanRegularPriceOrDifferenceWasConfirmed();
+				await CheckIfFacingIsExistAsync();
 			}
 		}
 
@@ -152,7 +152,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 			// serves the different confirmation texts of these facing steps.
 			if (latestFacingWasCompletely_NotCollected && !string.IsNullOrWhiteSpace(textToDisplay_WhenFacingNotCollected))
 			{
-				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("Warning", textToDisplay_WhenFacingNotCollected, OkButtonWithConfirmationAction, yesConfButtonText, noCancelButtonText);
+				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("Warning", textToDisplay_WhenFacingNotCollected, OkButtonWithConfirmationAction(GetContinueWithOtherValidationAfterAtLeastOneFacingIsCollected), yesConfButtonText, noCancelButtonText);
 
 				RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
 			}
@@ -172,7 +172,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 
 			if (wereRegisterTypeAndFacingForLatestNotSelected && !string.IsNullOrWhiteSpace(textToDisplay))
 			{
-				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("Warning", textToDisplay, OkButtonWithConfirmationAction, yesConfButtonText, noCancelButtonText);
+				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("Warning", textToDisplay, OkButtonWithConfirmationAction(GetContinueWithOtherValidationAfterNotNewFacingIsAdded), yesConfButtonText, noCancelButtonText);
 
 				RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
 			}
@@ -192,7 +192,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 
 			if (wasCategoryCollected && !string.IsNullOrWhiteSpace(textToDisplay))
 			{
-				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("Warning", textToDisplay, OkButtonWithConfirmationAction, yesConfButtonText, noCancelButtonText);
+				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("Warning", textToDisplay, OkButtonWithConfirmationAction(GetContinueWithOtherValidationAfterCategoryIsCollected), yesConfButtonText, noCancelButtonText);
 
 				RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
 			}
@@ -269,7 +269,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 			}
 		}
 
-		private async Task CheckIfPriceDifferenceIsWithinLimitOrConfirmedAsync()
+		private async Task GetContinueWithOtherValidationAboutPriceDifferenceAgainstStatedOldPrice()
 		{
 			if (!CheckIfPriceDifferenceIsWithinLimitOrConfirmed())
 			{
@@ -282,7 +282,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs(
 					"ExpectedPriceAlert",
 					yesConfirmStr,
-					PriceDifferenceViaActionAction,
+					_dialogState.PriceDifference_Completed,
 					"ConfirmPrice",
 					"ChangePrice");
 
@@ -323,7 +323,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 				confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs(
 					"Substitute",
 					"HaveToTakePictureForSubstitute",
-					SubstituteTakePictureAction,
+					_dialogState.Substitute_Completed,
 					"Ok",
 					"Cancel");
 
@@ -337,7 +337,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 				if (CF_IsSubstitute && (ActiveBatchViewModel?.RequirePictureForSubstitute ?? false))
 					takeMandatoryPicture = true;
 
-				await ContinueWithValidationAfterSubstituteValidation();
+				await CheckAndConfirm_RequireAtLeastOnePictureForNewItem();
 			}
 		}
 

@@ -1,7 +1,7 @@
 using Cenovka.Model;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls;
-using CrossStack = Cenovka.CrossStack.Shared;
+using Cenovka.CrossStack.Shared;
 using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ using System.Security.Claims;
 
 namespace Cenovka.ViewModels
 {
-    public partial class TaskViewModel : ViewModelWithSearchableTokensBase, CrossStack.ICF_Price
+    public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Price
     {
         /// <summary>
         /// Step of the save chain. Each step either raises one confirmation dialog and continues
@@ -18,59 +18,59 @@ namespace Cenovka.ViewModels
         /// </summary>
         private async Task CheckAndConfirm_IsPriceMissingAndPictureIsMandatory()
         {
-            if (_activeTaskViewModel.CheckIfRequiredPictureForMissingPriceAndPriceIsMissingAndNotConfirmed())
+            if (CheckIfRequiredPictureForMissingPriceAndPriceIsMissingAndNotConfirmed())
             {
-                _confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("PriceIsMissing", "HaveToTakePictureForMissingPrice", async (result) =>
+                confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("PriceIsMissing", "HaveToTakePictureForMissingPrice", async (result) =>
                 {
                     // Any cancelled dialog makes this false for the rest of the chain; it is never
                     // set back to true here.
-                    _wereAllDialogsCompleted &= result;
+                    wereAllDialogsCompleted &= result;
                     // Accepting this dialog commits the user to the mandatory photo that
                     // GoToSaving later requests.
-                    _takeMandatoryPicture |= result && true;
+                    takeMandatoryPicture |= result && true;
 
                     if (result)
                     {
-                        await CheckAndConfirm_IfDifferentFacingsAreCollected();
+                        await CheckAndConfirm_IsVolumeDifferentAndPictureIsMandatory();
                     }
                     else
                     {
-                        _activeTaskViewModel.RaisePriceFocusRequested();
+                        RaisePriceFocusRequested();
                     }
                 }, "Ok", "Cancel");
                 // The method returns once the dialog is raised; the chain goes on only from the
                 // callback above.
-                _activeTaskViewModel.RaiseConfirmationDialogRequested(_confirmationDialogRequestedEventArgs);
+                RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
             }
             else
             {
                 // When the missing price was already confirmed earlier, no dialog is shown, but
                 // the photo is still required if the batch demands it.
-                if (_activeTaskViewModel.IsPriceDifferenceConfirmed
-                    && _activeTaskViewModel.ActiveBatchViewModel?.RequirePictureForMissingPrice == true)
+                if (IsPriceDifferenceConfirmed
+                    && ActiveBatchViewModel?.RequirePictureForMissingPrice == true)
                 {
-                    _takeMandatoryPicture = true;
+                    takeMandatoryPicture = true;
                 }
-                await CheckAndConfirm_IfDifferentFacingsAreCollected();
+                await CheckAndConfirm_IsVolumeDifferentAndPictureIsMandatory();
             }
         }
 
         /// <summary>
-        /// This step is not called from any step shown here; after it the chain goes through the
-        /// missing-volume check into the facings step.
+        /// Follows the missing-price step; after it the chain goes through the missing-volume check
+        /// into the facings step.
         /// </summary>
         private async Task CheckAndConfirm_IsVolumeDifferentAndPictureIsMandatory()
         {
-            if (!_activeTaskViewModel.CheckIfVolumeDifferenceIsWithinLimitOrConfirmed())
+            if (!CheckIfVolumeDifferenceIsWithinLimitOrConfirmed())
             {
                 // With confirmation-only batches the text asks just for confirmation, yet
                 // accepting still sets the photo flag below.
-                string _volumeDifferentDialogText = _activeTaskViewModel.ActiveBatchViewModel?.RequireOnlyConfirmationForVolumeDifference == true ? "ConfirmGivenVolumeDifferent" : "ConfirmGivenVolumeDifferentAndTakePicture";
+                string _volumeDifferentDialogText = ActiveBatchViewModel?.RequireOnlyConfirmationForVolumeDifference == true ? "ConfirmGivenVolumeDifferent" : "ConfirmGivenVolumeDifferentAndTakePicture";
 
-                _confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("VolumeIsDifferent", _volumeDifferentDialogText, async (result) =>
+                confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("VolumeIsDifferent", _volumeDifferentDialogText, async (result) =>
                 {
-                    _wereAllDialogsCompleted &= result;
-                    _takeMandatoryPicture |= result && true;
+                    wereAllDialogsCompleted &= result;
+                    takeMandatoryPicture |= result && true;
 
                     if (result)
                     {
@@ -78,19 +78,19 @@ namespace Cenovka.ViewModels
                     }
                     else
                     {
-                        _activeTaskViewModel.RaiseVolumeFocusRequested();
+                        RaiseVolumeFocusRequested();
                     }
                 }, "ConfirmVolume", "ChangeVolume");
-                _activeTaskViewModel.RaiseConfirmationDialogRequested(_confirmationDialogRequestedEventArgs);
+                RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
             }
             else
             {
                 // A volume difference confirmed earlier still forces a photo, except in batches
                 // that need only confirmation.
-                if (_activeTaskViewModel.IsVolumeDifferenceConfirmed
-                    && _activeTaskViewModel.ActiveBatchViewModel?.RequireOnlyConfirmationForVolumeDifference != true)
+                if (IsVolumeDifferenceConfirmed
+                    && ActiveBatchViewModel?.RequireOnlyConfirmationForVolumeDifference != true)
                 {
-                    _takeMandatoryPicture = true;
+                    takeMandatoryPicture = true;
                 }
                 await CheckAndConfirm_IsVolumeMissingAndPictureIsMandatory();
             }
@@ -101,12 +101,12 @@ namespace Cenovka.ViewModels
         /// </summary>
         private async Task CheckAndConfirm_IsVolumeMissingAndPictureIsMandatory()
         {
-            if (_activeTaskViewModel.CheckIfRequiredPictureForMissingVolumeAndVolumeIsMissingAndNotConfirmed())
+            if (CheckIfRequiredPictureForMissingVolumeAndVolumeIsMissingAndNotConfirmed())
             {
-                _confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("VolumeIsMissing", "HaveToTakePictureForMissingVolume", async (result) =>
+                confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("VolumeIsMissing", "HaveToTakePictureForMissingVolume", async (result) =>
                 {
-                    _wereAllDialogsCompleted &= result;
-                    _takeMandatoryPicture |= result && true;
+                    wereAllDialogsCompleted &= result;
+                    takeMandatoryPicture |= result && true;
 
                     if (result)
                     {
@@ -114,19 +114,19 @@ namespace Cenovka.ViewModels
                     }
                     else
                     {
-                        _activeTaskViewModel.RaiseVolumeFocusRequested();
+                        RaiseVolumeFocusRequested();
                     }
                 }, "Ok", "Cancel");
-                _activeTaskViewModel.RaiseConfirmationDialogRequested(_confirmationDialogRequestedEventArgs);
+                RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
             }
             else
             {
                 // Uses the volume-difference confirmation, not a missing-volume one, to decide
                 // whether a photo is owed.
-                if (_activeTaskViewModel.IsVolumeDifferenceConfirmed
-                    && _activeTaskViewModel.ActiveBatchViewModel?.RequirePictureForMissingVolume == true)
+                if (IsVolumeDifferenceConfirmed
+                    && ActiveBatchViewModel?.RequirePictureForMissingVolume == true)
                 {
-                    _takeMandatoryPicture = true;
+                    takeMandatoryPicture = true;
                 }
                 await CheckAndConfirm_IfDifferentFacingsAreCollected();
             }
@@ -138,12 +138,12 @@ namespace Cenovka.ViewModels
         /// </summary>
         private async Task CheckAndConfirm_RequireAtLeastOnePictureForNewItem()
         {
-            if (_activeTaskViewModel.CheckIfRequireAtLeastOnePictureForNewItemAndNotConfirmed())
+            if (CheckIfRequireAtLeastOnePictureForNewItemAndNotConfirmed())
             {
-                _confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("PictureIsRequired", "AtLeastOneImageRequire", async (result) =>
+                confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("PictureIsRequired", "AtLeastOneImageRequire", async (result) =>
                 {
-                    _wereAllDialogsCompleted &= result;
-                    _takeMandatoryPicture |= result && true;
+                    wereAllDialogsCompleted &= result;
+                    takeMandatoryPicture |= result && true;
 
                     if (result)
                     {
@@ -151,17 +151,17 @@ namespace Cenovka.ViewModels
                     }
                     else
                     {
-                        _activeTaskViewModel.CancelSaveRequestedEventArgs();
+                        CancelSaveRequestedEventArgs();
                     }
                 }, "TakeOneImage", "CanTakeMoreImages");
-                _activeTaskViewModel.RaiseConfirmationDialogRequested(_confirmationDialogRequestedEventArgs);
+                RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
             }
             else
             {
-                if (_activeTaskViewModel.IsRequireAtLeastOnePictureForNewItemConfirmed
-                    && _activeTaskViewModel.ActiveBatchViewModel?.RequireAtLeastOnePictureForNewItem == true)
+                if (IsRequireAtLeastOnePictureForNewItemConfirmed
+                    && ActiveBatchViewModel?.RequireAtLeastOnePictureForNewItem == true)
                 {
-                    _takeMandatoryPicture = true;
+                    takeMandatoryPicture = true;
                 }
                 await CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
             }
@@ -173,13 +173,13 @@ namespace Cenovka.ViewModels
         /// </summary>
         private async Task CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty()
         {
-            if (_activeTaskViewModel.CheckIfPromoValuesAreEmpty())
+            if (CheckIfPromoValuesAreEmpty())
             {
-                _confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("RequiredPromoTypeValues", "ProvidePromoTypeValues", async (result) =>
+                confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("RequiredPromoTypeValues", "ProvidePromoTypeValues", async (result) =>
                 {
                     await CheckAndConfirm_TakeMandatoryPictureForEditedLocationsStage();
                 }, null, "Close");
-                _activeTaskViewModel.RaiseConfirmationDialogRequested(_confirmationDialogRequestedEventArgs);
+                RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
             }
             else
             {
@@ -193,18 +193,18 @@ namespace Cenovka.ViewModels
         /// </summary>
         private async Task CheckAndConfirm_TakeMandatoryPictureForEditedLocationsStage()
         {
-            if (_activeTaskViewModel.CollectProjectFacingType
-                && (_activeTaskViewModel.CollectableFacingViewModel is not null)
-                && _activeTaskViewModel.RequirePicturePerEachFacingTypeLocation
-                && _activeTaskViewModel.CollectableFacingViewModel.IsCollectingLocation
-                && string.IsNullOrWhiteSpace(_activeTaskViewModel.CollectableFacingViewModel.CF_LocationMandatoryImageFileName))
+            if (CollectProjectFacingType
+                && (CollectableFacingViewModel is not null)
+                && RequirePicturePerEachFacingTypeLocation
+                && CollectableFacingViewModel.IsLocationDropdownVisible
+                && string.IsNullOrWhiteSpace(CollectableFacingViewModel.CF_LocationMandatoryImageFileName))
             {
                 // Logged as an error so missing location images can be traced, even though the
                 // user is then asked to take the picture.
-                Crashes.TrackError(new InvalidOperationException($"[Saving Task] Location image is empty - task {_activeTaskViewModel.Id} and facing type {_activeTaskViewModel.CollectableFacingViewModel?.SelectedFacingType?.ServerId} and facing location {_activeTaskViewModel.CollectableFacingViewModel?.SelectedFacingLocation?.ServerId}. Sending request to take picture."));
+                Crashes.TrackError(new InvalidOperationException($"[Saving Task] Location image is empty - task {Id} and facing type {CollectableFacingViewModel?.SelectedFacingType?.ServerId} and facing location {CollectableFacingViewModel?.SelectedFacingLocation?.ServerId}. Sending request to take picture."));
                 // The picture callback decides how to resume; this step does not continue the
                 // chain by itself.
-                _activeTaskViewModel.RaiseTakeMandatoryPictureForFacingLocationRequested(new TakeMandatoryPictureForFacingLocationRequestedEventArgs((r) => SpecialLogicFor_ForcedPictureRequest_OfMandatoryTypeOrLocation(r), _activeTaskViewModel.CollectableFacingViewModel));
+                RaiseTakeMandatoryPictureForFacingLocationRequested(new TakeMandatoryPictureForFacingLocationRequestedEventArgs((r) => SpecialLogicFor_ForcedPictureRequest_OfMandatoryTypeOrLocation(r), CollectableFacingViewModel));
             }
             else
             {
@@ -217,10 +217,10 @@ namespace Cenovka.ViewModels
             bool wasAnyEditedFacingTypeLocationMissingImage = false;
             // If location pictures are not needed, the per-facing checks are skipped and saving
             // goes ahead.
-            if (_activeTaskViewModel.CollectProjectFacingType
-                    && _activeTaskViewModel.RequirePicturePerEachFacingTypeLocation)
+            if (CollectProjectFacingType
+                    && RequirePicturePerEachFacingTypeLocation)
             {
-                foreach (var collectableFacingViewModel in _activeTaskViewModel.CollectableFacingViewModels)
+                foreach (var collectableFacingViewModel in CollectableFacingViewModels)
                 {
                     if (collectableFacingViewModel is null)
                     {
@@ -232,12 +232,12 @@ namespace Cenovka.ViewModels
                         && collectableFacingViewModel.SelectedAreaIndex != null
                         && collectableFacingViewModel.SelectedFacingType != null
                         && collectableFacingViewModel.SelectedFacingLocation != null
-                        && _activeTaskViewModel.RequirePicturePerEachFacingTypeLocation
+                        && RequirePicturePerEachFacingTypeLocation
                         && string.IsNullOrWhiteSpace(collectableFacingViewModel.CF_LocationMandatoryImageFileName))
                     {
                         // Nested lookup keyed by area name, area index, facing type and location;
                         // any missing level leaves the image empty.
-                        if (_activeTaskViewModel._activeBatchViewModel.FacingLocationInformationDictionary.TryGetValue(collectableFacingViewModel.SelectedAreaName, out var areaNameItem1))
+                        if (_activeBatchViewModel.FacingLocationInformationDictionary.TryGetValue(collectableFacingViewModel.SelectedAreaName, out var areaNameItem1))
                         {
                             if (areaNameItem1.TryGetValue(collectableFacingViewModel.SelectedAreaIndex, out var areaIndexItem2))
                             {
@@ -263,8 +263,8 @@ namespace Cenovka.ViewModels
                         // facing without an image is just logged and the loop goes on.
                         if (collectableFacingViewModel.WasFacingTypeOrLocationUpdated)
                         {
-                            Crashes.TrackError(new InvalidOperationException($"[Saving Task][List of Already Existed Location][Changed location] Location image is empty in the list of edited locations - task {_activeTaskViewModel.Id} and facing type {collectableFacingViewModel.SelectedFacingType?.ServerId} and facing location {collectableFacingViewModel.SelectedFacingLocation?.ServerId}. Sending request to take picture."));
-                            _activeTaskViewModel.RaiseTakeMandatoryPictureForFacingLocationRequested(
+                            Crashes.TrackError(new InvalidOperationException($"[Saving Task][List of Already Existed Location][Changed location] Location image is empty in the list of edited locations - task {Id} and facing type {collectableFacingViewModel.SelectedFacingType?.ServerId} and facing location {collectableFacingViewModel.SelectedFacingLocation?.ServerId}. Sending request to take picture."));
+                            RaiseTakeMandatoryPictureForFacingLocationRequested(
                             new TakeMandatoryPictureForFacingLocationRequestedEventArgs(
                                     r => SpecialLogicFor_ForcedPictureRequest_OfMandatoryTypeOrLocation(r),
                                     collectableFacingViewModel
@@ -274,7 +274,7 @@ namespace Cenovka.ViewModels
                             // raised per pass.
                             break;
                         }
-                        Crashes.TrackError(new InvalidOperationException($"[Saving Task][List of Already Existed Location][UNCHANGED Location] Location image is empty in the list of edited locations - task {_activeTaskViewModel.Id} and facing type {collectableFacingViewModel.SelectedFacingType?.ServerId} and facing location {collectableFacingViewModel.SelectedFacingLocation?.ServerId}. Sending request to take picture."));
+                        Crashes.TrackError(new InvalidOperationException($"[Saving Task][List of Already Existed Location][UNCHANGED Location] Location image is empty in the list of edited locations - task {Id} and facing type {collectableFacingViewModel.SelectedFacingType?.ServerId} and facing location {collectableFacingViewModel.SelectedFacingLocation?.ServerId}. Sending request to take picture."));
                     }
 
                 }
@@ -294,12 +294,12 @@ namespace Cenovka.ViewModels
         private async Task GoToSaving()
         {
             // The photo is requested only once: when a path is already stored, saving goes ahead.
-            if (_takeMandatoryPicture
-                && string.IsNullOrWhiteSpace(_activeTaskViewModel.MandatoryPhotoFilePath))
+            if (takeMandatoryPicture
+                && string.IsNullOrWhiteSpace(MandatoryPhotoFilePath))
             {
-                _activeTaskViewModel.RaiseTakeMandatoryPictureRequested(new TakeMandatoryPictureRequestedEventArgs((r) =>
+                RaiseTakeMandatoryPictureRequested(new TakeMandatoryPictureRequestedEventArgs((r) =>
                 {
-                    if (r)
+                    if (!r)
                     {
                         // After a photo the whole chain runs again from the price check, so every
                         // check is made once more with the new photo in place. The task is not
@@ -308,13 +308,13 @@ namespace Cenovka.ViewModels
                     }
                     else
                     {
-                        _activeTaskViewModel.CancelSaveRequestedEventArgs();
+                        CancelSaveRequestedEventArgs();
                     }
                 }));
             }
             else
             {
-                await ConfirmAndSaveAsync();
+                await CheckAndConfirm_FinalStage();
             }
         }
     }

@@ -561,7 +561,7 @@ SelectedPromoType3.RequiresNumericField3.GetValueOrDefault(false))
         /// Looks for another facing in the list with the same type and location; the check applies
         /// only when the selected type uses a location dropdown.
         /// </summary>
-        public (bool, string, string) CheckIfFacingIsExist()
+        public (bool wereAllFacingsValuesTheSame, string facingTypeName, string facingValueName) CheckIfFacingIsExist()
         {
             //skontroluj ci je zadany facing location a facing type
             if (!CollectProjectFacingType)
@@ -591,7 +591,7 @@ SelectedPromoType3.RequiresNumericField3.GetValueOrDefault(false))
         /// Returns the first missing field of the current facing, checked in this order: type,
         /// location, X/Y/Z dimensions, share, top share, either share, count, stock.
         /// </summary>
-        public (bool, string) CheckIfFacingTypeOrFacingLocationAreNotSelectedAndXYZAreEmpty()
+        public (bool wereFacingTypeAndLocationAreNotSelectedAndXYZValuesAreEmpty, string textToDisplay) CheckIfFacingTypeOrFacingLocationAreNotSelectedAndXYZAreEmpty()
         {
             bool resultAnswer = false;
             string resultString = null;

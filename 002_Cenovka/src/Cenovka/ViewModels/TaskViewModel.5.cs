@@ -15,7 +15,7 @@ namespace Cenovka.ViewModels
         /// cancelText: Cancel, No...
         /// okText: Ok, Yes...
         /// </returns>
-        public (bool problemToShow, string messageText, string okText, string cancelText) CheckIfCategoryIsCollected()
+        public (bool wasCategoryCollected, string textToDisplay, string yesConfButtonText, string noCancelButtonText) CheckIfCategoryIsCollected()
         {
             bool problemToShow = false;
             string messageText = null;
@@ -23,7 +23,7 @@ namespace Cenovka.ViewModels
             string cancelText = null;
 
             // Early exit keeps the category fields unread when no confirmation is configured.
-            if (ActionIfNoCategoriesOnSave == ConfirmationAndNotAllowToSaveAction.NoConfirm)
+            if (ActionIfNoCategoriesOnSave == ConfirmationAndNotAllowToSaveAction.None)
                 return (false, null, null, null);
 
             // A problem exists only when one of the category collection modes is active and both
@@ -34,23 +34,23 @@ namespace Cenovka.ViewModels
             {
                 switch (ActionIfNoCategoriesOnSave)
                 {
-                    case ConfirmationAndNotAllowToSaveAction.YesNo:
-                        // YesNo offers both buttons, letting the user confirm saving without a
+                    case ConfirmationAndNotAllowToSaveAction.Confirmation:
+                        // Confirmation offers both buttons, letting the user confirm saving without a
                         // category.
                         messageText = ActiveBatchViewModel.GetText("ConfirmEmptyCategory");
                         cancelText = "Cancel";
                         okText = "Ok";
                         problemToShow = true;
                         break;
-                    case ConfirmationAndNotAllowToSaveAction.OnlyOk:
+                    case ConfirmationAndNotAllowToSaveAction.NotAllowToSave:
                         messageText = ActiveBatchViewModel.GetText("NotAllowToSaveWithEmptyCategory");
-                        // OnlyOk offers a single button carried in cancelText with okText null, so
+                        // NotAllowToSave offers a single button carried in cancelText with okText null, so
                         // the caller can only dismiss and saving is refused.
                         cancelText = "Ok";
                         okText = null;
                         problemToShow = true;
                         break;
-                    case ConfirmationAndNotAllowToSaveAction.NoConfirm:
+                    case ConfirmationAndNotAllowToSaveAction.None:
                         problemToShow = false;
                         messageText = null;
                         okText = null;
@@ -74,7 +74,7 @@ namespace Cenovka.ViewModels
         /// cancelText: Cancel, No...
         /// okText: Ok, Yes...
         /// </returns>
-        public (bool problemToShow, string messageText, string okText, string cancelText) CheckIfAtLeastOneFacingIsCollected()
+        public (bool latestFacingWasCompletely_NotCollected, string textToDisplay_WhenFacingNotCollected, string yesConfButtonText, string noCancelButtonText) CheckIfAtLeastOneFacingIsCollected()
         {
             bool problemToShow = false;
             string messageText = null;
@@ -90,26 +90,26 @@ namespace Cenovka.ViewModels
             if (CollectableFacingViewModel != null || CollectableFacingViewModels.Count > 0)
                 return (false, null, null, null);
 
-            // NoConfirm means a missing facing is accepted silently.
-            if (ActionIfNoAtLeastOneFacing == ConfirmationAndNotAllowToSaveAction.NoConfirm)
+            // None means a missing facing is accepted silently.
+            if (ActionIfNoAtLeastOneFacing == ConfirmationAndNotAllowToSaveAction.None)
                 return (false, null, null, null);
 
 
             switch (ActionIfNoAtLeastOneFacing)
             {
-                case ConfirmationAndNotAllowToSaveAction.YesNo:
+                case ConfirmationAndNotAllowToSaveAction.Confirmation:
                     messageText = ActiveBatchViewModel.GetText("ConfirmEmptyFacing");
                     cancelText = "Cancel";
                     okText = "Ok";
                     problemToShow = true;
                     break;
-                case ConfirmationAndNotAllowToSaveAction.OnlyOk:
+                case ConfirmationAndNotAllowToSaveAction.NotAllowToSave:
                     messageText = ActiveBatchViewModel.GetText("NotAllowToSaveWithEmptyFacing");
                     cancelText = "Ok";
                     okText = null;
                     problemToShow = true;
                     break;
-                case ConfirmationAndNotAllowToSaveAction.NoConfirm:
+                case ConfirmationAndNotAllowToSaveAction.None:
                     problemToShow = false;
                     messageText = null;
                     okText = null;
@@ -130,7 +130,7 @@ namespace Cenovka.ViewModels
         /// true: there is problem
         /// messageText: text with problems, bold text ist used ** **
         /// </returns>
-        private (bool problemToShow, string messageText) CheckIfSelectedFacingAreaAndFacingIndexIsValid()
+        private (bool wasRegisterTypeAndFacingForLatestNotValidValues, string textToDisplay) CheckIfSelectedFacingAreaAndFacingIndexIsValid()
         {
             // Area validation is skipped for non-facing tasks and when no area is collected.
             if (!CollectProjectFacingType || CollectArea.Equals(CollectAreaEnum.None))
@@ -143,8 +143,8 @@ namespace Cenovka.ViewModels
                 return (true, ActiveBatchViewModel.GetText("SelectedAreaNameIsNotValid"));
             }
 
-            // The area index is required only when the collected area is a shelf.
-            if (this.CollectableFacingViewModel?.SelectedAreaIndex?.ServerId == Guid.Empty.ToString() && CollectArea.Equals(CollectAreaEnum.Shelf))
+            // The area index is required only when the area name and index are collected.
+            if (this.CollectableFacingViewModel?.SelectedAreaIndex?.ServerId == Guid.Empty.ToString() && CollectArea.Equals(CollectAreaEnum.AreaNameAndIndex))
             {
                 return (true, ActiveBatchViewModel.GetText("SelectedAreaIndexIsNotValid"));
             }
@@ -163,7 +163,7 @@ namespace Cenovka.ViewModels
         /// cancelText: Cancel, No...
         /// okText: Ok, Yes...
         /// </returns>
-        public (bool problemToShow, string messageText, string okText, string cancelText) CheckIfNotNewFacingIsAdded()
+        public (bool wereRegisterTypeAndFacingForLatestNotSelected, string textToDisplay, string yesConfButtonText, string noCancelButtonText) CheckIfNotNewFacingIsAdded()
         {
             bool problemToShow = false;
             string messageText = null;
@@ -178,21 +178,21 @@ namespace Cenovka.ViewModels
             if (CollectableFacingViewModel != null)
                 return (false, null, null, null);
 
-            // This action type has no OnlyOk option, so it can only ask for confirmation or stay
+            // This action type has no NotAllowToSave option, so it can only ask for confirmation or stay
             // silent.
-            if (ActionIfNotNewFacingAdded == OnlyConfirmationAction.NoConfirm)
+            if (ActionIfNotNewFacingAdded == OnlyConfirmationAction.None)
                 return (false, null, null, null);
 
             switch (ActionIfNotNewFacingAdded)
             {
-                // YesNo lets the user choose to save without adding a new facing.
-                case OnlyConfirmationAction.YesNo:
+                // Confirmation lets the user choose to save without adding a new facing.
+                case OnlyConfirmationAction.Confirmation:
                     messageText = ActiveBatchViewModel.GetText("ConfirmNewEmptyFacing");
                     cancelText = "Cancel";
                     okText = "Ok";
                     problemToShow = true;
                     break;
-                case OnlyConfirmationAction.NoConfirm:
+                case OnlyConfirmationAction.None:
                     problemToShow = false;
                     messageText = null;
                     okText = null;
@@ -218,7 +218,7 @@ namespace Cenovka.ViewModels
         /// cancelText: Cancel, No...
         /// okText: Ok, Yes...
         /// </returns>
-        public (bool problemToShow, string messageText, bool takePicture, string okText, string cancelText) CheckIfPromotedOrNonPromotedPriceIsLowerThanCalculatedPrice()
+        public (bool doCheckFailed, string doCheckFailedErrorText, bool takePicture, string doCheckFailedDialogAcceptText, string doCheckFailedDialogCancelText) CheckIfPromotedOrNonPromotedPriceIsLowerThanCalculatedPrice()
         {
             bool problemToShow = false;
             string messageText = null;
@@ -226,12 +226,12 @@ namespace Cenovka.ViewModels
             string okText = null;
             string cancelText = null;
 
-            if (ActionIfPriceIsLowerThenCalculatedPromoPrice == ConfirmationAction.NoConfirm)
+            if (ActionIfPriceIsLowerThenCalculatedPromoPrice == ConfirmationAction.None)
                 return (false, null, false, null, null);
 
             switch (ActionIfPriceIsLowerThenCalculatedPromoPrice)
             {
-                case ConfirmationAction.YesNo:
+                case ConfirmationAction.Confirmation:
                     // The format takes two arguments when promoted prices are ignored
                     // (non-promoted, calculated) and three otherwise (promoted, non-promoted,
                     // calculated); the text resources must match these placeholder counts.
@@ -244,7 +244,7 @@ namespace Cenovka.ViewModels
                     break;
                 // This variant also sets takePicture so the caller opens the camera after the user
                 // confirms.
-                case ConfirmationAction.YesNoAndRedirectToCamera:
+                case ConfirmationAction.ConfirmationAndPicture:
                     string format2 = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ConfirmLowNonPromotedPriceAndTakePicture") : ActiveBatchViewModel.GetText("ConfirmLowPromotedOrNonPromotedPriceAndTakePicture");
                     messageText = IgnoreActionForPromotedPrice ? string.Format(format2, NonPromotedPrice, CalculatedPrice) : string.Format(format2, PromotedPrice, NonPromotedPrice, CalculatedPrice);
                     takePicture = true;
@@ -252,9 +252,9 @@ namespace Cenovka.ViewModels
                     okText = "Ok";
                     problemToShow = true;
                     break;
-                // Notification shows a single button via cancelText and asks the user to change
+                // NotAllowToSave shows a single button via cancelText and asks the user to change
                 // the values.
-                case ConfirmationAction.Notification:
+                case ConfirmationAction.NotAllowToSave:
                     string format3 = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ChangeValuesNonPromoted") : ActiveBatchViewModel.GetText("ChangeValuesPromotedOrNonPromoted");
                     messageText = IgnoreActionForPromotedPrice ? string.Format(format3, NonPromotedPrice, CalculatedPrice) : string.Format(format3, PromotedPrice, NonPromotedPrice, CalculatedPrice);
                     cancelText = "Ok";
@@ -262,7 +262,7 @@ namespace Cenovka.ViewModels
                     takePicture = false;
                     problemToShow = true;
                     break;
-                case ConfirmationAction.NoConfirm:
+                case ConfirmationAction.None:
                     problemToShow = false;
                     messageText = null;
                     takePicture = false;
@@ -324,9 +324,9 @@ namespace Cenovka.ViewModels
             string cancelText = null;
 
 
-            // NoConfirm is checked before anything else so that disabled configuration returns
+            // None is checked before anything else so that disabled configuration returns
             // early without inspecting the facing.
-            if (ActionIfCollectedValueIsLargerThenMaximumFacingValue == ConfirmationAction.NoConfirm)
+            if (ActionIfCollectedValueIsLargerThenMaximumFacingValue == ConfirmationAction.None)
                 return (false, null, false, null, null);
 
             if (!CollectProjectFacingType)
@@ -363,7 +363,7 @@ namespace Cenovka.ViewModels
             string textToShow = "";
             switch (ActionIfCollectedValueIsLargerThenMaximumFacingValue)
             {
-                case ConfirmationAction.YesNo:
+                case ConfirmationAction.Confirmation:
                     if (valuesAreBiggerThanMaximumValuesProductFacingDimensions)
                     {
                         textToShow = ActiveBatchViewModel.GetText("ConfirmBigFacingValues");
@@ -386,9 +386,9 @@ namespace Cenovka.ViewModels
                     takePicture = false;
                     problemToShow = true;
                     break;
-                // Same texts as YesNo but with takePicture set so the caller redirects to the
+                // Same texts as Confirmation but with takePicture set so the caller redirects to the
                 // camera.
-                case ConfirmationAction.YesNoAndRedirectToCamera:
+                case ConfirmationAction.ConfirmationAndPicture:
                     if (valuesAreBiggerThanMaximumValuesProductFacingDimensions)
                     {
                         textToShow = ActiveBatchViewModel.GetText("ConfirmBigFacingValuesAndTakePicture");
@@ -409,8 +409,8 @@ namespace Cenovka.ViewModels
                     okText = "Ok";
                     problemToShow = true;
                     break;
-                // Notification has a single dismiss button, carried in cancelText.
-                case ConfirmationAction.Notification:
+                // NotAllowToSave has a single dismiss button, carried in cancelText.
+                case ConfirmationAction.NotAllowToSave:
                     if (valuesAreBiggerThanMaximumValuesProductFacingDimensions)
                     {
                         textToShow = ActiveBatchViewModel.GetText("ChangeFacingValues");
@@ -431,7 +431,7 @@ namespace Cenovka.ViewModels
                     takePicture = false;
                     problemToShow = true;
                     break;
-                case ConfirmationAction.NoConfirm:
+                case ConfirmationAction.None:
                     problemToShow = false;
                     messageText = null;
                     takePicture = false;
@@ -478,7 +478,7 @@ namespace Cenovka.ViewModels
         /// cancelText: Cancel, No...
         /// okText: Ok, Yes...
         /// </returns>
-        public (bool problemToShow, string messageText, bool takePicture, string okText, string cancelText) CheckIfPromotedOrNonPromotedPriceIsInRangeOfMinMaxPrice()
+        public (bool doCheckFailed, string doCheckFailedErrorText, bool takePicture, string doCheckFailedDialogAcceptText, string doCheckFailedDialogCancelText) CheckIfPromotedOrNonPromotedPriceIsInRangeOfMinMaxPrice()
         {
             bool problemToShow = false;
             string messageText = null;
@@ -486,8 +486,8 @@ namespace Cenovka.ViewModels
             string okText = null;
             string cancelText = null;
 
-            // NoConfirm returns at once, so no range flags are computed.
-            if (ActionIfPriceIsOutOfMinimumAndMaximumPrices == ConfirmationAction.NoConfirm)
+            // None returns at once, so no range flags are computed.
+            if (ActionIfPriceIsOutOfMinimumAndMaximumPrices == ConfirmationAction.None)
                 return (false, null, false, null, null);
 
             string formattedMessage = null;
@@ -501,40 +501,41 @@ namespace Cenovka.ViewModels
 
 
 
-            // The four flags are passed by ref so the formatter can adjust them; the final check
-            // below uses their values after formatting.
+            // The four flags go to the formatter in one tuple; the final check below uses the flags
+            // themselves.
+            var priceRanges = (promotedPriceIsNotInRangeOfMinMaxPromotedPrice, promotedPriceIsNotInRangeOfMinMaxPrice, nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice, nonPromotedPriceIsNotInRangeOfMinMaxPrice, formattedMessage);
             switch (ActionIfPriceIsOutOfMinimumAndMaximumPrices)
             {
-                case ConfirmationAction.YesNo:
+                case ConfirmationAction.Confirmation:
                     // The four keys are passed in order promoted, promoted variant 1,
                     // non-promoted, non-promoted variant 1; the formatter picks among them from
                     // the flags.
-                    formattedMessage = PriceRangeFormatMessage("ConfirmOutOfRangePromotedPrice", "ConfirmOutOfRangePromotedPrice1", "ConfirmOutOfRangeNonPromotedPrice", "ConfirmOutOfRangeNonPromotedPrice1", ref promotedPriceIsNotInRangeOfMinMaxPromotedPrice, ref promotedPriceIsNotInRangeOfMinMaxPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxPrice);
+                    formattedMessage = CheckPromoPriceMinAndMaxRangesForMessage("ConfirmOutOfRangePromotedPrice", "ConfirmOutOfRangePromotedPrice1", "ConfirmOutOfRangeNonPromotedPrice", "ConfirmOutOfRangeNonPromotedPrice1", ref priceRanges);
                     messageText = formattedMessage;
                     cancelText = "Cancel";
                     okText = "Ok";
                     takePicture = false;
                     problemToShow = true;
                     break;
-                case ConfirmationAction.YesNoAndRedirectToCamera:
-                    // Same as YesNo but with camera texts and takePicture set.
-                    formattedMessage = PriceRangeFormatMessage("ConfirmOutOfRangePromotedPriceAndTakePicture", "ConfirmOutOfRangePromotedPrice1AndTakePicture", "ConfirmOutOfRangeNonPromotedPriceAndTakePicture", "ConfirmOutOfRangeNonPromotedPrice1AndTakePicture", ref promotedPriceIsNotInRangeOfMinMaxPromotedPrice, ref promotedPriceIsNotInRangeOfMinMaxPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxPrice);
+                case ConfirmationAction.ConfirmationAndPicture:
+                    // Same as Confirmation but with camera texts and takePicture set.
+                    formattedMessage = CheckPromoPriceMinAndMaxRangesForMessage("ConfirmOutOfRangePromotedPriceAndTakePicture", "ConfirmOutOfRangePromotedPrice1AndTakePicture", "ConfirmOutOfRangeNonPromotedPriceAndTakePicture", "ConfirmOutOfRangeNonPromotedPrice1AndTakePicture", ref priceRanges);
                     messageText = formattedMessage;
                     cancelText = "Cancel";
                     okText = "Ok";
                     takePicture = true;
                     problemToShow = true;
                     break;
-                case ConfirmationAction.Notification:
-                    // Notification uses the change-values texts with a single dismiss button.
-                    formattedMessage = PriceRangeFormatMessage("ChangeValuesPromotedPrice", "ChangeValuesPromotedPrice1", "ChangeValuesNonPromotedPrice", "ChangeValuesNonPromotedPrice1", ref promotedPriceIsNotInRangeOfMinMaxPromotedPrice, ref promotedPriceIsNotInRangeOfMinMaxPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice, ref nonPromotedPriceIsNotInRangeOfMinMaxPrice);
+                case ConfirmationAction.NotAllowToSave:
+                    // NotAllowToSave uses the change-values texts with a single dismiss button.
+                    formattedMessage = CheckPromoPriceMinAndMaxRangesForMessage("ChangeValuesPromotedPrice", "ChangeValuesPromotedPrice1", "ChangeValuesNonPromotedPrice", "ChangeValuesNonPromotedPrice1", ref priceRanges);
                     messageText = formattedMessage;
                     cancelText = "Ok";
                     okText = null;
                     takePicture = false;
                     problemToShow = true;
                     break;
-                case ConfirmationAction.NoConfirm:
+                case ConfirmationAction.None:
                     problemToShow = false;
                     messageText = null;
                     takePicture = false;

@@ -19,42 +19,24 @@ namespace Cenovka.ViewModels
         /// </summary>
         protected virtual async Task ClearInvalidDataAndRaiseConfirmationDialogsAndAskForMandatoryPicture(bool moveNext, string nextEan)
         {
-            var sw = Stopwatch.StartNew();
+            sw = Stopwatch.StartNew();
             #if DEBUG
                 System.Diagnostics.Debug.WriteLine("         >>                      ClearInvalidDataAdAndRaiseConfirmationDialogsAndAskForMandatoryPicture.");
             #endif
             ClearEmptyFacingTypes();
             ClearPriceAndPromoTypeValidity();
 
-            bool takeMandatoryPicture = false;
-            bool wereAllDialogsCompleted = true;
-            ConfirmationDialogRequestedEventArgs? confirmationDialogRequestedEventArgs = null;
+            this.moveNext = moveNext;
+            this.nextEan = nextEan;
+            takeMandatoryPicture = false;
+            wereAllDialogsCompleted = true;
+            confirmationDialogRequestedEventArgs = null;
             if (IsPictureAlwaysRequired())
                 takeMandatoryPicture = true;
-            
-            await CheckPriceComparedToPromotedAndNonPromotedPriceAndRaiseConfirmationDialogsAsync();
 
-            if (takeMandatoryPicture)
-            {
-                #if DEBUG
-                    System.Diagnostics.Debug.WriteLine("         >>                      IsPictureAlwaysRequired.");
-                #endif
-                var tuple = await CreateMandatoryPictureRequestDialogEventArgs(EanFacingTaskItemToValidate, nextEan);
-                confirmationDialogRequestedEventArgs = tuple.confirmationDialogRequestedEventArgs;
-                wereAllDialogsCompleted = tuple.wereAllDialogsCompleted;
-            }
-
-            if (confirmationDialogRequestedEventArgs != null)
-            {
-                await SetDataForViewModelConfirmationDialogAndRaiseConfirmationDialog(
-                    confirmationDialogRequestedEventArgs);
-            }
-            else
-            {
-                if (wereAllDialogsCompleted)
-                    await ConfirmAllDataAndMarkAsCompleted(moveNext, nextEan);
-                
-            }
+            // The checks run one after another up to the mandatory picture and the completion
+            // (CheckAndConfirm_FinalStage); a check that raises a dialog goes on from its callback.
+            await CheckAndConfirm_EditedFacingIsConfirmedStage();
 
             #if DEBUG
                 System.Diagnostics.Debug.WriteLine("ExecutionStopWatch 4: ClearInvalidDataAdAndRaiseConfirmationDialogsAndAskForMandatoryPicture: " + sw.ElapsedMilliseconds);
@@ -474,7 +456,7 @@ namespace Cenovka.ViewModels
         protected virtual void RaiseVolumeFocusRequested() => TaskVolumeFocusRequested?.Invoke(this, EventArgs.Empty);
         #endregion EanFocusRequest
 
-        public (bool, string, bool, string?, string?) CheckIfPricePerUnitComparedToPromotedAndNonPromotedPriceIsInRange()
+        public (bool priceCheckingResult, string textToDisplay, bool takePicture, string? yesConfButtonText, string? noCancelButtonText) CheckIfPricePerUnitComparedToPromotedAndNonPromotedPriceIsInRange()
         {
             string msg = "";
             int? priceToCompare = null;
@@ -517,12 +499,12 @@ namespace Cenovka.ViewModels
             bool isNonPromotedPriceCheckOk = false;
             switch (PricePerUnitAppliedTo)
             {
-                case PricePerUnitCheckAppliedTo.ActualPriceOnly:
+                case PricePerUnitCheckAppliedTo.ActualPrice:
                     (allowedPricePerUnitRange, isActualPriceCheckOk) = ValidatePricePerUnitToPricePerPackage(volume, CF_ActualPrice);
                     isPricePerUnitOutOfRangeToActualPrice = isActualPriceCheckOk;
                     priceToCompare = allowedPricePerUnitRange;
                     break;
-                case PricePerUnitCheckAppliedTo.NonPromotedPriceOnly:
+                case PricePerUnitCheckAppliedTo.NonPromotedPrice:
                     (allowedPricePerUnitRange, isNonPromotedPriceCheckOk) = ValidatePricePerUnitToPricePerPackage(volume, NonPromotedPrice);
                     isPricePerUnitOutOfRangeToNonPromotedPrice = isNonPromotedPriceCheckOk;
                     priceToCompare2 = allowedPricePerUnitRange;
@@ -538,7 +520,7 @@ namespace Cenovka.ViewModels
 
             switch (ActionIfPricePerUnitComparedToActualAndNonPromotedPriceIsOutOfRange)
             {
-                case ConfirmationAction.ConfirmationDialog:
+                case ConfirmationAction.Confirmation:
                     if (isPricePerUnitOutOfRangeToActualPrice)
                     {
                         msg = this.ActiveBatchViewModel.GetText("ConfirmPricePerUnitToActualPriceNotInRange");
@@ -566,7 +548,7 @@ namespace Cenovka.ViewModels
                     requestedMandatoryPicture = false;
                     wasDialogRequested = true;
                     break;
-                case ConfirmationAction.ConfirmationDialogAndMandatoryPicture:
+                case ConfirmationAction.ConfirmationAndPicture:
                     if (isPricePerUnitOutOfRangeToActualPrice)
                     {
                         msg = this.ActiveBatchViewModel.GetText("ConfirmPricePerUnitToActualPriceNotInRangeAndTakePicture");
@@ -594,7 +576,7 @@ namespace Cenovka.ViewModels
                     requestedMandatoryPicture = true;
                     wasDialogRequested = true;
                     break;
-                case ConfirmationAction.Message:
+                case ConfirmationAction.NotAllowToSave:
                     if (isPricePerUnitOutOfRangeToActualPrice)
                     {
                         msg = this.ActiveBatchViewModel.GetText("ChangePricePerUnitToActualPriceValue");

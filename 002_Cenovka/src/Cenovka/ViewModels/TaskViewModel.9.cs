@@ -319,10 +319,10 @@ namespace Cenovka.ViewModels
         private string CheckPromoPriceMinAndMaxRangesForMessage(string message1, string message2, string message3, string message4,
             ref (bool
                 promotedPriceIsNotInRangeOfMinMaxPromotedPrice,
-                promotedPriceIsNotInRangeOfMinMaxPrice,
-                nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice,
-                nonPromotedPriceIsNotInRangeOfMinMaxPrice,
-                formattedMessage) tuple)
+                bool promotedPriceIsNotInRangeOfMinMaxPrice,
+                bool nonPromotedPriceIsNotInRangeOfMinMaxNonPromotedPrice,
+                bool nonPromotedPriceIsNotInRangeOfMinMaxPrice,
+                string formattedMessage) tuple)
         {
             if (tuple.promotedPriceIsNotInRangeOfMinMaxPromotedPrice)
             {
