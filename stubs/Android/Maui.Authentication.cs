@@ -30,6 +30,9 @@ namespace Microsoft.Maui.ApplicationModel
             public static void OnResume(Activity? activity)
             {
             }
+
+            /// <summary>The activity shown now: the one that hosts the app's window.</summary>
+            public static Activity? CurrentActivity => MauiAppCompatActivity.Current;
         }
     }
 }

@@ -99,6 +99,12 @@ namespace Cenovka.ViewModels
         /// </summary>
         public Dictionary<AreaNameViewModel, Dictionary<AreaIndexViewModel, Dictionary<FacingTypeViewModel, Dictionary<FacingLocationViewModel, FacingTypeFacingLocationInformation>>>> FacingLocationInformationDictionary { get; } = new();
 
+        /// <summary>
+        /// Locations per area name, area index and facing type already visited in this batch; a
+        /// facing can be added from them.
+        /// </summary>
+        public Dictionary<AreaNameViewModel, Dictionary<AreaIndexViewModel, Dictionary<FacingTypeViewModel, List<FacingLocationViewModel>>>> VisitedFacingLocations { get; } = new();
+
         #endregion
 
         #region Session values
@@ -379,8 +385,8 @@ namespace Cenovka.ViewModels
         }
 
         /// <summary>
-        /// Blank ids stand for the Empty area entries; a tuple whose entries are not in the batch's
-        /// lists is left out.
+        /// Records a visited location with its image. Blank ids stand for the Empty area entries; a
+        /// tuple whose entries are not in the batch's lists is left out.
         /// </summary>
         private void AddToFacingLocationInformationDictionary(FacingTypeLocationAndImageTuple facingTypeLocationAndImageTuple)
         {
@@ -396,6 +402,7 @@ namespace Cenovka.ViewModels
             if (areaName == null || areaIndex == null || facingType == null || facingLocation == null)
                 return;
 
+            FacingEx.AddToVisitedLocationDictionary(VisitedFacingLocations, areaName, areaIndex, facingType, facingLocation);
             FacingEx.AddToFacingLocationInformationDictionary(FacingLocationInformationDictionary, areaName, areaIndex, facingType, facingLocation,
                 facingTypeLocationAndImageTuple.CF_LocationMandatoryImageFileName, true);
         }
@@ -836,22 +843,21 @@ namespace Cenovka.ViewModels
             private set { _filteredSearchableCatalogItems = value; RaisePropertyChanged(); }
         }
 
-        public List<ModuleViewModel> FilteredModuleViewModels { get => _filteredModuleViewModels; private set { _filteredModuleViewModels = value; RaisePropertyChanged(); } }
-        public List<ProductGroupViewModel> FilteredProductGroupViewModels { get => _filteredProductGroupViewModels; private set { _filteredProductGroupViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic1ViewModel> FilteredCharacteristic1ViewModels { get => _filteredCharacteristic1ViewModels; private set { _filteredCharacteristic1ViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic2ViewModel> FilteredCharacteristic2ViewModels { get => _filteredCharacteristic2ViewModels; private set { _filteredCharacteristic2ViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic3ViewModel> FilteredCharacteristic3ViewModels { get => _filteredCharacteristic3ViewModels; private set { _filteredCharacteristic3ViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic4ViewModel> FilteredCharacteristic4ViewModels { get => _filteredCharacteristic4ViewModels; private set { _filteredCharacteristic4ViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic5ViewModel> FilteredCharacteristic5ViewModels { get => _filteredCharacteristic5ViewModels; private set { _filteredCharacteristic5ViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic6ViewModel> FilteredCharacteristic6ViewModels { get => _filteredCharacteristic6ViewModels; private set { _filteredCharacteristic6ViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic7ViewModel> FilteredCharacteristic7ViewModels { get => _filteredCharacteristic7ViewModels; private set { _filteredCharacteristic7ViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic8ViewModel> FilteredCharacteristic8ViewModels { get => _filteredCharacteristic8ViewModels; private set { _filteredCharacteristic8ViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic9ViewModel> FilteredCharacteristic9ViewModels { get => _filteredCharacteristic9ViewModels; private set { _filteredCharacteristic9ViewModels = value; RaisePropertyChanged(); } }
-        public List<Characteristic10ViewModel> FilteredCharacteristic10ViewModels { get => _filteredCharacteristic10ViewModels; private set { _filteredCharacteristic10ViewModels = value; RaisePropertyChanged(); } }
+        public List<ModuleViewModel> FilteredModuleViewModels { get => _filteredModuleViewModels; set { _filteredModuleViewModels = value; RaisePropertyChanged(); } }
+        public List<ProductGroupViewModel> FilteredProductGroupViewModels { get => _filteredProductGroupViewModels; set { _filteredProductGroupViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic1ViewModel> FilteredCharacteristic1ViewModels { get => _filteredCharacteristic1ViewModels; set { _filteredCharacteristic1ViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic2ViewModel> FilteredCharacteristic2ViewModels { get => _filteredCharacteristic2ViewModels; set { _filteredCharacteristic2ViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic3ViewModel> FilteredCharacteristic3ViewModels { get => _filteredCharacteristic3ViewModels; set { _filteredCharacteristic3ViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic4ViewModel> FilteredCharacteristic4ViewModels { get => _filteredCharacteristic4ViewModels; set { _filteredCharacteristic4ViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic5ViewModel> FilteredCharacteristic5ViewModels { get => _filteredCharacteristic5ViewModels; set { _filteredCharacteristic5ViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic6ViewModel> FilteredCharacteristic6ViewModels { get => _filteredCharacteristic6ViewModels; set { _filteredCharacteristic6ViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic7ViewModel> FilteredCharacteristic7ViewModels { get => _filteredCharacteristic7ViewModels; set { _filteredCharacteristic7ViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic8ViewModel> FilteredCharacteristic8ViewModels { get => _filteredCharacteristic8ViewModels; set { _filteredCharacteristic8ViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic9ViewModel> FilteredCharacteristic9ViewModels { get => _filteredCharacteristic9ViewModels; set { _filteredCharacteristic9ViewModels = value; RaisePropertyChanged(); } }
+        public List<Characteristic10ViewModel> FilteredCharacteristic10ViewModels { get => _filteredCharacteristic10ViewModels; set { _filteredCharacteristic10ViewModels = value; RaisePropertyChanged(); } }
 
         /// <summary>
-        /// Clears the filters: every catalogue item passes, its first page is listed and every
-        /// dropdown offers all its entries.
+        /// Clears the filters: every catalogue item passes and its first page is listed.
         /// </summary>
         public void SetDefaultSearchableCatalogItems(int itemsCount)
         {
@@ -859,8 +865,7 @@ namespace Cenovka.ViewModels
         }
 
         /// <summary>
-        /// A null label does not filter. The dropdowns keep only entries some passing item has, so
-        /// the chosen ones stay offered.
+        /// A null label does not filter.
         /// </summary>
         public void FilterByCharacteristics(string characteristic1, string characteristic2, string characteristic3, string characteristic4,
             string characteristic5, string characteristic6, string characteristic7, string characteristic8, string characteristic9,
@@ -884,24 +889,6 @@ namespace Cenovka.ViewModels
             FiltersAppliedSearchableCatalogItemViewModels = items;
             FilteredSearchableCatalogItems = items.Take(int.Parse(itemsCount)).ToList();
 
-            FilteredModuleViewModels = OfferedEntries(ModuleViewModels, items.Select(a => a.Module));
-            FilteredProductGroupViewModels = OfferedEntries(ProductGroupViewModels, items.Select(a => a.ProductGroup));
-            FilteredCharacteristic1ViewModels = OfferedEntries(Characteristic1ViewModels, items.Select(a => a.Characteristic1));
-            FilteredCharacteristic2ViewModels = OfferedEntries(Characteristic2ViewModels, items.Select(a => a.Characteristic2));
-            FilteredCharacteristic3ViewModels = OfferedEntries(Characteristic3ViewModels, items.Select(a => a.Characteristic3));
-            FilteredCharacteristic4ViewModels = OfferedEntries(Characteristic4ViewModels, items.Select(a => a.Characteristic4));
-            FilteredCharacteristic5ViewModels = OfferedEntries(Characteristic5ViewModels, items.Select(a => a.Characteristic5));
-            FilteredCharacteristic6ViewModels = OfferedEntries(Characteristic6ViewModels, items.Select(a => a.Characteristic6));
-            FilteredCharacteristic7ViewModels = OfferedEntries(Characteristic7ViewModels, items.Select(a => a.Characteristic7));
-            FilteredCharacteristic8ViewModels = OfferedEntries(Characteristic8ViewModels, items.Select(a => a.Characteristic8));
-            FilteredCharacteristic9ViewModels = OfferedEntries(Characteristic9ViewModels, items.Select(a => a.Characteristic9));
-            FilteredCharacteristic10ViewModels = OfferedEntries(Characteristic10ViewModels, items.Select(a => a.Characteristic10));
-        }
-
-        private static List<T> OfferedEntries<T>(List<T> entries, IEnumerable<string> labelsOfItems) where T : CharacteristicBaseViewModel
-        {
-            var labels = labelsOfItems.ToHashSet();
-            return entries?.Where(a => labels.Contains(a.Label)).ToList() ?? new List<T>();
         }
 
         #endregion

@@ -7,6 +7,8 @@ using Microsoft.AppCenter.Analytics;
 using System.Net.Http;
 using ZenbeFen;
 using ZenbeFen.Services;
+using ZenbeFen.Resources.Strings;
+using Cenovka.CrossStack.Shared;
 using System.Windows.Input;
 
 namespace Cenovka.ViewModels{
@@ -135,7 +137,7 @@ namespace Cenovka.ViewModels{
 
 					if (!checkTimeAndApplcationVersionForUserResult.IsSuccessfull)
 					{
-						Analytics.TrackEvent(nameof(SynchronizationViewModel) + " : " + nameof(Synchronize) + " - " + nameof(RequestDateDataError.UnableToVerifyServerTime));
+						Analytics.TrackEvent(nameof(SynchronizationViewModel) + " : " + nameof(Synchronize) + " - " + nameof(AppResources.UnableToVerifyServerTime));
 						var errorMessage =_translatorService.GetText("UnableToVerifyServerTime");
 						var errorMessageHead = _translatorService.GetText("VersionMismatch");
 						var dialogMessage = checkTimeAndApplcationVersionForUserResult.ErrorDialogMessage;
@@ -283,7 +285,7 @@ namespace Cenovka.ViewModels{
 					{
 						var messageText =
 							_translatorService.GetText(
-								nameof(LanguageKeys.UnableToUploadLogCheckYourInternetConnection));
+								nameof(AppResources.UnableToUploadLogCheckYourInternetConnection));
 
 						RaiseDisplayAlertRequested(messageText);
 					}
