@@ -26,12 +26,33 @@ static class Phone
         Set(typeof(Vibration), "SetDefault", new Vibrator());
         Set(typeof(Preferences), "SetDefault", new SharedPreferences(Path.Combine(dataDir, "shared_prefs.json")));
         Set(typeof(WebAuthenticator), "SetDefault", browser);
+#pragma warning disable CS0612, CS0618
+        Microsoft.Maui.Controls.DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, NamedFontSizes>();
+#pragma warning restore CS0612, CS0618
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.NonPublic | BindingFlags.Static)!
             .Invoke(null, [(Func<bool>)(() => !ui.IsDispatchRequired), (Action<Action>)(a => ui.Dispatch(a))]);
     }
 
     static void Set(Type essential, string setter, object implementation) =>
         essential.GetMethod(setter, BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, [implementation]);
+
+#pragma warning disable CS0612, CS0618
+    // The text sizes (sp) Android gives the named sizes.
+    sealed class NamedFontSizes : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
+    {
+        public double GetNamedSize(Microsoft.Maui.Controls.NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            Microsoft.Maui.Controls.NamedSize.Micro => 10,
+            Microsoft.Maui.Controls.NamedSize.Small or Microsoft.Maui.Controls.NamedSize.Default or Microsoft.Maui.Controls.NamedSize.Body => 14,
+            Microsoft.Maui.Controls.NamedSize.Medium or Microsoft.Maui.Controls.NamedSize.Subtitle => 16,
+            Microsoft.Maui.Controls.NamedSize.Large => 22,
+            Microsoft.Maui.Controls.NamedSize.Title => 24,
+            Microsoft.Maui.Controls.NamedSize.Header => 96,
+            Microsoft.Maui.Controls.NamedSize.Caption => 12,
+            _ => 14,
+        };
+    }
+#pragma warning restore CS0612, CS0618
 
     sealed class PhoneFileSystem : IFileSystem
     {
