@@ -1,7 +1,7 @@
 // Stands in for the phone / Android, the host that runs the app: starts the app as Android does
 // (application, main activity, window, lifecycle), then reads one command a line and does what a
 // finger would, and writes the screen after each step.
-//   dotnet run --project stubs/AndroidHost -- [--server URL] [--data DIR] [--script FILE] [--app NAME]
+//   dotnet run --project stubs/AndroidHost -- [--server URL] [--data DIR] [--script FILE]
 using System.Collections.Concurrent;
 using System.Reflection;
 using Android.App;
@@ -15,11 +15,11 @@ namespace AndroidHost;
 
 static class Program
 {
-    const string Usage = "usage: AndroidHost [--server http://127.0.0.1:5080] [--data DIR] [--script FILE] [--app ASSEMBLY]";
+    const string Usage = "usage: AndroidHost [--server http://127.0.0.1:5080] [--data DIR] [--script FILE]";
 
     static int Main(string[] args)
     {
-        string server = "http://127.0.0.1:5080", app = "ZenbeFen";
+        string server = "http://127.0.0.1:5080";
         string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".cenovka-phone");
         string? script = null;
         for (int i = 0; i < args.Length; i++)
@@ -30,30 +30,19 @@ static class Program
                 case "--server" when value != null: server = value.TrimEnd('/'); i++; break;
                 case "--data" when value != null: data = value; i++; break;
                 case "--script" when value != null: script = value; i++; break;
-                case "--app" when value != null: app = value; i++; break;  // another app library, to try the host on
                 default: Console.Error.WriteLine(Usage); return 2;
             }
         }
 
-        // The program's setting for where the cluster config is downloaded from.
-        Environment.SetEnvironmentVariable("CENOVKA_CLUSTER_CONFIG_HOST", server);
-        var ui = new UiThread();
-        DispatcherProvider.SetCurrent(ui);
-        HttpWatch.Start();
-        var assembly = File.Exists(app) ? Assembly.LoadFrom(Path.GetFullPath(app)) : Assembly.Load(app);
-        var browser = new Browser(assembly);
-        Phone.Install(ui, data, assembly, browser);
         Console.WriteLine($"[phone] data in {Path.GetFullPath(data)}, server {server}");
-
-        var host = new Host(ui, assembly, browser);
-        ui.Dispatch(host.Start);
-        host.Settle();
+        var host = Boot(data, server);
         if (!host.Started)
         {
             Console.WriteLine("[phone] the app did not start");
             return 1;
         }
         host.Show();
+        var ui = host.Ui;
 
         var input = new BlockingCollection<string?>();
         var reader = new Thread(() =>
@@ -85,10 +74,26 @@ static class Program
             if (line.Length == 0 || line.StartsWith('#'))
                 continue;
             Console.WriteLine($"> {line}");
-            ui.Dispatch(() => host.Do(line));
-            host.Settle();
+            host.Run(line);
             host.Show();
         }
+    }
+
+    /// <summary>Turns the phone on and starts the app on it, as Android does.</summary>
+    internal static Host Boot(string data, string server)
+    {
+        // The program's setting for where the cluster config is downloaded from.
+        Environment.SetEnvironmentVariable("CENOVKA_CLUSTER_CONFIG_HOST", server);
+        var ui = new UiThread();
+        DispatcherProvider.SetCurrent(ui);
+        HttpWatch.Start();
+        var assembly = typeof(ZenbeFen.MainApplication).Assembly;
+        var browser = new Browser(assembly);
+        Phone.Install(ui, data, assembly, browser);
+        var host = new Host(ui, assembly, browser);
+        ui.Dispatch(host.Start);
+        host.Settle();
+        return host;
     }
 }
 
@@ -170,13 +175,28 @@ sealed class Host(UiThread ui, Assembly assembly, Browser browser)
     bool BusyShown() => Screen.Shown(window, out _) is { } page &&
         (page.IsBusy || Screen.Descendants(page).Any(e => e is ActivityIndicator { IsRunning: true, IsVisible: true }));
 
+    public UiThread Ui => ui;
+
     public void Show()
     {
         if (window == null)
             return;
-        Sync();
-        Console.WriteLine(screen.Render(window, dialogs));
+        Console.WriteLine(ScreenText());
         Console.WriteLine();
+    }
+
+    /// <summary>The screen as text.</summary>
+    public string ScreenText()
+    {
+        Sync();
+        return screen.Render(window, dialogs);
+    }
+
+    /// <summary>One command, as a finger does it, and the phone left to settle.</summary>
+    public void Run(string line)
+    {
+        ui.Dispatch(() => Do(line));
+        Settle();
     }
 
     public void Do(string line)
