@@ -173,7 +173,16 @@ sealed class Host(UiThread ui, Assembly assembly, Browser browser)
         alertOpen: () => dialogs.Open.Count > 0);
 
     bool BusyShown() => Screen.Shown(window, out _) is { } page &&
-        (page.IsBusy || Screen.Descendants(page).Any(e => e is ActivityIndicator { IsRunning: true, IsVisible: true }));
+        (page.IsBusy || Screen.Descendants(page).Any(e => e is ActivityIndicator { IsRunning: true } && Shows(e, page)));
+
+    // Visible itself and through every parent up to the page.
+    static bool Shows(Element e, Page page)
+    {
+        for (var element = e; element != null && element != page; element = element.Parent)
+            if (element is VisualElement { IsVisible: false })
+                return false;
+        return true;
+    }
 
     public UiThread Ui => ui;
 
