@@ -95,8 +95,8 @@ public partial class SynchronizationPage
     /// </summary>
     private async Task<bool> CheckPermissionsAsync()
     {
-        // In Android 23 and higher the write permission can be granted by user
-        if(OperatingSystem.IsAndroidVersionAtLeast(23, 0, 0, 0))
+        // In Android 23 (6.0) and higher the write permission can be granted by user
+        if(DeviceInfo.Platform == DevicePlatform.Android && DeviceInfo.Version >= new Version(6, 0))
         {
             return true;
         }
