@@ -161,6 +161,7 @@ namespace Cenovka.ViewModels
         bool _reentrantLockForSyncData = false;
         DateTimeOffset? _lastLoadOfViewModelsFromDatabase = null;
         string _lastLoggedInUserFromDatabase = null;
+        bool _lastLoadInSupervisorMode = false;
         public async Task CheckAndUpdateDataAsync()
         {
             if (_reentrantLockForSyncData)
@@ -178,6 +179,7 @@ namespace Cenovka.ViewModels
                 if (_lastLoadOfViewModelsFromDatabase == null // not loaded yet
                     || string.IsNullOrWhiteSpace(_lastLoggedInUserFromDatabase) // not loaded yet
                     || _lastLoggedInUserFromDatabase != _zenbeFenSettings.ActiveUserId // user changed
+                    || _lastLoadInSupervisorMode != _appSession.IsInSupervisorMode // supervisor mode turned on or off
                     || (_synchronizationService.LastSynchronizationOfData > _lastLoadOfViewModelsFromDatabase) // app data was synced
                     || (_localAuditorBatchRepository.LastUpdateOfTaskOrBatch > _lastLoadOfViewModelsFromDatabase)) // batches were downloaded
                 {
@@ -210,6 +212,7 @@ namespace Cenovka.ViewModels
                     // next call tries again.
                     _lastLoadOfViewModelsFromDatabase = DateTimeOffset.Now;
                     _lastLoggedInUserFromDatabase = _zenbeFenSettings.ActiveUserId;
+                    _lastLoadInSupervisorMode = _appSession.IsInSupervisorMode;
                 }
             }
             finally
