@@ -54,7 +54,7 @@ public static class AuditorBatchesApi
             lock (store.Gate)
                 return Json(new UploadDataBasicInfoDto
                 {
-                    CurrentServerTime = DateTimeOffset.Now,
+                    CurrentServerTime = DateTimeOffset.Now + store.ClockOffset,
                     // Batches given to the auditor in a project the access token does not name yet:
                     // the app asks the user to sign in again.
                     AssignedBatchesWithoutAssociatedClaim = store.Batches
@@ -249,8 +249,7 @@ public static class AuditorBatchesApi
             if (data.Id != batchId) throw new ApiError(400, $"The body is for batch {data.Id}, the route for batch {batchId}.");
             lock (store.Gate)
             {
-                // The app leaves {auditorId} unfilled in this route, so only the token says who it is.
-                var batch = UserBatch(store, ctx, projectId, batchId, null);
+                var batch = UserBatch(store, ctx, projectId, batchId, auditorId);
                 if (batch.Dto.ServerClosedAt != null) throw new ApiError(409, $"Batch {batchId} is closed.");
                 var now = store.Now();
                 batch.Dto.CF_CompletedAt = data.CF_CompletedAt;

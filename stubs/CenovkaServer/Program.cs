@@ -58,6 +58,8 @@ app.Use(async (context, next) =>
 app.UseBearerCheck(store, tokens);
 app.MapSignIn(store, tokens, baseUrl);
 app.MapAuditorBatchesApi(store, blobs);
+// Sets the server's clock ahead of (or, negative, behind) this machine's, e.g. to show the app's check of a device clock running behind.
+app.MapPut("/clock-offset/{minutes:int}", (int minutes) => { store.ClockOffset = TimeSpan.FromMinutes(minutes); return Results.Ok(); });
 app.MapGet("/", () => Results.Text($"Stand-in for the Cenovka server. Cluster config: {baseUrl}/cenovka-config/ReleaseEU-config.json"));
 
 app.Run();

@@ -79,6 +79,9 @@ public class Store
     public List<ProjectRecord> Projects { get; private set; }
     public List<BatchRecord> Batches { get; private set; }
 
+    /// <summary>How far the server's clock (the time the app checks the device's clock against) runs ahead of this machine's.</summary>
+    public TimeSpan ClockOffset { get; set; }
+
     private readonly string _saveDir;
     private DateTimeOffset _lastNow = DateTimeOffset.MinValue;
 
