@@ -31,6 +31,7 @@ public sealed class Phone : IDisposable
         _thread = new Thread(() =>
         {
             _host = AndroidHost.Program.Boot(DataFolder, Server);
+            StartScreen = _host.ScreenText();
             started.SetResult();
             while (!_work.IsCompleted)
             {
@@ -46,6 +47,9 @@ public sealed class Phone : IDisposable
     }
 
     public string DataFolder { get; }
+
+    /// <summary>The screen the app showed when it had started.</summary>
+    public string StartScreen { get; private set; } = "";
 
     /// <summary>The server replacement's address.</summary>
     public string Server { get; }

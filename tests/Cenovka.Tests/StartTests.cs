@@ -14,7 +14,7 @@ public class StartTests(Phone phone)
     {
         var pleaseLogIn = phone.On(() => XAppsServiceLocator.Resolve<ITranslatorService>().GetText("PleaseLogIn"));
 
-        Assert.Contains($"[label] {pleaseLogIn}", phone.Screen());
+        Assert.Contains($"[label] {pleaseLogIn}", phone.StartScreen);
     }
 
     [Fact]
