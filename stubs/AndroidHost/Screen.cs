@@ -109,6 +109,14 @@ sealed class Dialogs
         return answer.Task;
     };
 
+    /// <summary>The back key closes the newest dialog as its cancel button (the last) does.</summary>
+    public void Dismiss()
+    {
+        var top = Open[^1];
+        Open.RemoveAt(Open.Count - 1);
+        top.Answer(top.Buttons[^1]!);
+    }
+
     public bool Answer(string button)
     {
         var top = Open[^1];
