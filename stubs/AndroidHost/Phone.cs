@@ -60,6 +60,8 @@ static class Phone
         {
             AppDataDirectory = Directory.CreateDirectory(Path.Combine(dataDir, "files")).FullName;
             CacheDirectory = Directory.CreateDirectory(Path.Combine(dataDir, "cache")).FullName;
+            // On Android the home (UserProfile, MyDocuments) is the app's files folder: the SQLite store and photos go there.
+            Environment.SetEnvironmentVariable("HOME", AppDataDirectory);
         }
 
         public string CacheDirectory { get; }

@@ -250,14 +250,17 @@ sealed class Host(UiThread ui, Assembly assembly, Browser browser)
     }
 
     /// <summary>The longest start of the words that names a target; the rest is the value.</summary>
-    (Item? Target, string Value) FindWithValue(string rest, Func<Item, bool> kind, Func<Element, string?> label)
+    (Item? Target, string Value) FindWithValue(string rest, Func<Item, bool> kind, Func<Element, string?> label, bool emptyValue = false)
     {
         var words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        for (int k = words.Length - 1; k >= 1; k--)
+        // An entry named by all the words is left empty, as its clear button does.
+        for (int k = emptyValue ? words.Length : words.Length - 1; k >= 1; k--)
         {
             string key = string.Join(' ', words[..k]);
             bool Is(string? s) => s != null && s.Trim().Equals(key, StringComparison.OrdinalIgnoreCase);
-            if (screen.Items.FirstOrDefault(i => kind(i) && (Is(i.Name) || Is(i.Element.AutomationId) || Is(label(i.Element)))) is { } item)
+            // "#n" is the n-th of them on the screen, for one that has no name.
+            var nth = key.StartsWith('#') && int.TryParse(key[1..], out var n) ? screen.Items.Where(kind).ElementAtOrDefault(n - 1) : null;
+            if ((nth ?? screen.Items.FirstOrDefault(i => kind(i) && (Is(i.Name) || Is(i.Element.AutomationId) || Is(label(i.Element))))) is { } item)
                 return (item, string.Join(' ', words[k..]));
         }
         Say($"nothing to do that on: {rest}");
@@ -266,7 +269,7 @@ sealed class Host(UiThread ui, Assembly assembly, Browser browser)
 
     void Tap(string what)
     {
-        if (Find(what, i => i.Kind is "button" or "imagebutton" or "tap" or "toolbar" or "label" or "row") is not { } item)
+        if (Find(what, i => i.Kind is "button" or "imagebutton" or "tap" or "toolbar" or "label" or "row" or "switch") is not { } item)
             return;
         switch (item.Element)
         {
@@ -274,6 +277,7 @@ sealed class Host(UiThread ui, Assembly assembly, Browser browser)
             case IButton b: b.Pressed(); b.Released(); b.Clicked(); break;
             case MenuItem { IsEnabled: false }: Say($"{what} is disabled"); break;
             case MenuItem m: ((IMenuItemController)m).Activate(); break;
+            case Switch s: s.IsToggled = !s.IsToggled; break;
             case var _ when item.Kind == "row": Select(item); break;
             default: if (!Tapped(item.Element)) Say($"nothing happens on {what}"); break;
         }
@@ -299,7 +303,7 @@ sealed class Host(UiThread ui, Assembly assembly, Browser browser)
             dialogs.PromptText = rest.StartsWith("prompt ", StringComparison.OrdinalIgnoreCase) ? rest[7..] : rest;
             return;
         }
-        var (item, text) = FindWithValue(rest, i => i.Element is InputView, e => ((InputView)e).Placeholder);
+        var (item, text) = FindWithValue(rest, i => i.Element is InputView, e => ((InputView)e).Placeholder, true);
         if (item?.Element is not InputView input)
             return;
         if (!input.IsEnabled || input.IsReadOnly)

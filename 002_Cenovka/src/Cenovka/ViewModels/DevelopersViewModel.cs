@@ -225,8 +225,10 @@ namespace Cenovka.ViewModels
 
             IncompletedTasksCount = await _localAuditorBatchRepository.GetBatchIncompletedTasksCountAsync(_activeBatchViewModel.Id);
             CountOfTheTasks = await _localAuditorBatchRepository.GetBatchTasksCountAsync(_activeBatchViewModel.Id);
-            // Counts from the in-memory task list, not the repository: skipped tasks are excluded
-            // even if they have a completion time.
+            // The actions change the stored tasks, so the batch's list is loaded again from the store.
+            var storedBatch = await _localAuditorBatchRepository.GetActiveBatchViewModelOrDefaultAsync(_activeBatchViewModel.Id);
+            _activeBatchViewModel.ResolveDependenciesAndSetAllTasks(storedBatch.AllTasks, new());
+            // Skipped tasks are excluded even if they have a completion time.
             CompletedTasks = _activeBatchViewModel.AllTasks.Count(a => a.CF_CompletedAt != null && a.CF_WasSkipped != true);
             // Raised explicitly in case both counts are unchanged and the setters return early.
             RaisePropertyChangedByName(nameof(GetAndCompleteExistedTasksIsEnabled));
