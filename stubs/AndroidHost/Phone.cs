@@ -62,6 +62,7 @@ static class Phone
             CacheDirectory = Directory.CreateDirectory(Path.Combine(dataDir, "cache")).FullName;
             // On Android the home (UserProfile, MyDocuments) is the app's files folder: the SQLite store and photos go there.
             Environment.SetEnvironmentVariable("HOME", AppDataDirectory);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", AppDataDirectory);
         }
 
         public string CacheDirectory { get; }
