@@ -277,13 +277,13 @@ namespace Cenovka.ViewModels
 
         /// <summary>
         /// Only user-created free items count as new items, recognized by a non-empty creator;
-        /// these need at least one picture.
+        /// these need at least one picture, which the mandatory picture asked for here gives.
         /// </summary>
         public bool CheckIfRequireAtLeastOnePictureForNewItemAndNotConfirmed()
         {
             if (this.ActiveBatchViewModel?.RequireAtLeastOnePictureForNewItem.GetValueOrDefault(false) == true && this.ActiveBatchViewModel?.EnableFreeItemCollection == true && !string.IsNullOrWhiteSpace(CF_CreatedBy))
             {
-                return PictureCount < 1;
+                return PictureCount < 1 && string.IsNullOrWhiteSpace(MandatoryPhotoFilePath);
             }
 
             return false;
