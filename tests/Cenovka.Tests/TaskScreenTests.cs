@@ -143,6 +143,28 @@ public class TaskScreenTests : IDisposable
         LeaveTaskLosingChanges();
     }
 
+    [Fact]
+    public async Task A_new_item_is_saved_once_its_one_required_picture_is_taken()
+    {
+        OpenBatch();
+        phone.Run("type SearchBar Orange juice");
+        phone.Run("tap AddNewTask");
+        phone.Run("answer Yes");
+        phone.Run("type EntryActualPrice 1990");
+
+        var screen = phone.Run("tap SaveAndClose");
+        Assert.Contains("*** alert: Picture is required", screen);
+        screen = phone.Run("answer Take one picture");
+
+        Assert.Contains("=== < ActiveBatchPage ===", screen);
+        var repository = phone.On(() => XAppsServiceLocator.Resolve<ILocalAuditorBatchRepository>());
+        var batch = await phone.On(() => repository.GetActiveBatchViewModelOrDefaultAsync(BatchId));
+        var newItem = batch.AllTasks.Single(t => t.CF_Description == "Orange juice");
+        var saved = await phone.On(() => repository.GetTaskViewModelAsync(newItem, batch));
+        Assert.NotNull(newItem.CF_CompletedAt);
+        Assert.False(string.IsNullOrEmpty(saved.CF_MandatoryImageFileName));
+    }
+
     /// <summary>Each test ends back on the overview, signed in or out as it found the phone.</summary>
     public void Dispose()
     {
@@ -153,8 +175,19 @@ public class TaskScreenTests : IDisposable
         phone.Run("tap Logout");
     }
 
-    /// <summary>Signs in, synchronizes when the batch is not on the phone yet, and opens the task from the list with done and skipped tasks shown.</summary>
+    /// <summary>Opens the task from the list with done and skipped tasks shown.</summary>
     private void OpenTask(string description)
+    {
+        OpenBatch();
+        phone.Run("tap ExtendedFilter");
+        phone.Run("tap ShowSkipped");
+        phone.Run("tap ShowCompleted");
+        var screen = phone.Run($"select {description}");
+        Assert.Contains($"[label] {description}", screen);
+    }
+
+    /// <summary>Signs in, synchronizes when the batch is not on the phone yet, and opens it.</summary>
+    private void OpenBatch()
     {
         GoHome();
         var screen = phone.SignIn();
@@ -165,11 +198,6 @@ public class TaskScreenTests : IDisposable
             GoHome();
         }
         phone.Run("select Full check: prices, promo, facings, photos");
-        phone.Run("tap ExtendedFilter");
-        phone.Run("tap ShowSkipped");
-        phone.Run("tap ShowCompleted");
-        screen = phone.Run($"select {description}");
-        Assert.Contains($"[label] {description}", screen);
     }
 
     private void GoHome()
