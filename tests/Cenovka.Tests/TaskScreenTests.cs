@@ -157,10 +157,7 @@ public class TaskScreenTests : IDisposable
         screen = phone.Run("answer Take one picture");
 
         Assert.Contains("=== < ActiveBatchPage ===", screen);
-        var repository = phone.On(() => XAppsServiceLocator.Resolve<ILocalAuditorBatchRepository>());
-        var batch = await phone.On(() => repository.GetActiveBatchViewModelOrDefaultAsync(BatchId));
-        var newItem = batch.AllTasks.Single(t => t.CF_Description == "Orange juice");
-        var saved = await phone.On(() => repository.GetTaskViewModelAsync(newItem, batch));
+        var (newItem, saved) = await StoredTask(t => t.CF_Description == "Orange juice");
         Assert.NotNull(newItem.CF_CompletedAt);
         Assert.False(string.IsNullOrEmpty(saved.CF_MandatoryImageFileName));
     }
@@ -219,11 +216,13 @@ public class TaskScreenTests : IDisposable
     }
 
     /// <summary>The task as the store has it: its row and its view model.</summary>
-    private async Task<(TaskBasicInfoViewModel Task, TaskViewModel Saved)> StoredTask(string id)
+    private Task<(TaskBasicInfoViewModel Task, TaskViewModel Saved)> StoredTask(string id) => StoredTask(t => t.Id == id);
+
+    private async Task<(TaskBasicInfoViewModel Task, TaskViewModel Saved)> StoredTask(Func<TaskBasicInfoViewModel, bool> which)
     {
         var repository = phone.On(() => XAppsServiceLocator.Resolve<ILocalAuditorBatchRepository>());
         var batch = await phone.On(() => repository.GetActiveBatchViewModelOrDefaultAsync(BatchId));
-        var task = batch.AllTasks.Single(t => t.Id == id);
+        var task = batch.AllTasks.Single(which);
         return (task, await phone.On(() => repository.GetTaskViewModelAsync(task, batch)));
     }
 }
