@@ -58,6 +58,7 @@ namespace Cenovka.Controls
             {
                 ((INotifyCollectionChanged)newValue).CollectionChanged += ((BindableStackLayout)bindable).OnCollectionChanged;
             }
+            ((BindableStackLayout)bindable).PopulateItems();
         }
 
         #endregion
