@@ -124,8 +124,7 @@ public class CenovkaClusterUtilities : ICenovkaClusterUtilities
     {
         try
         {
-            // The configuration is cached for the lifetime of this object, and changing the
-            // cluster does not clear it.
+            // The configuration is cached until the associated cluster changes.
             if (this._cenovkaClusterConfiguration != null) return;
 
             var httpHandler = new HttpClientHandler()
@@ -203,6 +202,7 @@ public class CenovkaClusterUtilities : ICenovkaClusterUtilities
 
     protected virtual void RaiseAssociatedClusterChanged()
     {
+        this._cenovkaClusterConfiguration = null;
         this.AssociatedClusterChanged?.Invoke(this, EventArgs.Empty);
     }
 }
