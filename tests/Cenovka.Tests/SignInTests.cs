@@ -1,4 +1,5 @@
 using Cenovka.Droid.Services;
+using Cenovka.Utilities;
 using mikonboard.shared.xapps;
 using ZenbeFen;
 
@@ -34,6 +35,36 @@ public class SignInTests(Phone phone)
 
         Assert.DoesNotContain("[label] auditor01", screen);
         Assert.False(phone.On(() => XAppsServiceLocator.Resolve<IZenbeFenSettings>().IsLoggedIn));
+    }
+
+    [Fact]
+    public void A_sign_in_that_cannot_reach_the_cluster_shows_the_apps_message_above_the_technical_details()
+    {
+        if (phone.On(() => XAppsServiceLocator.Resolve<IZenbeFenSettings>().IsLoggedIn))
+        {
+            phone.Run("menu");
+            phone.Run("tap Logout");
+        }
+        var clusters = phone.On(() => XAppsServiceLocator.Resolve<ICenovkaClusterUtilities>());
+        var cluster = phone.On(() => XAppsServiceLocator.Resolve<IZenbeFenSettings>().AssociatedCenovkaCluster ?? "Europe (EU1)");
+        Environment.SetEnvironmentVariable("CENOVKA_CLUSTER_CONFIG_HOST", "http://127.0.0.1:1");
+        try
+        {
+            // Choosing the cluster again drops the configuration loaded from the reachable server.
+            phone.On(() => { clusters.AssociateCluster(cluster); return cluster; });
+            phone.Run("menu");
+            var screen = phone.Run("tap ChangeUser");
+
+            var message = screen.IndexOf("[label] Unfortunatelly, we are not able to invoke login process.", StringComparison.Ordinal);
+            var details = screen.IndexOf("[label] Unable to get file from Azure storage.", StringComparison.Ordinal);
+            Assert.True(message >= 0 && message < details, screen);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("CENOVKA_CLUSTER_CONFIG_HOST", phone.Server);
+            phone.On(() => { clusters.AssociateCluster(cluster); return cluster; });
+            phone.Run("back");
+        }
     }
 
     [Fact]

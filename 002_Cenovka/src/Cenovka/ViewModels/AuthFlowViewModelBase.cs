@@ -114,8 +114,8 @@ namespace Cenovka.ViewModels
         {
             IsBusy = false;
             StatusMessage = $" :ERROR: ";
-            ErrorDetails = errorMessage;
-            ErrorMessage = errorDetails;
+            ErrorDetails = errorDetails;
+            ErrorMessage = errorMessage;
         }
 
         #endregion
