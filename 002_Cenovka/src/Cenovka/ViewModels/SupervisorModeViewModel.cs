@@ -124,6 +124,7 @@ namespace Cenovka.ViewModels
 
             RaisePropertyChangedByName(nameof(IsInSupervisorMode));
             RaisePropertyChangedByName(nameof(IsLoggedIn));
+            _verifyCommand?.ChangeCanExecute();
         }
     }
 }
