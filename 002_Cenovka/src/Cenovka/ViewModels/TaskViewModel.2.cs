@@ -737,16 +737,16 @@ namespace Cenovka.ViewModels
 
 		public bool IsModuleVisible
 		{
-			// Unlike the other filters, this reads ActiveBatchViewModel without ?. and only checks
-			// that the list is not null, so an empty module list still counts as visible.
-			get => ActiveBatchViewModel.ModuleViewModels != null
+			// Unlike the other filters, this also guards the list itself, so a missing or empty
+			// module list, or a missing batch, counts as not visible.
+			get => ActiveBatchViewModel?.ModuleViewModels?.Count > 0
 				&& !IsCollectedSearchableItiemVisible
 				&& (AllFiltersAreVisible || ActiveBatchViewModel?.UseSearchableCatalogModule == true);
 		}
 
 		public bool IsProductGroupVisible
 		{
-			get => ActiveBatchViewModel.ProductGroupViewModels.Count != 0
+			get => ActiveBatchViewModel?.ProductGroupViewModels.Count != 0
 				&& !IsCollectedSearchableItiemVisible
 				&& (AllFiltersAreVisible || ActiveBatchViewModel?.UseSearchableCatalogProductGroup == true);
 		}
