@@ -443,14 +443,11 @@ namespace Cenovka.ViewModels
             }
 
 
-            // This final test ignores the facing type flags, so an exceeded value whose check is
-            // switched off still returns the text built above; that text may then be the empty
-            // string when no flagged check failed.
-            if (CollectableFacingViewModel?.FacingWidth > CollectableFacingViewModel?.MaxWidth ||
-                CollectableFacingViewModel?.FacingHeight > CollectableFacingViewModel?.MaxHeight ||
-                CollectableFacingViewModel?.FacingDepth > CollectableFacingViewModel?.MaxDepth ||
-                CollectableFacingViewModel?.CF_CountOfFacings > CollectableFacingViewModel?.MaxCountOfFacings ||
-                CollectableFacingViewModel?.CF_TotalStock > CollectableFacingViewModel?.MaxTotalStock)
+            // This final test uses the facing type flags, so only an exceeded value whose check is
+            // switched on returns the text built above.
+            if (valuesAreBiggerThanMaximumValuesProductFacingDimensions ||
+                valuesAreBiggerThanMaximumValuesCountOfFacings ||
+                valuesAreBiggerThanMaximumValuesTotalStock)
             {
                 return (problemToShow, messageText, takePicture, okText, cancelText);
             }
