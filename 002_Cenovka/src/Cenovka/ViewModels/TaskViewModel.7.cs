@@ -212,13 +212,13 @@ namespace Cenovka.ViewModels
         /// <summary>
         /// With no MaxNumberOfImagesPerTask on the batch, or no active batch at all, the limit
         /// falls back to 10 pictures, one per CF_ImageFileName slot. With a limit set, the count
-        /// must stay below that limit. A limit of 0 therefore blocks taking pictures.
+        /// must stay below that limit and below 10. A limit of 0 therefore blocks taking pictures.
         /// </summary>
         private bool CanTakePicture(object parameter)
         {
             // The null check on the right-hand branch repeats the outer condition, so that branch
             // is only reached with a non-null limit.
-            return ActiveBatchViewModel?.MaxNumberOfImagesPerTask==null ? PictureCount < 10 : (PictureCount < (ActiveBatchViewModel?.MaxNumberOfImagesPerTask??0) && ActiveBatchViewModel?.MaxNumberOfImagesPerTask!=null);
+            return ActiveBatchViewModel?.MaxNumberOfImagesPerTask==null ? PictureCount < 10 : (PictureCount < 10 && PictureCount < (ActiveBatchViewModel?.MaxNumberOfImagesPerTask??0) && ActiveBatchViewModel?.MaxNumberOfImagesPerTask!=null);
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace Cenovka.ViewModels
         public bool CanTakeMoreCustomPictures
         {
             get {
-                return PictureCount < (ActiveBatchViewModel?.MaxNumberOfImagesPerTask ?? 0) && ActiveBatchViewModel?.MaxNumberOfImagesPerTask!=null;
+                return PictureCount < 10 && PictureCount < (ActiveBatchViewModel?.MaxNumberOfImagesPerTask ?? 0) && ActiveBatchViewModel?.MaxNumberOfImagesPerTask!=null;
             }
 
         }
