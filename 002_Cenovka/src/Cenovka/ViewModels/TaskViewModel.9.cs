@@ -134,7 +134,7 @@ namespace Cenovka.ViewModels
         /// A missing setting counts as false, so the skip confirmation is shown only when the batch
         /// requires it and the task already has data.
         /// </summary>
-        public bool IsSkipMessageShown => ActiveBatchViewModel.RequireConfirmationToSkipTheTaskWithData.GetValueOrDefault() && IfAnyData();
+        public bool IsSkipMessageShown => (ActiveBatchViewModel?.RequireConfirmationToSkipTheTaskWithData).GetValueOrDefault() && IfAnyData();
         /// <summary>
         /// Returns null when there is no active batch, and false when the batch has the setting
         /// unset.
