@@ -97,6 +97,29 @@ public class TaskScreenTests : IDisposable
     }
 
     [Fact]
+    public void A_promo_price_beyond_what_the_store_holds_is_reported_as_invalid()
+    {
+        OpenTask("Hard cheese 200 g");
+        // Prices with decimals, as the server sends a batch that enables them.
+        var batch = phone.On(() => ((TaskViewModel)App.NavigationPage.CurrentPage.BindingContext).ActiveBatchViewModel);
+        phone.On(() => batch.EnablePriceDecimals = true);
+        try
+        {
+            phone.Run("tap IsPromoPrice");
+            phone.Run("pick PromoType1Dropdown Price discount");
+            var screen = phone.Run("type EnterPromoType1Y 99999999");
+
+            Assert.Contains("Invalid value - out of range!", screen);
+            Assert.Null(phone.On(() => ((TaskViewModel)App.NavigationPage.CurrentPage.BindingContext).CF_PromoType1NumericValue2));
+        }
+        finally
+        {
+            phone.On(() => batch.EnablePriceDecimals = false);
+        }
+        LeaveTaskLosingChanges();
+    }
+
+    [Fact]
     public void A_photo_is_stored_under_the_tasks_name_in_the_batchs_media_folder()
     {
         OpenTask("Hard cheese 200 g");

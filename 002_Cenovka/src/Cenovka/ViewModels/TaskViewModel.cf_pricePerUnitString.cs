@@ -589,12 +589,16 @@ public partial class TaskViewModel
 					_cfPromoType1ConversionError = "Invalid value - must be a decimal!";
 					_cFPromoType1NumericValue = null;
 				}
+				else if (result > Int32.MaxValue / 100m || result < Int32.MinValue / 100m)
+				{
+					_cfPromoType1ConversionError = "Invalid value - out of range!";
+					_cFPromoType1NumericValue = null;
+				}
 				else
 				{
 					_cfPromoType1ConversionError = null;
-					// Unlike the per-unit price, this has no range or scale check, so large
-					// entries can overflow the int cast and extra fraction digits are silently
-					// truncated.
+					// Unlike the per-unit price, this has no scale check, so extra fraction digits
+					// are silently truncated.
 					_cFPromoType1NumericValue = (int)(result * 100);
 				}
 			}
@@ -678,6 +682,11 @@ public partial class TaskViewModel
 				if (!Decimal.TryParse(value, out var result))
 				{
 					_cfPromoType1ConversionError2 = "Invalid value - must be a decimal!";
+					_cFPromoType1NumericValue2 = null;
+				}
+				else if (result > Int32.MaxValue / 100m || result < Int32.MinValue / 100m)
+				{
+					_cfPromoType1ConversionError2 = "Invalid value - out of range!";
 					_cFPromoType1NumericValue2 = null;
 				}
 				else
