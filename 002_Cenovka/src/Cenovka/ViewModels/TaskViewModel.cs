@@ -37,7 +37,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
                 // Only used when price decimals are on and the selected algorithm takes a price as
                 // X. decimal.TryParse follows the current culture, so the decimal separator
                 // depends on device settings.
-                if (!decimal.TryParse(value, out var decimalValue))
+                if (!decimal.TryParse(value, out var decimalValue) || decimalValue >= (int.MaxValue + 1m) / 100 || decimalValue <= (int.MinValue - 1m) / 100)
                 {
                     _cfPromoType2ConversionError = "Invalid value - must be a decimal!";
                     _cFPromoType2NumericValue = null;
@@ -46,8 +46,8 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
                 {
                     _cfPromoType2ConversionError = null;
                     // Prices are stored in hundredths. For example "12.5" becomes 1250. The cast
-                    // truncates, so "12.345" becomes 1234, and a value beyond the int range throws
-                    // OverflowException instead of reporting an error.
+                    // truncates, so "12.345" becomes 1234. A value beyond the int range is reported
+                    // as an error above.
                     _cFPromoType2NumericValue = (int)(decimalValue * 100);
                 }
             }
@@ -150,7 +150,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
             }
             else if (EnablePriceDecimals.Value && PromoValueIsPriceForY(SelectedPromoType2) == true)
             {
-                if (!decimal.TryParse(value, out var decimalValue))
+                if (!decimal.TryParse(value, out var decimalValue) || decimalValue >= (int.MaxValue + 1m) / 100 || decimalValue <= (int.MinValue - 1m) / 100)
                 {
                     _cfPromoType2ConversionError2 = "Invalid value - must be a decimal!";
                     _cFPromoType2NumericValue2 = null;
@@ -330,7 +330,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
             }
             else if (EnablePriceDecimals.Value && (PromoValueIsPriceForX(SelectedPromoType3) == true))
             {
-                if (!decimal.TryParse(value, out var decimalValue))
+                if (!decimal.TryParse(value, out var decimalValue) || decimalValue >= (int.MaxValue + 1m) / 100 || decimalValue <= (int.MinValue - 1m) / 100)
                 {
                     _cfPromoType3ConversionError = "Invalid value - must be a decimal!";
                     _cFPromoType3NumericValue = null;
@@ -431,7 +431,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
             }
             else if (EnablePriceDecimals.Value && (PromoValueIsPriceForY(SelectedPromoType3) == true))
             {
-                if (!decimal.TryParse(value, out var decimalValue))
+                if (!decimal.TryParse(value, out var decimalValue) || decimalValue >= (int.MaxValue + 1m) / 100 || decimalValue <= (int.MinValue - 1m) / 100)
                 {
                     _cfPromoType3ConversionError2 = "Invalid value - must be a decimal!";
                     _cFPromoType3NumericValue2 = null;
