@@ -47,8 +47,8 @@ namespace ZenbeFen
             {
                 throw new System.ArgumentNullException(nameof(containerBuilder));
             }
-            // When a container already exists this stays null and is handed to
-            // AutofacServiceProvider below unchanged.
+            // When a container already exists the locator keeps it, and a container is built
+            // from the current services alone for AutofacServiceProvider below.
             Autofac.IContainer container = null;
             // The container is built only once per process; a later call reuses the existing one
             // and skips module registration and view binding.
@@ -65,7 +65,10 @@ namespace ZenbeFen
                 BindViewViewModels(container);
                 XAppsServiceLocator.Log.Info("App started, new container created");
             }else
+            {
+                container = containerBuilder.Build();
                 XAppsServiceLocator.Log.Info("App started, container already created");
+            }
 
 
             // Culture is applied on every call, after BindViewViewModels has registered ILocalize;
