@@ -49,6 +49,21 @@ namespace ZenbeFen.Platforms.Android
                         Process.KillProcess(Process.MyPid());
                     }
                 }
+                else if (mainPage.IsPresented)
+                {
+                    mainPage.IsPresented = false;
+                }
+                else
+                {
+                    await contentPage.Navigation.PopAsync();
+                }
+            }
+            else if (Microsoft.Maui.Controls.Application.Current?.MainPage?.Navigation is { } nav)
+            {
+                if (nav.ModalStack.Count > 0)
+                    await nav.PopModalAsync();
+                else
+                    await nav.PopAsync();
             }
         }
     }
