@@ -446,7 +446,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                 }
 
                 // A facing row is added only when facing types exist, and it then takes the first
-                // facing location as well. Each call adds a new facing with a fresh id, so
+                // facing location, if any, as well. Each call adds a new facing with a fresh id, so
                 // repeated runs accumulate facings for the same task.
                 if (activeBatchViewModel.CollectProjectFacingType == true && facingTypeEntities != null && facingTypeEntities.Count > 0)
                 {
@@ -456,7 +456,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                         TaskDefinitionId = taskEntity.Id,
                         AuditorBatchId = activeBatchViewModel.Id,
                         ProjectFacingTypeId = facingTypeEntities.First().ServerId,
-                        ProjectFacingLocationId = facingLocationEntities.First().ServerId,
+                        ProjectFacingLocationId = facingLocationEntities.FirstOrDefault()?.ServerId,
                         FacingWidth = 5,
                         FacingHeight = 2,
                         FacingDepth = 6,
