@@ -109,13 +109,10 @@ namespace ZenbeFen.Services
 
             if (await conn.Table<ActiveAssignmentEntity>( ).Where(i => i.Id == ActiveAssignmentEntity.ActiveAssignmentId).CountAsync( ) == 1)
             {
-                // Only LastSessionActionAt is written; the rebuilt entity leaves
-                // ActiveBatchAssignmentId at its default, and the update writes that too.
-                var assignmentEntity = new ActiveAssignmentEntity
-                {
-                    Id = ActiveAssignmentEntity.ActiveAssignmentId,
-                    LastSessionActionAt = activeAssignmentViewModel.LastSessionActionAt
-                };
+                // Only LastSessionActionAt is changed; the stored row is read so that
+                // ActiveBatchAssignmentId keeps its stored value.
+                var assignmentEntity = await conn.Table<ActiveAssignmentEntity>( ).Where(i => i.Id == ActiveAssignmentEntity.ActiveAssignmentId).FirstAsync( );
+                assignmentEntity.LastSessionActionAt = activeAssignmentViewModel.LastSessionActionAt;
 
                 await conn.UpdateAsync(assignmentEntity);
             }
@@ -844,10 +841,11 @@ namespace ZenbeFen.Services
                                          .Where(b => b.AuditorBatchId == batchId && b.TaskDefinitionId == taskDefinitionId)
                                          .ToListAsync();
 
-                // When nothing matches, null is passed to DeleteAsync.
+                // When nothing matches, nothing is deleted.
                 var taskEntity = entities.FirstOrDefault();
 
-                await conn.DeleteAsync(taskEntity);
+                if (taskEntity != null)
+                    await conn.DeleteAsync(taskEntity);
             }
             finally
             {
