@@ -21,7 +21,7 @@ namespace ZenbeFen.Services
 
             var connectections = profiles.ToList();
             // Wi-Fi wins when both Wi-Fi and cellular profiles are listed.
-            if (connectections.Contains(ConnectionProfile.WiFi))
+            if (connectections.Contains(ConnectionProfile.WiFi) || connectections.Contains(ConnectionProfile.Ethernet))
                 return NetworkConnectionType.WifiOrEthernet;
             if (connectections.Contains(ConnectionProfile.Cellular))
                 return NetworkConnectionType.MobileOrOtherSlower;
