@@ -395,8 +395,12 @@ public partial class TaskPage : IOnPageKeyDown
 
         // The result is matched against every label with plain string equality, and every branch
         // is checked rather than only the first match. If two features share the same translated
-        // text, one tap triggers both branches. A cancelled sheet returns a value that only
-        // matches a label that is itself null, which is a feature that was filtered out.
+        // text, one tap triggers both branches. A cancelled sheet returns null and changes nothing.
+        if (actionSheetResult == null)
+        {
+            return;
+        }
+
         if (actionSheetResult == copyCategories)
         {
             BindingContextTaskVM.ActiveBatchViewModel.IsCopyingCategoriesToTheNextTask = true;
