@@ -1,5 +1,5 @@
 // Stand-in for the Android API (Android.Content, Android.Content.Res, Android.Content.PM), written
-// from the app's callers: WebAuthenticationCallbackActivity and TaskViewModel.4 (Intent),
+// from the app's callers: WebAuthenticationCallbackActivity and TaskViewModel (Intent),
 // CustomSearchBarRenderer (Context.Resources.GetIdentifier), WifiManagerAccessor
 // (GetSystemService(WifiService)), MainApplication and
 // WebAuthenticationCallbackActivity (`using Android.Content.PM;` only).

@@ -1,1014 +1,1047 @@
-using Cenovka.CrossStack.Shared;
 using System;
-using mikonboard.shared.xapps;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.Threading.Tasks;
+using Cenovka.CrossStack.Shared;
+using Cenovka.Utilities;
+using ZenbeFen.Services;
 
 namespace Cenovka.ViewModels;
 
+/// <summary>
+/// The task being collected: its identity and SKU, the price fields, the facings and the state of
+/// one save run. The other pieces hold the collectables and the save-time checks.
+/// </summary>
 public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Price
 {
-    /// <summary>
-    /// Text entered for the first value of promo type 2. Setting it re-parses into the stored
-    /// number and error, marks the promo price dirty, then notifies. It writes the backing fields
-    /// directly, never the numeric property, so the typed text is not rewritten from the number.
-    /// </summary>
-    public string CF_PromoType2NumericValueString
+    public TaskViewModel()
     {
-        get
-        {
-            return _cFPromoType2NumericValueString;
-        }
+        _dialogState = new DialogState(this);
+    }
 
+    #region Backing fields
+    private ActiveBatchViewModel _activeBatchViewModel;
+    private string _id;
+    private string _skuDescription;
+    private string _skuPrimaryEan;
+    private string _skuOtherEans;
+    private string _skuSupplierName;
+    private string _skuUnit;
+    private double? _skuVolume;
+    private int? _skuExpectedPrice;
+
+    private int? _cfActualPrice;
+    private string _cfActualPriceString;
+    private string _cfActualPriceConversionError;
+    private int? _cfRegularPrice;
+    private string _cfRegularPriceString;
+    private string _cfRegularPriceConversionError;
+    private DateTime? _cfActualPriceValidFrom;
+    private DateTime? _cfActualPriceValidTo;
+    private DateTime? _cfPromoType1ValidFrom;
+    private DateTime? _cfPromoType1ValidTo;
+    private DateTime? _cfPromoType2ValidFrom;
+    private DateTime? _cfPromoType2ValidTo;
+    private DateTime? _cfPromoType3ValidFrom;
+    private DateTime? _cfPromoType3ValidTo;
+    private bool? _cfWasSkipped;
+    private DateTimeOffset? _cfCompletedAt;
+    private string _cfCompletedBy;
+
+    private bool _isDirtyCalculatedPrices = true;
+    private decimal? _calculatedPrice;
+    private decimal? _calculatedPromoPrice;
+    private decimal? _promotedPrice;
+    private decimal? _nonPromotedPrice;
+
+    private CollectableFacingViewModel _collectableFacingViewModel;
+    private bool _isAddingNewFacingTypeVisible;
+    private bool _isChangingOrDeletingFacingVisible;
+
+    private string _nextEan;
+    private bool _nextEanAutoValidationEnabled = true;
+    private string _warningMessageForInvalidEanOrNotExistedItem;
+    private bool _closingTaskReentrantLock;
+
+    private double? _CF_Calibre;
+    private string _CF_CalibreConversionError;
+    private string _CF_CalibreString;
+    private string _CF_CategoryId;
+    private string _CF_CategoryOtherText;
+    private string _CF_CountryOfOriginCodeId;
+    private string _CF_CustomCollectableDropdownField01CodeId;
+    private string _CF_CustomCollectableDropdownField02CodeId;
+    private string _CF_CustomCollectableDropdownField03CodeId;
+    private string _CF_CustomCollectableDropdownField04CodeId;
+    private string _CF_CustomCollectableDropdownField05CodeId;
+    private double? _CF_Height;
+    private string _CF_HeightConversionError;
+    private string _CF_HeightString;
+    private double? _CF_Length;
+    private string _CF_LengthConversionError;
+    private string _CF_LengthString;
+    private int? _CF_NoOfFacings;
+    private string _CF_NoOfFacingsConversionError;
+    private string _CF_NoOfFacingsString;
+    private double? _CF_NoOfLinearMetersOfShelf;
+    private string _CF_NoOfLinearMetersOfShelfConversionError;
+    private string _CF_NoOfLinearMetersOfShelfString;
+    private string _CF_PackageTypeCodeId;
+    private int? _CF_PricePerUnit;
+    private string? _CF_PricePerUnitConversionError;
+    private string _CF_QualityCodeId;
+    private int? _CF_RegalNo;
+    private string _CF_RegalNoConversionError;
+    private string _CF_RegalNoString;
+    private bool _CF_RegularPriceIsMissing;
+    private string _CF_SearchableCatalogItemId;
+    private int? _CF_ShelfNo;
+    private string _CF_ShelfNoConversionError;
+    private string _CF_ShelfNoString;
+    private double? _CF_Size;
+    private string _CF_SizeConversionError;
+    private string _CF_SizeString;
+    private double? _CF_Volume;
+    private string _CF_VolumeConversionError;
+    private string _CF_VolumeString;
+    private string _CF_VolumeUnitCodeId;
+    private double? _CF_Width;
+    private string _CF_WidthConversionError;
+    private string _CF_WidthString;
+
+    private bool _IsPromoType2Visible;
+    private bool _isPromoType3Visible;
+    private PromoTypeViewModel _selectedPromoType1;
+    private PromoTypeViewModel _selectedPromoType2;
+    private PromoTypeViewModel _selectedPromoType3;
+    private string? _cF_PromoType1Id;
+    private string? _cF_PromoType2Id;
+    private string _cFPromoType3Id;
+    private int? _cFPromoType1NumericValue;
+    private int? _cFPromoType1NumericValue2;
+    private int? _cFPromoType1NumericValue3;
+    private string? _cFPromoType1NumericValueString;
+    private string? _cFPromoType1NumericValue2String;
+    private string? _cFPromoType1NumericValue3String;
+    private string? _cfPromoType1ConversionError;
+    private string? _cfPromoType1ConversionError2;
+    private string? _cfPromoType1ConversionError3;
+    private int? _cFPromoType2NumericValue;
+    private int? _cFPromoType2NumericValue2;
+    private int? _cFPromoType2NumericValue3;
+    private string _cFPromoType2NumericValueString;
+    private string _cFPromoType2NumericValue2String;
+    private string _cFPromoType2NumericValue3String;
+    private int? _cFPromoType3NumericValue;
+    private int? _cFPromoType3NumericValue2;
+    private int? _cFPromoType3NumericValue3;
+    private string _cFPromoType3NumericValueString;
+    private string _cFPromoType3NumericValue2String;
+    private string _cFPromoType3NumericValue3String;
+
+    private CategoryL1ViewModel _SelectedCategoryL1;
+    private CategoryL2ViewModel _SelectedCategoryL2;
+    private CategoryL3ViewModel _SelectedCategoryL3;
+    private Characteristic1ViewModel _SelectedCharacteristic1;
+    private Characteristic2ViewModel _SelectedCharacteristic2;
+    private Characteristic3ViewModel _SelectedCharacteristic3;
+    private Characteristic4ViewModel _SelectedCharacteristic4;
+    private Characteristic5ViewModel _SelectedCharacteristic5;
+    private Characteristic6ViewModel _SelectedCharacteristic6;
+    private Characteristic7ViewModel _SelectedCharacteristic7;
+    private Characteristic8ViewModel _SelectedCharacteristic8;
+    private Characteristic9ViewModel _SelectedCharacteristic9;
+    private Characteristic10ViewModel _SelectedCharacteristic10;
+    private CountryViewModel _SelectedCountryOfOrigin;
+    private CustomCollectableDropdownOptionViewModel _SelectedCustomCollectableDropdown01Option;
+    private CustomCollectableDropdownOptionViewModel _SelectedCustomCollectableDropdown02Option;
+    private CustomCollectableDropdownOptionViewModel _SelectedCustomCollectableDropdown03Option;
+    private CustomCollectableDropdownOptionViewModel _SelectedCustomCollectableDropdown04Option;
+    private CustomCollectableDropdownOptionViewModel _SelectedCustomCollectableDropdown05Option;
+    private ModuleViewModel _SelectedModule;
+    private PackageTypeViewModel _SelectedPackageType;
+    private PaginationParameter _SelectedPaginationParameter;
+    private ProductGroupViewModel _SelectedProductGroup;
+    private ProjectUnitViewModel _SelectedProjectUnit;
+    private QualityCodeViewModel _SelectedQualityCode;
+    private SearchableCatalogItemViewModel _SelectedSearchableCatalogItem;
+
+    private string _cfCalibreFreeText;
+    private string _cfColour;
+    private string _cfCountryOfOrigin;
+    private string _cfCustomCollectableFreeTextField01;
+    private string _cfCustomCollectableFreeTextField02;
+    private string _cfCustomCollectableFreeTextField03;
+    private string _cfCustomCollectableFreeTextField04;
+    private string _cfCustomCollectableFreeTextField05;
+    private string _cfDescription;
+    private string _cfEAN;
+    private string _cfFlavour;
+    private bool _cfIsPresent;
+    private bool? _cfIsPromoMaterialAvailableAtPOS;
+    private bool _cfIsPromoPrice;
+    private bool? _cfIsSubstitute;
+    private string _cfManufacturer;
+    private string _cfNote;
+    private string _cfPackageType;
+    private string? _cfPricePerUnitString;
+    private string _cfPromoNote;
+    private string _cfPromoTypeFreeText;
+    private string _cfSizeUnit;
+    private bool _cfSmallChangesInProduct;
+    private string _cfVolumeUnit;
+    private int _cF_TaskCollectionNumber;
+    private int? _currentFacing;
+    private int? _totalFacing;
+    private int? _totalFacingFromCollection;
+    private string _l3CategoryId;
+    private string _skuCategoryL1;
+    private string _skuCategoryL2;
+    private string _skuCategoryL3;
+
+    private bool _isActualBiggerThanRegularPriceConfirmed;
+    private bool _isAddingVisitedFacingLocations;
+    private bool _isChangingEanOrDescription;
+    private bool _isEditingSelectedSearchableItem;
+    private bool _isExpectedPriceVsCalculatedPromoPriceDifferenceConfirmed;
+    private bool _isNonPromotedPriceVsCalculatedPromoPriceDifferenceConfirmed;
+    private bool _isPriceDifferenceConfirmed;
+    private bool _isRequireAllCategoriesConfirmed;
+    private bool _isRequireAtLeastOnePictureForNewItemConfirmed;
+    private bool _isRequirePromoValuesConfirmed;
+    private bool _isValid;
+    private bool _isVolumeDifferenceConfirmed;
+    private bool _showCategoriesForExistingItem;
+    private string _mandatoryPhotoFilePath;
+    private int _pictureCount;
+
+    private SyncCommand _addFacingType;
+    private SyncCommand _addPromoType;
+    private SyncCommand _removePromoType;
+    private SyncCommand _addZerosToActualPrice;
+    private SyncCommand _addZerosToPricePerUnit;
+    private SyncCommand _addZerosToPromoType;
+    private SyncCommand _addZerosToRegularPrice;
+    private SyncCommand _addZerosToVolume;
+    private SyncCommand _change;
+    private SyncCommand _changeFacingCommand;
+    private SyncCommand _clearOrChangeCollectableFacingViewModel;
+    private SyncCommand _copyDescriptionCommand;
+    private SyncCommand _editSearchableCatalogItem;
+    private SyncCommand _resetCommand;
+    private SyncCommand _resetFiltersCommand;
+    private SyncCommand _toggleSubstitute;
+    private AsyncCommand _goBackToTheList;
+    private AsyncCommand _save;
+    private AsyncCommand _saveAndMoveNext;
+    private AsyncCommand _skip;
+    private AsyncCommand _takePicture;
+    private AsyncCommand _DeleteLastPicture;
+    #endregion
+
+    /// <summary>
+    /// Doubles closer than this count as equal, so a re-parsed value does not rewrite the text.
+    /// </summary>
+    public double DoubleComparisonEpsilon => 0.000001;
+
+    public TaskViewModelValidation Validation { get; } = new TaskViewModelValidation();
+
+    /// <summary>
+    /// Set by the repository after the task is loaded; the batch settings and lookup lists come from it.
+    /// </summary>
+    public ActiveBatchViewModel ActiveBatchViewModel
+    {
+        get => _activeBatchViewModel;
         set
         {
-            if (_cFPromoType2NumericValueString == value)
-                return;
-            _cFPromoType2NumericValueString = value;
+            if (_activeBatchViewModel == value) return;
+            _activeBatchViewModel = value;
+            RaisePropertyChanged();
+        }
+    }
 
-            // Evaluate into the hidden field:
-            int intValue;
+    #region Task and SKU
+    public string Id
+    {
+        get => _id;
+        set
+        {
+            if (_id == value) return;
+            _id = value;
+            RaisePropertyChanged();
+        }
+    }
 
-            if (EnablePriceDecimals == null)
-            {
-                _cfPromoType2ConversionError = "Invalid internal state (ActiveBatchViewModel == null)";
-                _cFPromoType2NumericValue = null;
-            }
-            else if (EnablePriceDecimals.Value && PromoValueIsPriceForX(SelectedPromoType2) == true)
-            {
-                // Only used when price decimals are on and the selected algorithm takes a price as
-                // X. decimal.TryParse follows the current culture, so the decimal separator
-                // depends on device settings.
-                if (!decimal.TryParse(value, out var decimalValue) || decimalValue >= (int.MaxValue + 1m) / 100 || decimalValue <= (int.MinValue - 1m) / 100)
-                {
-                    _cfPromoType2ConversionError = "Invalid value - must be a decimal!";
-                    _cFPromoType2NumericValue = null;
-                }
-                else
-                {
-                    _cfPromoType2ConversionError = null;
-                    // Prices are stored in hundredths. For example "12.5" becomes 1250. The cast
-                    // truncates, so "12.345" becomes 1234. A value beyond the int range is reported
-                    // as an error above.
-                    _cFPromoType2NumericValue = (int)(decimalValue * 100);
-                }
-            }
-            else
-            {
-                // Covers the non-price case and the case where decimals are off. An empty or null
-                // string fails here, so clearing the field sets the number to null with an error
-                // message.
-                if (!int.TryParse(value, out intValue))
-                {
-                    _cfPromoType2ConversionError = "Invalid value - must be an integer!";
-                    _cFPromoType2NumericValue = null;  // intValue set to 0
-                }
-                else
-                {
-                    _cfPromoType2ConversionError = null;
-                    _cFPromoType2NumericValue = intValue;
-                }
-            }
+    public string SkuDescription
+    {
+        get => _skuDescription;
+        set
+        {
+            if (_skuDescription == value) return;
+            _skuDescription = value;
+            RaisePropertyChanged();
+        }
+    }
 
-            // Runs even when parsing failed, so an invalid entry still counts as a promo price
-            // change.
+    public string SkuPrimaryEan
+    {
+        get => _skuPrimaryEan;
+        set
+        {
+            if (_skuPrimaryEan == value) return;
+            _skuPrimaryEan = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public string SkuOtherEans
+    {
+        get => _skuOtherEans;
+        set
+        {
+            if (_skuOtherEans == value) return;
+            _skuOtherEans = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public string SkuSupplierName
+    {
+        get => _skuSupplierName;
+        set
+        {
+            if (_skuSupplierName == value) return;
+            _skuSupplierName = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public string SkuUnit
+    {
+        get => _skuUnit;
+        set
+        {
+            if (_skuUnit == value) return;
+            _skuUnit = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public double? SkuVolume
+    {
+        get => _skuVolume;
+        set
+        {
+            if (_skuVolume == value) return;
+            _skuVolume = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public int? SkuExpectedPrice
+    {
+        get => _skuExpectedPrice;
+        set
+        {
+            if (_skuExpectedPrice == value) return;
+            _skuExpectedPrice = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    /// <summary>
+    /// Price limits of the task, in the stored price unit (hundredths when decimals are on).
+    /// </summary>
+    public int? MinimumPromotedPrice { get; set; }
+    public int? MaximumPromotedPrice { get; set; }
+    public int? MinimumNonPromotedPrice { get; set; }
+    public int? MaximumNonPromotedPrice { get; set; }
+    public int? MinimumPrice { get; set; }
+    public int? MaximumPrice { get; set; }
+    #endregion
+
+    #region Completion
+    public bool? CF_WasSkipped
+    {
+        get => _cfWasSkipped;
+        set
+        {
+            if (_cfWasSkipped == value) return;
+            _cfWasSkipped = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    /// <summary>
+    /// Set when the task is saved or skipped; the collected catalogue item is shown read-only from then on.
+    /// </summary>
+    public DateTimeOffset? CF_CompletedAt
+    {
+        get => _cfCompletedAt;
+        set
+        {
+            if (_cfCompletedAt == value) return;
+            _cfCompletedAt = value;
+            RaisePropertyChanged();
+            RaisePropertyChangedByName(nameof(IsCollectedSearchableItiemVisible));
+            RaisePropertyChangedByName(nameof(IsCancelEditingCollectedSearchableItiemVisible));
+        }
+    }
+
+    public string CF_CompletedBy
+    {
+        get => _cfCompletedBy;
+        set
+        {
+            if (_cfCompletedBy == value) return;
+            _cfCompletedBy = value;
+            RaisePropertyChanged();
+            RaisePropertyChangedByName(nameof(IsSkipButtonVisibleForNewItem));
+        }
+    }
+
+    public string CF_CompletedByApplicationVersion { get; set; }
+
+    public DateTimeOffset? CF_CreatedAt { get; set; }
+
+    public string CF_CreatedBy { get; set; }
+    #endregion
+
+    #region Actual and regular price
+    public bool CollectPrice => ActiveBatchViewModel?.CollectPrice ?? false;
+
+    public bool CollectRegularPrice => ActiveBatchViewModel?.CollectRegularPrice ?? false;
+
+    /// <summary>
+    /// Stored like the price per unit: hundredths when price decimals are on, whole units otherwise.
+    /// Setting the number rebuilds the text.
+    /// </summary>
+    public int? CF_ActualPrice
+    {
+        get => _cfActualPrice;
+        set
+        {
+            if (_cfActualPrice == value) return;
+            _cfActualPrice = value;
+            RecalculateCF_ActualPriceStringAndError();
             MarkPromoPriceAsDirty();
-            RaisePromoType2ValuesChanged();
+            RaisePropertyChanged();
         }
     }
-
-    public string CF_PromoType2ConversionError => _cfPromoType2ConversionError;
-
-    private string _cfPromoType2ConversionError;
 
     /// <summary>
-    /// Setting the number from code rebuilds the display string and clears the error. Assign this
-    /// property, not the string, when loading stored values, so the text shows the scaled form.
+    /// The text typed by the auditor, parsed with the price per unit rules into CF_ActualPrice.
     /// </summary>
-    public int? CF_PromoType2NumericValue
+    public string CF_ActualPriceString
     {
-        get
-        {
-            return _cFPromoType2NumericValue;
-        }
-
+        get => _cfActualPriceString;
         set
         {
-            if (_cFPromoType2NumericValue == value)
-                return;
+            if (_cfActualPriceString == value) return;
+            _cfActualPriceString = value;
+            _cfActualPriceConversionError = ParsePriceString(value, out _cfActualPrice);
 
-            _cFPromoType2NumericValue = value;
-            RecalculateCF_PromoType2NumericValueStringAndError(notifyChanges: true);
+            RaisePropertyChanged();
+            RaisePropertyChangedByName(nameof(CF_ActualPrice));
+            RaisePropertyChangedByName(nameof(CF_ActualPriceConversionError));
+            MarkPromoPriceAsDirty();
+            RecalculateIsValid();
         }
     }
 
-    // Recalculates only 1 Value/String
-    private void RecalculateCF_PromoType2NumericValueStringAndError(bool notifyChanges = true)
-    {
-        const int scaleOfNumericValueField = 100; // needed because an "int" field lies beneath the UI "decimal" field
+    public string CF_ActualPriceConversionError => _cfActualPriceConversionError;
 
+    public int? CF_RegularPrice
+    {
+        get => _cfRegularPrice;
+        set
+        {
+            if (_cfRegularPrice == value) return;
+            _cfRegularPrice = value;
+            RecalculateCF_RegularPriceStringAndError();
+            MarkPromoPriceAsDirty();
+            RaisePropertyChanged();
+        }
+    }
+
+    public string CF_RegularPriceString
+    {
+        get => _cfRegularPriceString;
+        set
+        {
+            if (_cfRegularPriceString == value) return;
+            _cfRegularPriceString = value;
+            _cfRegularPriceConversionError = ParsePriceString(value, out _cfRegularPrice);
+
+            RaisePropertyChanged();
+            RaisePropertyChangedByName(nameof(CF_RegularPrice));
+            RaisePropertyChangedByName(nameof(CF_RegularPriceConversionError));
+            AddZerosToRegularPriceCommand.RaiseCanExecuteChanged(this);
+            MarkPromoPriceAsDirty();
+            RecalculateIsValid();
+        }
+    }
+
+    public string CF_RegularPriceConversionError => _cfRegularPriceConversionError;
+
+    /// <summary>
+    /// Parses a price text as CF_PricePerUnitString does and returns the conversion error, or null.
+    /// An empty text is valid and gives no price.
+    /// </summary>
+    private string ParsePriceString(string value, out int? price)
+    {
+        price = null;
+        if (EnablePriceDecimals == null)
+            return "Invalid internal state (ActiveBatchViewModel == null)";
+        if (string.IsNullOrEmpty(value))
+            return null;
+
+        if (EnablePriceDecimals == true)
+        {
+            if (!decimal.TryParse(value, out var result))
+                return "Invalid value - must be a decimal!";
+            if (result > int.MaxValue / 1000)
+                return "Invalid value - must be an integer!";
+
+            price = (int)(result * 100);
+            return result.Scale > 2 ? "Invalid value - max 2 fraction digits are allowed" : null;
+        }
+
+        if (!int.TryParse(value, out var intResult))
+            return "Invalid value - must be an integer!";
+
+        price = intResult;
+        return null;
+    }
+
+    /// <summary>
+    /// Zero is shown as "0000", as for the price per unit; other prices in the scale of EnablePriceDecimals.
+    /// </summary>
+    private string FormatPrice(int? price, out string conversionError)
+    {
+        conversionError = null;
+        if (price == 0)
+            return "0000";
         if (EnablePriceDecimals == null)
         {
-            _cFPromoType2NumericValueString = "[Invalid]";
-            _cfPromoType2ConversionError = "Invalid internal state (ActiveBatchViewModel == null)";
-        }
-        else
-        {
-            // Divides by 100 only under the same condition the string setter used to multiply. For
-            // example 1250 shows as "12.50" when decimals are on. If SelectedPromoType2 or
-            // EnablePriceDecimals changes between parse and display, the scale no longer matches.
-            // A null number gives an empty string.
-            _cFPromoType2NumericValueString = (EnablePriceDecimals.Value && (PromoValueIsPriceForX(SelectedPromoType2) == true)) ? ((decimal?)_cFPromoType2NumericValue / scaleOfNumericValueField).ToString() : _cFPromoType2NumericValue.ToString();
-            _cfPromoType2ConversionError = null;
+            conversionError = "Invalid internal state (ActiveBatchViewModel == null)";
+            return "[Invalid]";
         }
 
-        RaisePromoType2ValuesChanged();
+        return EnablePriceDecimals == true ? ((decimal?)price / 100).ToString() : price.ToString();
     }
 
+    private void RecalculateCF_ActualPriceStringAndError(bool notifyChanges = true)
+    {
+        _cfActualPriceString = FormatPrice(_cfActualPrice, out _cfActualPriceConversionError);
+        RecalculateIsValid(notifyChanges);
+
+        if (notifyChanges)
+        {
+            RaisePropertyChangedByName(nameof(CF_ActualPriceString));
+            RaisePropertyChangedByName(nameof(CF_ActualPriceConversionError));
+        }
+    }
+
+    private void RecalculateCF_RegularPriceStringAndError(bool notifyChanges = true)
+    {
+        _cfRegularPriceString = FormatPrice(_cfRegularPrice, out _cfRegularPriceConversionError);
+        RecalculateIsValid(notifyChanges);
+
+        if (notifyChanges)
+        {
+            RaisePropertyChangedByName(nameof(CF_RegularPriceString));
+            RaisePropertyChangedByName(nameof(CF_RegularPriceConversionError));
+            AddZerosToRegularPriceCommand.RaiseCanExecuteChanged(this);
+        }
+    }
+    #endregion
+
+    #region Validities
+    public DateTime? CF_ActualPriceValidFrom
+    {
+        get => _cfActualPriceValidFrom;
+        set
+        {
+            if (_cfActualPriceValidFrom == value) return;
+            _cfActualPriceValidFrom = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public DateTime? CF_ActualPriceValidTo
+    {
+        get => _cfActualPriceValidTo;
+        set
+        {
+            if (_cfActualPriceValidTo == value) return;
+            _cfActualPriceValidTo = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public DateTime? CF_PromoType1ValidFrom
+    {
+        get => _cfPromoType1ValidFrom;
+        set
+        {
+            if (_cfPromoType1ValidFrom == value) return;
+            _cfPromoType1ValidFrom = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public DateTime? CF_PromoType1ValidTo
+    {
+        get => _cfPromoType1ValidTo;
+        set
+        {
+            if (_cfPromoType1ValidTo == value) return;
+            _cfPromoType1ValidTo = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public DateTime? CF_PromoType2ValidFrom
+    {
+        get => _cfPromoType2ValidFrom;
+        set
+        {
+            if (_cfPromoType2ValidFrom == value) return;
+            _cfPromoType2ValidFrom = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public DateTime? CF_PromoType2ValidTo
+    {
+        get => _cfPromoType2ValidTo;
+        set
+        {
+            if (_cfPromoType2ValidTo == value) return;
+            _cfPromoType2ValidTo = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public DateTime? CF_PromoType3ValidFrom
+    {
+        get => _cfPromoType3ValidFrom;
+        set
+        {
+            if (_cfPromoType3ValidFrom == value) return;
+            _cfPromoType3ValidFrom = value;
+            RaisePropertyChanged();
+        }
+    }
+
+    public DateTime? CF_PromoType3ValidTo
+    {
+        get => _cfPromoType3ValidTo;
+        set
+        {
+            if (_cfPromoType3ValidTo == value) return;
+            _cfPromoType3ValidTo = value;
+            RaisePropertyChanged();
+        }
+    }
+    #endregion
+
+    #region Calculated prices
     /// <summary>
-    /// Second value of promo type 2. It follows the same rules as the first value, but it checks
-    /// PromoValueIsPriceForY, not PromoValueIsPriceForX.
+    /// The four calculated prices are worked out together by RecalculatePrices on the first read
+    /// after any price or promo value changed.
     /// </summary>
-    public string CF_PromoType2NumericValue2String
+    public decimal? CalculatedPromoPrice
     {
         get
         {
-            return _cFPromoType2NumericValue2String;
-        }
-
-        set
-        {
-            if (_cFPromoType2NumericValue2String == value)
-                return;
-            _cFPromoType2NumericValue2String = value;
-
-            // Evaluate into the hidden field:
-            int intValue;
-
-            if (EnablePriceDecimals == null)
-            {
-                _cfPromoType2ConversionError2 = "Invalid internal state (ActiveBatchViewModel == null)";
-                _cFPromoType2NumericValue2 = null;
-            }
-            else if (EnablePriceDecimals.Value && PromoValueIsPriceForY(SelectedPromoType2) == true)
-            {
-                if (!decimal.TryParse(value, out var decimalValue) || decimalValue >= (int.MaxValue + 1m) / 100 || decimalValue <= (int.MinValue - 1m) / 100)
-                {
-                    _cfPromoType2ConversionError2 = "Invalid value - must be a decimal!";
-                    _cFPromoType2NumericValue2 = null;
-                }
-                else
-                {
-                    _cfPromoType2ConversionError2 = null;
-                    // Hundredths again. For example "3.99" becomes 399.
-                    _cFPromoType2NumericValue2 = (int)(decimalValue * 100);
-                }
-            }
-            else
-            {
-                if (!int.TryParse(value, out intValue))
-                {
-                    _cfPromoType2ConversionError2 = "Invalid value - must be an integer!";
-                    _cFPromoType2NumericValue2 = null;  // intValue set to 0
-                }
-                else
-                {
-                    _cfPromoType2ConversionError2 = null;
-                    _cFPromoType2NumericValue2 = intValue;
-                }
-            }
-
-            MarkPromoPriceAsDirty();
-            RaisePromoType2ValuesChanged();
+            if (_isDirtyCalculatedPrices) RecalculatePrices();
+            return _calculatedPromoPrice;
         }
     }
 
-    public string CF_PromoType2ConversionError2 => _cfPromoType2ConversionError2;
-
-    private string _cfPromoType2ConversionError2;
-
-    public int? CF_PromoType2NumericValue2
+    public decimal? PromotedPrice
     {
         get
         {
-            return _cFPromoType2NumericValue2;
-        }
-
-        set
-        {
-            if (_cFPromoType2NumericValue2 == value)
-                return;
-
-            _cFPromoType2NumericValue2 = value;
-            RecalculateCF_PromoType2NumericValue2StringAndError(notifyChanges: true);
+            if (_isDirtyCalculatedPrices) RecalculatePrices();
+            return _promotedPrice;
         }
     }
 
-    // Recalculates only 1 Value/String
-    private void RecalculateCF_PromoType2NumericValue2StringAndError(bool notifyChanges = true)
-    {
-        const int scaleOfNumericValueField = 100; // needed because an "int" field lies beneath the UI "decimal" field
-
-        if (EnablePriceDecimals == null)
-        {
-            _cFPromoType2NumericValue2String = "[Invalid]";
-            _cfPromoType2ConversionError2 = "Invalid internal state (ActiveBatchViewModel == null)";
-        }
-        else
-        {
-            // Uses the Y check so that display scaling matches the scaling used by the setter.
-            _cFPromoType2NumericValue2String = (EnablePriceDecimals.Value && (PromoValueIsPriceForY(SelectedPromoType2) == true)) ? ((decimal?)_cFPromoType2NumericValue2 / scaleOfNumericValueField).ToString() : _cFPromoType2NumericValue2.ToString();
-            _cfPromoType2ConversionError2 = null;
-        }
-
-        RaisePromoType2ValuesChanged();
-    }
-
-    /// <summary>
-    /// Third value. It is always an integer and never scaled. Unlike the first two values, it goes
-    /// through the public numeric property, which writes the string back.
-    /// </summary>
-    public string CF_PromoType2NumericValue3String
+    public decimal? NonPromotedPrice
     {
         get
         {
-            return _cFPromoType2NumericValue3String;
-        }
-
-        set
-        {
-            if (_cFPromoType2NumericValue3String == value)
-                return;
-            _cFPromoType2NumericValue3String = value;
-
-            // Evaluate into the hidden field:
-            if (!int.TryParse(value, out var intValue))
-            {
-                _cfPromoType2ConversionError3 = "Invalid value - must be an integer!";
-                // Null goes through the numeric setter, which clears the error set just above.
-                // Invalid text therefore ends with no error shown. If the number was already null,
-                // the setter returns early and the error stays.
-                CF_PromoType2NumericValue3 = null;  // intValue set to 0
-            }
-            else
-            {
-                _cfPromoType2ConversionError3 = null;
-                // The numeric setter writes the string back in canonical form. For example " 07"
-                // becomes "7", and the string setter runs again with the new text.
-                CF_PromoType2NumericValue3 = intValue;
-            }
-
-            MarkPromoPriceAsDirty();
-            RaisePromoType2ValuesChanged();
+            if (_isDirtyCalculatedPrices) RecalculatePrices();
+            return _nonPromotedPrice;
         }
     }
 
-    public string CF_PromoType2ConversionError3 => _cfPromoType2ConversionError3;
-
-    private string _cfPromoType2ConversionError3;
-
-    public int? CF_PromoType2NumericValue3
+    public decimal? CalculatedPrice
     {
         get
         {
-            return _cFPromoType2NumericValue3;
-        }
-
-        set
-        {
-            if (_cFPromoType2NumericValue3 == value)
-                return;
-
-            _cFPromoType2NumericValue3 = value;
-            // Setting the string here causes a re-parse through the string setter. A null value
-            // gives an empty string, which sets the error until the next line clears it.
-            CF_PromoType2NumericValue3String = value.ToString();
-            _cfPromoType2ConversionError3 = null;
-
-            RaisePromoType2ValuesChanged();
+            if (_isDirtyCalculatedPrices) RecalculatePrices();
+            return _calculatedPrice;
         }
     }
 
-    public string CF_PromoType3Id
+    private void MarkPromoPriceAsDirty()
     {
-        get
-        {
-            return _cFPromoType3Id;
-        }
-
-        set
-        {
-            if (_cFPromoType3Id == value)
-                return;
-            _cFPromoType3Id = value;
-            RaisePropertyChanged(nameof(CF_PromoType3Id));
-        }
-    }
-
-    /// <summary>
-    /// First value of promo type 3. Same rules as type 2, with the X check against
-    /// SelectedPromoType3.
-    /// </summary>
-    public string CF_PromoType3NumericValueString
-    {
-        get
-        {
-            return _cFPromoType3NumericValueString;
-        }
-
-        set
-        {
-            if (_cFPromoType3NumericValueString == value)
-                return;
-            _cFPromoType3NumericValueString = value;
-
-            // Evaluate into the hidden field:
-            int intValue;
-
-            if (EnablePriceDecimals == null)
-            {
-                _cfPromoType3ConversionError = "Invalid internal state (ActiveBatchViewModel == null)";
-                _cFPromoType3NumericValue = null;
-            }
-            else if (EnablePriceDecimals.Value && (PromoValueIsPriceForX(SelectedPromoType3) == true))
-            {
-                if (!decimal.TryParse(value, out var decimalValue) || decimalValue >= (int.MaxValue + 1m) / 100 || decimalValue <= (int.MinValue - 1m) / 100)
-                {
-                    _cfPromoType3ConversionError = "Invalid value - must be a decimal!";
-                    _cFPromoType3NumericValue = null;
-                }
-                else
-                {
-                    _cfPromoType3ConversionError = null;
-                    // For example "0.5" becomes 50. Truncation and overflow behave as they do for
-                    // type 2.
-                    _cFPromoType3NumericValue = (int)(decimalValue * 100);
-                }
-            }
-            else
-            {
-                if (!int.TryParse(value, out intValue))
-                {
-                    _cfPromoType3ConversionError = "Invalid value - must be an integer!";
-                    _cFPromoType3NumericValue = null;  // intValue set to 0
-                }
-                else
-                {
-                    _cfPromoType3ConversionError = null;
-                    _cFPromoType3NumericValue = intValue;
-                }
-            }
-
-            MarkPromoPriceAsDirty();
-
-            RaisePromoType3ValuesChanged();
-        }
-    }
-
-    public string CF_PromoType3ConversionError => _cfPromoType3ConversionError;
-
-    private string _cfPromoType3ConversionError;
-
-    public int? CF_PromoType3NumericValue
-    {
-        get
-        {
-            return _cFPromoType3NumericValue;
-        }
-
-        set
-        {
-            if (_cFPromoType3NumericValue == value)
-                return;
-
-            _cFPromoType3NumericValue = value;
-            RecalculateCF_PromoType3NumericValueStringAndError(notifyChanges: true);
-        }
-    }
-
-    // Recalculates only 1 Value/String
-    private void RecalculateCF_PromoType3NumericValueStringAndError(bool notifyChanges = true)
-    {
-        const int scaleOfNumericValueField = 100; // needed because an "int" field lies beneath the UI "decimal" field
-
-        if (EnablePriceDecimals == null)
-        {
-            _cFPromoType3NumericValueString = "[Invalid]";
-            _cfPromoType3ConversionError = "Invalid internal state (ActiveBatchViewModel == null)";
-        }
-        else
-        {
-            // Must use the same condition as the setter, or the stored hundredths would be shown
-            // unscaled.
-            _cFPromoType3NumericValueString = (EnablePriceDecimals.Value && (PromoValueIsPriceForX(SelectedPromoType3) == true)) ? ((decimal?)_cFPromoType3NumericValue / scaleOfNumericValueField).ToString() : _cFPromoType3NumericValue.ToString();
-            _cfPromoType3ConversionError = null;
-        }
-
-        RaisePromoType3ValuesChanged();
-    }
-
-    /// <summary>
-    /// Second value of promo type 3. It is scaled when the selected algorithm takes a price as Y.
-    /// </summary>
-    public string CF_PromoType3NumericValue2String
-    {
-        get
-        {
-            return _cFPromoType3NumericValue2String;
-        }
-
-        set
-        {
-            if (_cFPromoType3NumericValue2String == value)
-                return;
-            _cFPromoType3NumericValue2String = value;
-
-            // Evaluate into the hidden field:
-            int intValue;
-
-            if (EnablePriceDecimals == null)
-            {
-                _cfPromoType3ConversionError2 = "Invalid internal state (ActiveBatchViewModel == null)";
-                _cFPromoType3NumericValue2 = null;
-            }
-            else if (EnablePriceDecimals.Value && (PromoValueIsPriceForY(SelectedPromoType3) == true))
-            {
-                if (!decimal.TryParse(value, out var decimalValue) || decimalValue >= (int.MaxValue + 1m) / 100 || decimalValue <= (int.MinValue - 1m) / 100)
-                {
-                    _cfPromoType3ConversionError2 = "Invalid value - must be a decimal!";
-                    _cFPromoType3NumericValue2 = null;
-                }
-                else
-                {
-                    _cfPromoType3ConversionError2 = null;
-                    _cFPromoType3NumericValue2 = (int)(decimalValue * 100);
-                }
-            }
-            else
-            {
-                if (!int.TryParse(value, out intValue))
-                {
-                    _cfPromoType3ConversionError2 = "Invalid value - must be an integer!";
-                    _cFPromoType3NumericValue2 = null;  // intValue set to 0
-                }
-                else
-                {
-                    _cfPromoType3ConversionError2 = null;
-                    _cFPromoType3NumericValue2 = intValue;
-                }
-            }
-
-            MarkPromoPriceAsDirty();
-            RaisePromoType3ValuesChanged();
-        }
-    }
-
-    public string CF_PromoType3ConversionError2 => _cfPromoType3ConversionError2;
-
-    private string _cfPromoType3ConversionError2;
-
-    public int? CF_PromoType3NumericValue2
-    {
-        get
-        {
-            return _cFPromoType3NumericValue2;
-        }
-
-        set
-        {
-            if (_cFPromoType3NumericValue2 == value)
-                return;
-
-            _cFPromoType3NumericValue2 = value;
-            RecalculateCF_PromoType3NumericValue2StringAndError(notifyChanges: true);
-        }
-    }
-
-    // Recalculates only 1 Value/String
-    private void RecalculateCF_PromoType3NumericValue2StringAndError(bool notifyChanges = true)
-    {
-        const int scaleOfNumericValueField = 100; // needed because an "int" field lies beneath the UI "decimal" field
-
-        if (EnablePriceDecimals == null)
-        {
-            _cFPromoType3NumericValue2String = "[Invalid]";
-            _cfPromoType3ConversionError2 = "Invalid internal state (ActiveBatchViewModel == null)";
-        }
-        else
-        {
-            // Must use the same Y condition as the setter, so that display scaling matches
-            // parsing.
-            _cFPromoType3NumericValue2String = (EnablePriceDecimals.Value && (PromoValueIsPriceForY(SelectedPromoType3) == true)) ? ((decimal?)_cFPromoType3NumericValue2 / scaleOfNumericValueField).ToString() : _cFPromoType3NumericValue2.ToString();
-            _cfPromoType3ConversionError2 = null;
-        }
-
-        RaisePromoType3ValuesChanged();
-    }
-
-    /// <summary>
-    /// Integer-only third value. It has the same round-trip through the numeric property as type
-    /// 2's third value.
-    /// </summary>
-    public string CF_PromoType3NumericValue3String
-    {
-        get
-        {
-            return _cFPromoType3NumericValue3String;
-        }
-
-        set
-        {
-            if (_cFPromoType3NumericValue3String == value)
-                return;
-            _cFPromoType3NumericValue3String = value;
-
-            // Evaluate into the hidden field:
-            if (!int.TryParse(value, out var intValue))
-            {
-                _cfPromoType3ConversionError3 = "Invalid value - must be an integer!";
-                // The error set just above is cleared by the numeric setter, unless the number was
-                // already null.
-                CF_PromoType3NumericValue3 = null;  // intValue set to 0
-            }
-            else
-            {
-                _cfPromoType3ConversionError3 = null;
-                CF_PromoType3NumericValue3 = intValue;
-            }
-
-            MarkPromoPriceAsDirty();
-            RaisePromoType3ValuesChanged();
-        }
-    }
-
-    public string CF_PromoType3ConversionError3 => _cfPromoType3ConversionError3;
-
-    private string _cfPromoType3ConversionError3;
-
-    public int? CF_PromoType3NumericValue3
-    {
-        get
-        {
-            return _cFPromoType3NumericValue3;
-        }
-
-        set
-        {
-            if (_cFPromoType3NumericValue3 == value)
-                return;
-
-            _cFPromoType3NumericValue3 = value;
-            // Writes the canonical text back, which triggers a re-parse through the string setter.
-            CF_PromoType3NumericValue3String = value.ToString();
-            _cfPromoType3ConversionError3 = null;
-
-            RaisePromoType3ValuesChanged();
-        }
-    }
-
-    /// <summary>
-    /// Raises notifications for all nine fields of type 3 and for the computed price, because any
-    /// single edit may change the other values.
-    /// </summary>
-    protected void RaisePromoType3ValuesChanged()
-    {
-        RaisePropertyChangedByName(nameof(CF_PromoType3NumericValue));
-        RaisePropertyChangedByName(nameof(CF_PromoType3NumericValueString));
-        RaisePropertyChangedByName(nameof(CF_PromoType3ConversionError));
-
-        RaisePropertyChangedByName(nameof(CF_PromoType3NumericValue2));
-        RaisePropertyChangedByName(nameof(CF_PromoType3NumericValue2String));
-        RaisePropertyChangedByName(nameof(CF_PromoType3ConversionError2));
-
-        RaisePropertyChangedByName(nameof(CF_PromoType3NumericValue3));
-        RaisePropertyChangedByName(nameof(CF_PromoType3NumericValue3String));
-        RaisePropertyChangedByName(nameof(CF_PromoType3ConversionError3));
-
+        _isDirtyCalculatedPrices = true;
         RaisePropertyChangedByName(nameof(CalculatedPromoPrice));
+        RaisePropertyChangedByName(nameof(PromotedPrice));
+        RaisePropertyChangedByName(nameof(NonPromotedPrice));
+        RaisePropertyChangedByName(nameof(CalculatedPrice));
     }
+    #endregion
 
-    protected void RaisePromoType2ValuesChanged()
-    {
-        RaisePropertyChangedByName(nameof(CF_PromoType2NumericValue));
-        RaisePropertyChangedByName(nameof(CF_PromoType2NumericValueString));
-        RaisePropertyChangedByName(nameof(CF_PromoType2ConversionError));
-
-        RaisePropertyChangedByName(nameof(CF_PromoType2NumericValue2));
-        RaisePropertyChangedByName(nameof(CF_PromoType2NumericValue2String));
-        RaisePropertyChangedByName(nameof(CF_PromoType2ConversionError2));
-
-        RaisePropertyChangedByName(nameof(CF_PromoType2NumericValue3));
-        RaisePropertyChangedByName(nameof(CF_PromoType2NumericValue3String));
-        RaisePropertyChangedByName(nameof(CF_PromoType2ConversionError3));
-
-        RaisePropertyChangedByName(nameof(CalculatedPromoPrice));
-    }
-
-    protected void RaisePromoType1ValuesChanged()
-    {
-        RaisePropertyChangedByName(nameof(CF_PromoType1NumericValue));
-        RaisePropertyChangedByName(nameof(CF_PromoType1NumericValueString));
-        RaisePropertyChangedByName(nameof(CF_PromoType1ConversionError));
-
-        RaisePropertyChangedByName(nameof(CF_PromoType1NumericValue2));
-        RaisePropertyChangedByName(nameof(CF_PromoType1NumericValue2String));
-        RaisePropertyChangedByName(nameof(CF_PromoType1ConversionError2));
-
-        RaisePropertyChangedByName(nameof(CF_PromoType1NumericValue3));
-        RaisePropertyChangedByName(nameof(CF_PromoType1NumericValue3String));
-        RaisePropertyChangedByName(nameof(CF_PromoType1ConversionError3));
-
-        RaisePropertyChangedByName(nameof(CalculatedPromoPrice));
-    }
-
+    #region Facings
     /// <summary>
-    /// False when there is no active batch.
+    /// The facing being added or changed; it joins CollectableFacingViewModels when the task is saved.
     /// </summary>
-    public bool CollectPromoTypeFreeText => this.ActiveBatchViewModel?.CollectPromoTypeFreeText == true;
-
-    public string CF_PromoTypeFreeText
+    public CollectableFacingViewModel CollectableFacingViewModel
     {
-        get
-        {
-            return _cfPromoTypeFreeText;
-        }
-
+        get => _collectableFacingViewModel;
         set
         {
-            if (_cfPromoTypeFreeText == value)
-                return;
-            _cfPromoTypeFreeText = value;
-            RaisePropertyChanged(nameof(CF_PromoTypeFreeText));
+            if (_collectableFacingViewModel == value) return;
+            _collectableFacingViewModel = value;
+            RaisePropertyChanged();
         }
     }
 
-    public string CF_PromoNote
-    {
-        get
-        {
-            return _cfPromoNote;
-        }
+    public ObservableCollection<CollectableFacingViewModel> CollectableFacingViewModels { get; } = new ObservableCollection<CollectableFacingViewModel>();
 
+    public bool IsAddingNewFacingTypeVisible
+    {
+        get => _isAddingNewFacingTypeVisible;
         set
         {
-            if (_cfPromoNote == value)
-                return;
-            _cfPromoNote = value;
-            RaisePropertyChanged(nameof(CF_PromoNote));
-        }
-    }
-
-    public string SkuCategoryL3
-    {
-        get
-        {
-            return _skuCategoryL3;
-        }
-
-        set
-        {
-            if (_skuCategoryL3 == value)
-                return;
-            _skuCategoryL3 = value;
-            RaisePropertyChanged(nameof(SkuCategoryL3));
+            if (_isAddingNewFacingTypeVisible == value) return;
+            _isAddingNewFacingTypeVisible = value;
+            RaisePropertyChanged();
         }
     }
 
     /// <summary>
-    /// Shown only when the batch enables category labels, the level 3 text is not blank, and
-    /// categories are not already shown for an existing item.
+    /// True while the current facing is shown read-only with the change button; false while its
+    /// area and type can be picked.
     /// </summary>
-    public bool ShowL3CategoryInTheDescription => this.ActiveBatchViewModel?.ShowCategoryLabel == true
-        && !string.IsNullOrWhiteSpace(SkuCategoryL3)
-        && ShowCategoriesForExistingItem == false;
-
-    public string L3CategoryId
+    public bool IsChangingOrDeletingFacingVisible
     {
-        get
-        {
-            return _l3CategoryId;
-        }
-
+        get => _isChangingOrDeletingFacingVisible;
         set
         {
-            if (_l3CategoryId == value)
-                return;
-            _l3CategoryId = value;
-            RaisePropertyChanged(nameof(L3CategoryId));
+            if (_isChangingOrDeletingFacingVisible == value) return;
+            _isChangingOrDeletingFacingVisible = value;
+            RaisePropertyChanged();
+            CollectableFacingViewModel?.RaiseReadOnlyStateChanged();
         }
     }
 
-    public string SkuCategoryL2
+    private void FacingVM_DeleteFacingTypeRequested(object sender, EventArgs e)
     {
-        get
-        {
-            return _skuCategoryL2;
-        }
+        var facingToDelete = sender as CollectableFacingViewModel;
+        if (facingToDelete == null) return;
 
-        set
+        RaiseConfirmationDialogRequested(new ConfirmationDialogRequestedEventArgs("Warning", "ConfirmDeletion", result =>
         {
-            if (_skuCategoryL2 == value)
-                return;
-            _skuCategoryL2 = value;
-            RaisePropertyChanged(nameof(SkuCategoryL2));
-        }
+            if (result)
+            {
+                CollectableFacingViewModels.Remove(facingToDelete);
+                if (CollectableFacingViewModel == facingToDelete)
+                {
+                    CollectableFacingViewModel = null;
+                    IsAddingNewFacingTypeVisible = false;
+                }
+                CalculateTotalFacings();
+            }
+            return Task.CompletedTask;
+        }, "Delete", "Cancel"));
     }
-
-    public string SkuCategoryL1
-    {
-        get
-        {
-            return _skuCategoryL1;
-        }
-
-        set
-        {
-            if (_skuCategoryL1 == value)
-                return;
-            _skuCategoryL1 = value;
-            RaisePropertyChanged(nameof(SkuCategoryL1));
-        }
-    }
-
-
 
     /// <summary>
-    /// True for algorithms whose second value is a price. 30 appears in both this list and the X
-    /// list, so both values of that algorithm are scaled.
+    /// Names each value out of its limits, with the limit for a maximum, then focuses the facing values again.
     /// </summary>
-    public bool PromoValueIsPriceForY(PromoTypeViewModel promoTypeViewModel)
+    private void FacingVM_CheckFacingTypeMaximumOrMinimumValuesRequested(object sender, CheckFacingTypeMaximumOrMinimumValuesEventArgs e)
     {
-        if (promoTypeViewModel == null)
-            return false;
+        var isMaximum = e.CheckMinimumOrMaximum == CollectableFacingViewModel.CheckMaximum;
+        var lines = new List<string>();
+        void AddLine(string invalidValue, string invalidKey, int? maximum, string maximumKey)
+        {
+            if (invalidValue == null) return;
+            var line = $"{ActiveBatchViewModel?.GetText(invalidKey)}: {invalidValue}";
+            lines.Add(isMaximum ? $"{line} ({ActiveBatchViewModel?.GetText(maximumKey)}: {maximum})" : line);
+        }
 
-        return promoTypeViewModel.PromoPriceAlgorithmValue == 5
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 15
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 30
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 60
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 20
-            ;
+        AddLine(e.InvalidWidth, "InvalidFacingWidth", e.MaxWidth, "MaxFacingWidth");
+        AddLine(e.InvalidHeight, "InvalidFacingHeight", e.MaxHeight, "MaxFacingHeight");
+        AddLine(e.InvalidDepth, "InvalidFacingDepth", e.MaxDepth, "MaxFacingDepth");
+        AddLine(e.InvalidCountOfFacings, "InvalidCountOfFacings", e.MaxCountOfFacings, "MaxCountOfFacings");
+        AddLine(e.InvalidTotalStock, "InvalidTotalStock", e.MaxTotalStock, "MaxTotalStock");
+
+        RaiseConfirmationDialogRequested(new ConfirmationDialogRequestedEventArgs("Warning", string.Join(Environment.NewLine, lines), result =>
+        {
+            RaiseFacingPropertyFocusRequested(EventArgs.Empty);
+            return Task.CompletedTask;
+        }));
     }
-
-    public bool PromoValueIsPriceForX(PromoTypeViewModel promoTypeViewModel)
-    {
-        if (promoTypeViewModel == null)
-            return false;
-
-        return promoTypeViewModel.PromoPriceAlgorithmValue == 30
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 35
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 50
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 80
-            ;
-    }
-
-
 
     /// <summary>
-    /// The 00 button shows for price fields when decimals are off, or when hiding is not requested.
-    /// A null EnablePriceDecimals counts as off.
+    /// Records the facing's area, index, type and location as visited in this batch, with its
+    /// location picture, so later facings can pick them from the visited lists.
     /// </summary>
-    public bool IsDoubleZeroVisibleForPromoType1X => (!EnablePriceDecimals.GetValueOrDefault(false)
-        || !Hide00ButtonNextToThePriceFields)
-        && PromoValueIsPriceForX(SelectedPromoType1);
+    private void RecalculateVisitedAndNewFacingLocations(CollectableFacingViewModel collectableFacingViewModel)
+    {
+        if (ActiveBatchViewModel == null || collectableFacingViewModel?.SelectedFacingType == null || collectableFacingViewModel.SelectedFacingLocation == null)
+            return;
 
-    public bool IsDoubleZeroVisibleForPromoType1Y => (!EnablePriceDecimals.GetValueOrDefault(false)
-        || !Hide00ButtonNextToThePriceFields)
-        && PromoValueIsPriceForY(SelectedPromoType1);
+        var areaName = collectableFacingViewModel.SelectedAreaName ?? AreaNameViewModel.Empty;
+        var areaIndex = collectableFacingViewModel.SelectedAreaIndex ?? AreaIndexViewModel.Empty;
+        FacingEx.AddToVisitedLocationDictionary(ActiveBatchViewModel.VisitedFacingLocations, areaName, areaIndex,
+            collectableFacingViewModel.SelectedFacingType, collectableFacingViewModel.SelectedFacingLocation);
+        FacingEx.AddToFacingLocationInformationDictionary(ActiveBatchViewModel.FacingLocationInformationDictionary, areaName, areaIndex,
+            collectableFacingViewModel.SelectedFacingType, collectableFacingViewModel.SelectedFacingLocation,
+            collectableFacingViewModel.CF_LocationMandatoryImageFileName, true);
+    }
+    #endregion
+
+    #region Categories
+    public List<CategoryL2ViewModel> FilteredCategoryL2ViewModels { get; set; }
+
+    public List<CategoryL3ViewModel> FilteredCategoryL3ViewModels { get; set; }
+    #endregion
+
+    #region Next EAN
+    public event EventHandler<EanSuffixRecognizedEventArgs> EanSuffixRecognized;
+
+    protected virtual void RaiseEanSuffixRecognized(EanSuffixRecognizedEventArgs e) => EanSuffixRecognized?.Invoke(this, e);
 
     /// <summary>
-    /// The third value is never a price, so there is never a 00 button for it.
+    /// The batch's developer mode: it shows the button that types the next EAN by hand.
     /// </summary>
-    public bool IsDoubleZeroVisibleForPromoType1Z => false;
+    public bool IsDevMode => ActiveBatchViewModel?.DevButtonIsVisible == true;
 
-    public PromoTypeViewModel SelectedPromoType1
+    /// <summary>
+    /// The EAN scanned or typed in the next-EAN panel of the task page.
+    /// </summary>
+    public string NextEan
     {
-        get
-        {
-            return _selectedPromoType1;
-        }
-
-        // Reset values and command state first, so the notifications below see the new selection.
+        get => _nextEan;
         set
         {
-            if (_selectedPromoType1 == value)
-                return;
-            _selectedPromoType1 = value;
-
-            SelectedPromoType1_RecalculateDependencies();
-
-            RaisePropertyChanged(nameof(SelectedPromoType1));
-            RaisePropertyChangedByName(nameof(IsPromoType1NumericValueVisible));
-            RaisePropertyChangedByName(nameof(IsPromoType1NumericValueVisible2));
-            RaisePropertyChangedByName(nameof(IsPromoType1NumericValueVisible3));
-            RaisePropertyChangedByName(nameof(IsDoubleZeroVisibleForPromoType1X));
-            RaisePropertyChangedByName(nameof(IsDoubleZeroVisibleForPromoType1Y));
-            RaisePropertyChangedByName(nameof(IsDoubleZeroVisibleForPromoType1Z));
-            RaisePropertyChangedByName(nameof(CalculatedPromoPrice));
-            RaisePropertyChangedByName(nameof(IsCollectPromoType1ValidityVisible));
+            if (_nextEan == value) return;
+            _nextEan = value;
+            RaisePropertyChanged();
         }
     }
 
-    private void SelectedPromoType1_RecalculateDependencies()
+    public bool NextEanAutoValidationEnabled
     {
-        // Clears promo type 1 values through the numeric setters, which rebuild strings in the
-        // scale of the new selection. A value that is already null is skipped by the setter's
-        // early return.
-        CF_PromoType1Id = _selectedPromoType1?.ServerId;
-
-        // No server id means no real promo type, so all three values are dropped.
-        if (_selectedPromoType1?.ServerId == null)
-        {
-            CF_PromoType1NumericValue = null;
-            CF_PromoType1NumericValue2 = null;
-            CF_PromoType1NumericValue3 = null;
-        }
-        if (_selectedPromoType1?.RequiresNumericField != true)
-        {
-            CF_PromoType1NumericValue = null;
-        }
-        if (_selectedPromoType1?.RequiresNumericField2 != true)
-        {
-            CF_PromoType1NumericValue2 = null;
-        }
-        if (_selectedPromoType1?.RequiresNumericField3 != true)
-            CF_PromoType1NumericValue3 = null;
-
-        ((CommandBase)AddPromoTypeCommand).RaiseCanExecuteChanged(this);
-        ((CommandBase)RemovePromoTypeCommand).RaiseCanExecuteChanged(this);
-    }
-
-    public bool IsDoubleZeroVisibleForPromoType2X => (!EnablePriceDecimals.GetValueOrDefault(false)
-        || !Hide00ButtonNextToThePriceFields)
-        && PromoValueIsPriceForX(SelectedPromoType2);
-
-    public bool IsDoubleZeroVisibleForPromoType2Y => (!EnablePriceDecimals.GetValueOrDefault(false)
-        || !Hide00ButtonNextToThePriceFields)
-        && PromoValueIsPriceForY(SelectedPromoType2);
-
-    public bool IsDoubleZeroVisibleForPromoType2Z => false;
-
-    public PromoTypeViewModel SelectedPromoType2
-    {
-        get
-        {
-            return _selectedPromoType2;
-        }
-
+        get => _nextEanAutoValidationEnabled;
         set
         {
-            if (_selectedPromoType2 == value)
-                return;
-            _selectedPromoType2 = value;
-
-            SelectedPromoType2_RecalculateDependencies();
-
-            RaisePropertyChanged(nameof(SelectedPromoType2));
-            RaisePropertyChangedByName(nameof(IsPromoType2NumericValueVisible));
-            RaisePropertyChangedByName(nameof(IsPromoType2NumericValueVisible2));
-            RaisePropertyChangedByName(nameof(IsPromoType2NumericValueVisible3));
-            RaisePropertyChangedByName(nameof(IsDoubleZeroVisibleForPromoType2X));
-            RaisePropertyChangedByName(nameof(IsDoubleZeroVisibleForPromoType2Y));
-            RaisePropertyChangedByName(nameof(IsDoubleZeroVisibleForPromoType2Z));
-            RaisePropertyChangedByName(nameof(CalculatedPromoPrice));
-            RaisePropertyChangedByName(nameof(IsCollectPromoType2ValidityVisible));
+            if (_nextEanAutoValidationEnabled == value) return;
+            _nextEanAutoValidationEnabled = value;
+            RaisePropertyChanged();
+            RaisePropertyChangedByName(nameof(NextEanButtonIsVisible));
         }
     }
 
     /// <summary>
-    /// Type 2 clears the values through the string setters instead. Null text fails parsing, so
-    /// each cleared field that changed gets an "integer" error and a null number.
+    /// Shown in the next-EAN panel when the entered EAN is not valid.
     /// </summary>
-    private void SelectedPromoType2_RecalculateDependencies()
+    public string WarningMessageForInvalidEanOrNotExistedItem
     {
-        CF_PromoType2Id = _selectedPromoType2?.ServerId;
-
-        if (_selectedPromoType2?.ServerId == null)
+        get => _warningMessageForInvalidEanOrNotExistedItem;
+        private set
         {
-            CF_PromoType2NumericValueString = null;
-            CF_PromoType2NumericValue2String = null;
-            CF_PromoType2NumericValue3String = null;
-        }
-        if (_selectedPromoType2?.RequiresNumericField != true)
-        {
-            CF_PromoType2NumericValueString = null;
-        }
-        if (_selectedPromoType2?.RequiresNumericField2 != true)
-        {
-            CF_PromoType2NumericValue2String = null;
-        }
-        if (_selectedPromoType2?.RequiresNumericField3 != true)
-        {
-            CF_PromoType2NumericValue3String = null;
-        }
-
-        ((CommandBase)AddPromoTypeCommand).RaiseCanExecuteChanged(this);
-        ((CommandBase)RemovePromoTypeCommand).RaiseCanExecuteChanged(this);
-    }
-
-    public bool IsPromoType2Visible
-    {
-        get
-        {
-            return _IsPromoType2Visible;
-        }
-
-        set
-        {
-            if (_IsPromoType2Visible == value)
-                return;
-            _IsPromoType2Visible = value;
-            RaisePropertyChanged(nameof(IsPromoType2Visible));
+            if (_warningMessageForInvalidEanOrNotExistedItem == value) return;
+            _warningMessageForInvalidEanOrNotExistedItem = value;
+            RaisePropertyChanged();
         }
     }
 
-    public bool IsDoubleZeroVisibleForPromoType3X => (!EnablePriceDecimals.GetValueOrDefault(false)
-        || !Hide00ButtonNextToThePriceFields)
-        && PromoValueIsPriceForX(SelectedPromoType3);
-
-    public bool IsDoubleZeroVisibleForPromoType3Y => (!EnablePriceDecimals.GetValueOrDefault(false)
-        || !Hide00ButtonNextToThePriceFields)
-        && PromoValueIsPriceForY(SelectedPromoType3);
-
-    public bool IsDoubleZeroVisibleForPromoType3Z => false;
-
-    public PromoTypeViewModel SelectedPromoType3
+    public void ClearWarningMessageForInvalidEanOrNotExistedItem()
     {
-        get
-        {
-            return _selectedPromoType3;
-        }
-
-        set
-        {
-            if (_selectedPromoType3 == value)
-                return;
-            _selectedPromoType3 = value;
-
-            SelectedPromoType3_RecalculateDependencies();
-
-            RaisePropertyChanged(nameof(SelectedPromoType3));
-            RaisePropertyChangedByName(nameof(IsPromoType3NumericValueVisible));
-            RaisePropertyChangedByName(nameof(IsPromoType3NumericValueVisible2));
-            RaisePropertyChangedByName(nameof(IsPromoType3NumericValueVisible3));
-            RaisePropertyChangedByName(nameof(IsDoubleZeroVisibleForPromoType3X));
-            RaisePropertyChangedByName(nameof(IsDoubleZeroVisibleForPromoType3Y));
-            RaisePropertyChangedByName(nameof(IsDoubleZeroVisibleForPromoType3Z));
-            RaisePropertyChangedByName(nameof(CalculatedPromoPrice));
-            RaisePropertyChangedByName(nameof(IsCollectPromoType3ValidityVisible));
-        }
+        WarningMessageForInvalidEanOrNotExistedItem = null;
     }
 
-    private void SelectedPromoType3_RecalculateDependencies()
+    /// <summary>
+    /// A valid EAN is announced with EanSuffixRecognized, and the page saves this task and opens the
+    /// task of that EAN (a new free item when the batch has none); an invalid one shows the warning.
+    /// </summary>
+    public Task ValidateAndOpenNewTaskIfValidOrExistingEANDetectedIfEANStaysTheSame(string nextEan)
     {
-        // Like type 1, this clears the values through the numeric setters, so no parse errors are
-        // raised.
-        CF_PromoType3Id = _selectedPromoType3?.ServerId;
+        ClearWarningMessageForInvalidEanOrNotExistedItem();
+        var ean = nextEan?.Trim();
+        if (string.IsNullOrEmpty(ean))
+            return Task.CompletedTask;
 
-        if (_selectedPromoType3?.ServerId == null)
+        if (!XAppsServiceLocator.Resolve<IEanUtilities>().IsValidEanOrGtin(ean))
         {
-            CF_PromoType3NumericValue = null;
-            CF_PromoType3NumericValue2 = null;
-            CF_PromoType3NumericValue3 = null;
+            WarningMessageForInvalidEanOrNotExistedItem = ActiveBatchViewModel?.GetText("InvalidEanMessage");
+            return Task.CompletedTask;
         }
-        if (_selectedPromoType3?.RequiresNumericField != true)
-        {
-            CF_PromoType3NumericValue = null;
-        }
-        if (_selectedPromoType3?.RequiresNumericField2 != true)
-        {
-            CF_PromoType3NumericValue2 = null;
-        }
-        if (_selectedPromoType3?.RequiresNumericField3 != true)
-            CF_PromoType3NumericValue3 = null;
 
-        ((CommandBase)AddPromoTypeCommand).RaiseCanExecuteChanged(this);
-        ((CommandBase)RemovePromoTypeCommand).RaiseCanExecuteChanged(this);
+        RaiseEanSuffixRecognized(new EanSuffixRecognizedEventArgs(ean));
+        return Task.CompletedTask;
     }
+    #endregion
 
-    public bool IsPromoType3Visible
+    #region One save run
+    // State of the save run started by ClearInvalidDataAndRaiseConfirmationDialogsAndAskForMandatoryPicture;
+    // the CheckAndConfirm_ stages and the dialog callbacks read and update it.
+    private bool moveNext;
+    private string nextEan;
+    private Stopwatch sw;
+    private bool wereAllDialogsCompleted = true;
+    private bool takeMandatoryPicture;
+    private ConfirmationDialogRequestedEventArgs confirmationDialogRequestedEventArgs;
+    private bool priceViaScannerConfirmed;
+    private readonly DialogState _dialogState;
+
+    /// <summary>
+    /// Handlers of the save-run dialogs; the run state they update is the task view model's.
+    /// </summary>
+    private sealed partial class DialogState
     {
-        get
+        private readonly TaskViewModel ayx;
+
+        internal DialogState(TaskViewModel taskViewModel)
         {
-            return _isPromoType3Visible;
+            ayx = taskViewModel;
         }
 
-        set
+        private bool wereAllDialogsCompleted
         {
-            if (_isPromoType3Visible == value)
-                return;
-            _isPromoType3Visible = value;
-            RaisePropertyChanged(nameof(IsPromoType3Visible));
+            get => ayx.wereAllDialogsCompleted;
+            set => ayx.wereAllDialogsCompleted = value;
+        }
+
+        private bool takeMandatoryPicture
+        {
+            get => ayx.takeMandatoryPicture;
+            set => ayx.takeMandatoryPicture = value;
         }
     }
 
     /// <summary>
-    /// Throws NullReferenceException if there is no active batch, unlike the null-tolerant checks
-    /// above.
+    /// For dialogs that only report a problem: the answer is recorded and the run stops, so the
+    /// auditor corrects the task and saves again.
     /// </summary>
-    public bool IsMinCalculatedPriceVisible => this.ActiveBatchViewModel.IsMinCalculatedPriceVisible;
-    public bool IsPromoType1NumericValueVisible => SelectedPromoType1?.RequiresNumericField == true;
+    private Task OkButtonAction(bool result)
+    {
+        wereAllDialogsCompleted &= result;
+        return Task.CompletedTask;
+    }
 
-    public bool IsPromoType1NumericValueVisible2 => SelectedPromoType1?.RequiresNumericField2 == true;
+    /// <summary>
+    /// For the questions whose yes lets the task be saved as it is: yes continues with the next check.
+    /// </summary>
+    private Func<bool, Task> OkButtonWithConfirmationAction(Func<Task> continueWithNextCheck)
+    {
+        return async result =>
+        {
+            wereAllDialogsCompleted &= result;
+            if (result)
+            {
+                await continueWithNextCheck();
+            }
+        };
+    }
 
-    public bool IsPromoType1NumericValueVisible3 => SelectedPromoType1?.RequiresNumericField3 == true;
+    async Task betweenDialogsAction_PromotedAndNonPromotedCalculatedPriceLowerCheck(bool result)
+    {
+        wereAllDialogsCompleted = wereAllDialogsCompleted && result;
+        takeMandatoryPicture |= result && CheckIfPromotedOrNonPromotedPriceIsLowerThanCalculatedPrice().takePicture;
+        if (result)
+        {
+            await CheckAndConfirm_PromotedAndNonPromotedBiggerThanZeroCheckStage();
+        }
+        else
+        {
+            RaisePriceFocusRequested();
+        }
+    }
 
-    public bool IsPromoType2NumericValueVisible => SelectedPromoType2?.RequiresNumericField == true;
+    async Task betweenDialogsAction_PromotedAndNonPromotedBiggerThanZeroCheck(bool result)
+    {
+        wereAllDialogsCompleted = wereAllDialogsCompleted && result;
+        takeMandatoryPicture |= result && CheckIfPromotedOrNonPromotedPriceIsInRangeOfMinMaxPrice().takePicture;
+        if (result)
+        {
+            await CheckAndConfirm_PromotedAndNonPromotedPricesDifferenceStandardDialogStage();
+        }
+        else
+        {
+            RaisePriceFocusRequested();
+        }
+    }
+
+    async Task betweenDialogsAction_FacingValuesBiggerThanMaximumCheck(bool result)
+    {
+        wereAllDialogsCompleted = wereAllDialogsCompleted && result;
+        takeMandatoryPicture |= result && CheckIfFacingValuesAreBiggerThanMaximumValues().takePicture;
+        if (result)
+        {
+            await CheckAndConfirm_EmptyFacingTypesCheckStage();
+        }
+        else
+        {
+            RaiseFacingPropertyFocusRequested(EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// Asks the page for the picture a confirmed price per unit needs, unless one is taken already;
+    /// with the picture the checks go on with the price difference, without one the save ends.
+    /// </summary>
+    private async Task RequestCapturingOfThePicture()
+    {
+        if (!string.IsNullOrWhiteSpace(MandatoryPhotoFilePath))
+        {
+            await GetContinueWithOtherValidationAboutPriceDifferenceAgainstStatedOldPrice();
+            return;
+        }
+
+        RaiseTakeMandatoryPictureRequested(new TakeMandatoryPictureRequestedEventArgs(async unableToTakePicture =>
+        {
+            if (unableToTakePicture)
+            {
+                CancelSaveRequestedEventArgs();
+                return;
+            }
+
+            await GetContinueWithOtherValidationAboutPriceDifferenceAgainstStatedOldPrice();
+        }));
+    }
+
+    /// <summary>
+    /// Ends the save run: nothing left in it may complete the task.
+    /// </summary>
+    private void CancelSaveRequestedEventArgs()
+    {
+        wereAllDialogsCompleted = false;
+    }
+
+    /// <summary>
+    /// Callback of a location picture asked for during saving: with the picture the location checks
+    /// run again and saving goes on; without one the save ends.
+    /// </summary>
+    private async void SpecialLogicFor_ForcedPictureRequest_OfMandatoryTypeOrLocation(bool unableToTakePicture)
+    {
+        if (unableToTakePicture)
+        {
+            CancelSaveRequestedEventArgs();
+            return;
+        }
+
+        await CheckAndConfirm_TakeMandatoryPictureForEditedLocationsStage();
+    }
+    #endregion
 }
