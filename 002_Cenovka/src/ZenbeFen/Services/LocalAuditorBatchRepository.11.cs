@@ -1,7 +1,0 @@
-using System;
-
-namespace ZenbeFen.Services;
-
-public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository, IDisposable
-{
-}
