@@ -235,8 +235,8 @@ namespace Cenovka.ViewModels
                     // The format takes two arguments when promoted prices are ignored
                     // (non-promoted, calculated) and three otherwise (promoted, non-promoted,
                     // calculated); the text resources must match these placeholder counts.
-                    string textFormat1 = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ConfirmLowNonPromotedPrice") : ActiveBatchViewModel.GetText("ConfirmLowPromotedOrNonPromotedPrice");
-                    messageText = IgnoreActionForPromotedPrice ? string.Format(textFormat1, NonPromotedPrice, CalculatedPrice) : string.Format(textFormat1, PromotedPrice, NonPromotedPrice, CalculatedPrice);
+                    string confirmationFormat = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ConfirmLowNonPromotedPrice") : ActiveBatchViewModel.GetText("ConfirmLowPromotedOrNonPromotedPrice");
+                    messageText = IgnoreActionForPromotedPrice ? string.Format(confirmationFormat, NonPromotedPrice, CalculatedPrice) : string.Format(confirmationFormat, PromotedPrice, NonPromotedPrice, CalculatedPrice);
                     cancelText = "Cancel";
                     okText = "Ok";
                     takePicture = false;
@@ -245,8 +245,8 @@ namespace Cenovka.ViewModels
                 // This variant also sets takePicture so the caller opens the camera after the user
                 // confirms.
                 case ConfirmationAction.ConfirmationAndPicture:
-                    string format2 = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ConfirmLowNonPromotedPriceAndTakePicture") : ActiveBatchViewModel.GetText("ConfirmLowPromotedOrNonPromotedPriceAndTakePicture");
-                    messageText = IgnoreActionForPromotedPrice ? string.Format(format2, NonPromotedPrice, CalculatedPrice) : string.Format(format2, PromotedPrice, NonPromotedPrice, CalculatedPrice);
+                    string confirmationAndPictureFormat = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ConfirmLowNonPromotedPriceAndTakePicture") : ActiveBatchViewModel.GetText("ConfirmLowPromotedOrNonPromotedPriceAndTakePicture");
+                    messageText = IgnoreActionForPromotedPrice ? string.Format(confirmationAndPictureFormat, NonPromotedPrice, CalculatedPrice) : string.Format(confirmationAndPictureFormat, PromotedPrice, NonPromotedPrice, CalculatedPrice);
                     takePicture = true;
                     cancelText = "Cancel";
                     okText = "Ok";
@@ -255,8 +255,8 @@ namespace Cenovka.ViewModels
                 // NotAllowToSave shows a single button via cancelText and asks the user to change
                 // the values.
                 case ConfirmationAction.NotAllowToSave:
-                    string format3 = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ChangeValuesNonPromoted") : ActiveBatchViewModel.GetText("ChangeValuesPromotedOrNonPromoted");
-                    messageText = IgnoreActionForPromotedPrice ? string.Format(format3, NonPromotedPrice, CalculatedPrice) : string.Format(format3, PromotedPrice, NonPromotedPrice, CalculatedPrice);
+                    string changeValuesFormat = IgnoreActionForPromotedPrice ? ActiveBatchViewModel.GetText("ChangeValuesNonPromoted") : ActiveBatchViewModel.GetText("ChangeValuesPromotedOrNonPromoted");
+                    messageText = IgnoreActionForPromotedPrice ? string.Format(changeValuesFormat, NonPromotedPrice, CalculatedPrice) : string.Format(changeValuesFormat, PromotedPrice, NonPromotedPrice, CalculatedPrice);
                     cancelText = "Ok";
                     okText = null;
                     takePicture = false;
@@ -377,10 +377,9 @@ namespace Cenovka.ViewModels
                                 textToShow = ActiveBatchViewModel.GetText("ConfirmBigTotalStockValue");
                     }
 
-                    string format1 = textToShow;
                     // All five maxima are passed on every format, so each text resource may use
                     // any of the placeholders 0 to 4.
-                    messageText = string.Format(format1, ActiveBatchViewModel.MaximumFacingWidth, ActiveBatchViewModel.MaximumFacingHeight, ActiveBatchViewModel.MaximumFacingDepth, ActiveBatchViewModel.MaximumCountOfFacings, ActiveBatchViewModel.MaximumTotalStock);
+                    messageText = string.Format(textToShow, ActiveBatchViewModel.MaximumFacingWidth, ActiveBatchViewModel.MaximumFacingHeight, ActiveBatchViewModel.MaximumFacingDepth, ActiveBatchViewModel.MaximumCountOfFacings, ActiveBatchViewModel.MaximumTotalStock);
                     cancelText = "Cancel";
                     okText = "Ok";
                     takePicture = false;
@@ -402,8 +401,7 @@ namespace Cenovka.ViewModels
                         textToShow = ActiveBatchViewModel.GetText("ConfirmBigTotalStockValueAndTakePicture");
                     }
 
-                    string format2 = textToShow;
-                    messageText = string.Format(format2, ActiveBatchViewModel.MaximumFacingWidth, ActiveBatchViewModel.MaximumFacingHeight, ActiveBatchViewModel.MaximumFacingDepth, ActiveBatchViewModel.MaximumCountOfFacings, ActiveBatchViewModel.MaximumTotalStock);
+                    messageText = string.Format(textToShow, ActiveBatchViewModel.MaximumFacingWidth, ActiveBatchViewModel.MaximumFacingHeight, ActiveBatchViewModel.MaximumFacingDepth, ActiveBatchViewModel.MaximumCountOfFacings, ActiveBatchViewModel.MaximumTotalStock);
                     takePicture = true;
                     cancelText = "Cancel";
                     okText = "Ok";
@@ -424,8 +422,7 @@ namespace Cenovka.ViewModels
                         textToShow = ActiveBatchViewModel.GetText("ChangeTotalStockValue");
                     }
 
-                    string format3 = textToShow;
-                    messageText = string.Format(format3, ActiveBatchViewModel.MaximumFacingWidth, ActiveBatchViewModel.MaximumFacingHeight, ActiveBatchViewModel.MaximumFacingDepth, ActiveBatchViewModel.MaximumCountOfFacings, ActiveBatchViewModel.MaximumTotalStock);
+                    messageText = string.Format(textToShow, ActiveBatchViewModel.MaximumFacingWidth, ActiveBatchViewModel.MaximumFacingHeight, ActiveBatchViewModel.MaximumFacingDepth, ActiveBatchViewModel.MaximumCountOfFacings, ActiveBatchViewModel.MaximumTotalStock);
                     cancelText = "Ok";
                     okText = null;
                     takePicture = false;

@@ -20,7 +20,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ayx.CheckIfFacingIsExistAsync();
+         await _taskViewModel.CheckIfFacingIsExistAsync();
      }
  }
  
@@ -29,7 +29,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ayx.CheckIfFacingIsExistAsync();
+         await _taskViewModel.CheckIfFacingIsExistAsync();
      }
  }
  
@@ -38,7 +38,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ayx.CheckAndConfirm_RequireAtLeastOnePictureForNewItem();
+         await _taskViewModel.CheckAndConfirm_RequireAtLeastOnePictureForNewItem();
      }
  }
  
@@ -47,7 +47,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ayx.DoShowingAlertAboutPriceDifferenceAgainstStatedOldPrice();
+         await _taskViewModel.DoShowingAlertAboutPriceDifferenceAgainstStatedOldPrice();
      }
  }
  
@@ -58,10 +58,10 @@
  internal Task RequireAllCategoriesConfirmed_Completed(bool result)
  {
      wereAllDialogsCompleted &= result;
-     ayx.IsRequireAllCategoriesConfirmed = result;
+     _taskViewModel.IsRequireAllCategoriesConfirmed = result;
      
-     ayx.SelectedCategoryL1 = null;
-     ayx.SelectedCategoryL2 = null;
+     _taskViewModel.SelectedCategoryL1 = null;
+     _taskViewModel.SelectedCategoryL2 = null;
      return Task.FromResult(0);
  }
  
@@ -70,7 +70,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ayx.CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
+         await _taskViewModel.CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
      }
  }
  
@@ -79,7 +79,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ayx.CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
+         await _taskViewModel.CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
      }
  }
  
@@ -88,7 +88,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ayx.CheckAndConfirm_TakeMandatoryPictureForEditedLocationsStage();
+         await _taskViewModel.CheckAndConfirm_TakeMandatoryPictureForEditedLocationsStage();
      }
  }
  
@@ -97,7 +97,7 @@
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ayx.GoToSaving();
+         await _taskViewModel.GoToSaving();
      }
  }
  
@@ -128,7 +128,7 @@
          return;
      }
  
-     await ayx.RequestCapturingOfThePicture();
+     await _taskViewModel.RequestCapturingOfThePicture();
  }
  
  internal async void RequirePictureForSubstitute_Forced(bool unableToTakePictureAndConfirmed)
@@ -138,7 +138,7 @@
          return;
      }
  
-     await ayx.RequestCapturingOfThePicture();
+     await _taskViewModel.RequestCapturingOfThePicture();
  }
  
  internal async void RequirePictureForMissingBarcodes_Forced(bool unableToTakePictureAndConfirmed)
@@ -148,20 +148,20 @@
          return;
      }
  
-     await ayx.RequestCapturingOfThePicture();
+     await _taskViewModel.RequestCapturingOfThePicture();
  }
  
  internal async Task ActualBiggerThanRegularPrice_Completed(bool result)
  {
-     ayx.IsActualBiggerThanRegularPriceConfirmed = result;
+     _taskViewModel.IsActualBiggerThanRegularPriceConfirmed = result;
      wereAllDialogsCompleted &= result;
      if (result)
      {
-         await ayx.CheckIfFacingIsExistAsync();
+         await _taskViewModel.CheckIfFacingIsExistAsync();
      }
      else
      {
-         ayx.RaisePriceFocusRequested();
+         _taskViewModel.RaisePriceFocusRequested();
      }
  }
  
@@ -172,30 +172,30 @@
  /// </summary>
  internal async Task PriceDifference_Completed(bool result)
  {
-     ayx.IsPriceDifferenceConfirmed = result;
+     _taskViewModel.IsPriceDifferenceConfirmed = result;
      wereAllDialogsCompleted &= result;
-     takeMandatoryPicture |= result && !(ayx.ActiveBatchViewModel?.RequireOnlyConfirmationForPriceDifference ?? false);
+     takeMandatoryPicture |= result && !(_taskViewModel.ActiveBatchViewModel?.RequireOnlyConfirmationForPriceDifference ?? false);
      if (result)
      {
-         await ayx.GetContinueWithOtherValidationAfterPriceDifferenceIsWithinLimitOrConfirmed();
+         await _taskViewModel.GetContinueWithOtherValidationAfterPriceDifferenceIsWithinLimitOrConfirmed();
      }
      else
      {
          // On decline, focus goes back to the price field so the value can be corrected.
-         ayx.RaisePriceFocusRequested();
+         _taskViewModel.RaisePriceFocusRequested();
      }
  }
  
  internal async Task Substitute_Completed(bool result)
  {
-     ayx.CF_IsSubstitute = result;
+     _taskViewModel.CF_IsSubstitute = result;
      wereAllDialogsCompleted &= result;
      // Unlike the difference dialogs, a missing batch here means no picture is required, because
      // the batch flag must be true.
-     takeMandatoryPicture |= result && (ayx.ActiveBatchViewModel?.RequirePictureForSubstitute ?? false);
+     takeMandatoryPicture |= result && (_taskViewModel.ActiveBatchViewModel?.RequirePictureForSubstitute ?? false);
      if (result)
      {
-         await ayx.CheckAndConfirm_RequireAtLeastOnePictureForNewItem();
+         await _taskViewModel.CheckAndConfirm_RequireAtLeastOnePictureForNewItem();
      }
  }
  
@@ -203,49 +203,49 @@
  {
      // A missing price is recorded in the same IsPriceDifferenceConfirmed flag as a price
      // difference, so the later of the two answers wins.
-     ayx.IsPriceDifferenceConfirmed = result;
+     _taskViewModel.IsPriceDifferenceConfirmed = result;
      wereAllDialogsCompleted &= result;
-     takeMandatoryPicture |= result && (ayx.ActiveBatchViewModel?.RequirePictureForMissingPrice ?? false);
+     takeMandatoryPicture |= result && (_taskViewModel.ActiveBatchViewModel?.RequirePictureForMissingPrice ?? false);
      if (result)
      {
-         await ayx.CheckAndConfirm_IsVolumeDifferentAndPictureIsMandatory();
+         await _taskViewModel.CheckAndConfirm_IsVolumeDifferentAndPictureIsMandatory();
      }
      else
      {
-         ayx.RaisePriceFocusRequested();
+         _taskViewModel.RaisePriceFocusRequested();
      }
  }
  
  internal async Task VolumeDifference_Completed(bool result)
  {
-     ayx.IsVolumeDifferenceConfirmed = result;
+     _taskViewModel.IsVolumeDifferenceConfirmed = result;
      wereAllDialogsCompleted &= result;
      // This follows the same rule as the price difference, including requiring a picture when
      // there is no active batch.
-     takeMandatoryPicture |= result && !(ayx.ActiveBatchViewModel?.RequireOnlyConfirmationForVolumeDifference ?? false);
+     takeMandatoryPicture |= result && !(_taskViewModel.ActiveBatchViewModel?.RequireOnlyConfirmationForVolumeDifference ?? false);
      if (result)
      {
-         await ayx.CheckAndConfirm_IsVolumeMissingAndPictureIsMandatory();
+         await _taskViewModel.CheckAndConfirm_IsVolumeMissingAndPictureIsMandatory();
      }
      else
      {
-         ayx.RaiseVolumeFocusRequested();
+         _taskViewModel.RaiseVolumeFocusRequested();
      }
  }
  
  internal async Task MissingVolume_Completed(bool result)
  {
      // A missing volume shares IsVolumeDifferenceConfirmed with the volume difference dialog.
-     ayx.IsVolumeDifferenceConfirmed = result;
+     _taskViewModel.IsVolumeDifferenceConfirmed = result;
      wereAllDialogsCompleted &= result;
-     takeMandatoryPicture |= result && (ayx.ActiveBatchViewModel?.RequirePictureForMissingVolume ?? false);
+     takeMandatoryPicture |= result && (_taskViewModel.ActiveBatchViewModel?.RequirePictureForMissingVolume ?? false);
      if (result)
      {
-         await ayx.CheckAndConfirm_IfDifferentFacingsAreCollected();
+         await _taskViewModel.CheckAndConfirm_IfDifferentFacingsAreCollected();
      }
      else
      {
-         ayx.RaiseVolumeFocusRequested();
+         _taskViewModel.RaiseVolumeFocusRequested();
      }
  }
  
@@ -255,12 +255,12 @@
  /// </summary>
  internal async Task NewItemPicture_Completed(bool result)
  {
-     ayx.IsRequireAtLeastOnePictureForNewItemConfirmed = result;
+     _taskViewModel.IsRequireAtLeastOnePictureForNewItemConfirmed = result;
      wereAllDialogsCompleted &= result;
-     takeMandatoryPicture |= result && (ayx.ActiveBatchViewModel?.RequireAtLeastOnePictureForNewItem ?? false);
+     takeMandatoryPicture |= result && (_taskViewModel.ActiveBatchViewModel?.RequireAtLeastOnePictureForNewItem ?? false);
      if (result)
      {
-         await ayx.CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
+         await _taskViewModel.CheckAndConfirm_PromoValuesForRequiredFacingsAreNotEmpty();
      }
  }
          }

@@ -151,7 +151,7 @@ namespace Cenovka.ViewModels
                     }
                     else
                     {
-                        CancelSaveRequestedEventArgs();
+                        CancelSaveRun();
                     }
                 }, "TakeOneImage", "CanTakeMoreImages");
                 RaiseConfirmationDialogRequested(confirmationDialogRequestedEventArgs);
@@ -308,7 +308,7 @@ namespace Cenovka.ViewModels
                     }
                     else
                     {
-                        CancelSaveRequestedEventArgs();
+                        CancelSaveRun();
                     }
                 }));
             }

@@ -11,50 +11,46 @@ public partial class TaskViewModel
 	private void RecalculatePrices()
 	{
 		var priceMultiplier = 100;
-		// The slots are crossed on purpose: SelectedPromoType2 pairs with the PromoType2 values
-		// and goes in the second argument, SelectedPromoType1 pairs with PromoType1 and goes
-		// first, so keep each selection, its values and its argument position together when
-		// renaming.
-		var promoType1PriceAlgorithmNumericValue = SelectedPromoType2?.PromoPriceAlgorithmValue;
-		var promoType2PriceAlgorithmNumericValue = SelectedPromoType3?.PromoPriceAlgorithmValue;
-		var promoType3PriceAlgorithmNumericValue = SelectedPromoType1?.PromoPriceAlgorithmValue;
+		var promoType2AlgorithmValue = SelectedPromoType2?.PromoPriceAlgorithmValue;
+		var promoType3AlgorithmValue = SelectedPromoType3?.PromoPriceAlgorithmValue;
+		var promoType1AlgorithmValue = SelectedPromoType1?.PromoPriceAlgorithmValue;
 
 		// Each promo slot stays null unless its algorithm value is present and nonzero; zero is
 		// treated as "no algorithm" and the slot is skipped entirely.
-		PromoTypeValues? nullablePromoTypeValues3 = new();
-		if (promoType3PriceAlgorithmNumericValue.HasValue && promoType3PriceAlgorithmNumericValue.Value != 0)
+		PromoTypeValues? promoType1Values = new();
+		if (promoType1AlgorithmValue.HasValue && promoType1AlgorithmValue.Value != (int)PromoPriceAlgorithm.None)
 		{
-			nullablePromoTypeValues3.PromoPriceAlgorithm = (PromoPriceAlgorithm)promoType3PriceAlgorithmNumericValue.Value;
-			nullablePromoTypeValues3.X = (decimal?)CF_PromoType1NumericValue;
-			nullablePromoTypeValues3.Y = (decimal?)CF_PromoType1NumericValue2;
+			promoType1Values.PromoPriceAlgorithm = (PromoPriceAlgorithm)promoType1AlgorithmValue.Value;
+			promoType1Values.X = (decimal?)CF_PromoType1NumericValue;
+			promoType1Values.Y = (decimal?)CF_PromoType1NumericValue2;
 		}
 		else
 		{
-			nullablePromoTypeValues3 = null;
+			promoType1Values = null;
 		}
 
-		PromoTypeValues? nullablePromoTypeValues1 = new();
-		if (promoType1PriceAlgorithmNumericValue.HasValue && promoType1PriceAlgorithmNumericValue.Value != 0)
+		PromoTypeValues? promoType2Values = new();
+		if (promoType2AlgorithmValue.HasValue && promoType2AlgorithmValue.Value != (int)PromoPriceAlgorithm.None)
 		{
-			nullablePromoTypeValues1.PromoPriceAlgorithm = (PromoPriceAlgorithm)promoType1PriceAlgorithmNumericValue.Value;
-			nullablePromoTypeValues1.X = (decimal?)CF_PromoType2NumericValue;
-			nullablePromoTypeValues1.Y = (decimal?)CF_PromoType2NumericValue2;
+			promoType2Values.PromoPriceAlgorithm = (PromoPriceAlgorithm)promoType2AlgorithmValue.Value;
+			promoType2Values.X = (decimal?)CF_PromoType2NumericValue;
+			promoType2Values.Y = (decimal?)CF_PromoType2NumericValue2;
 		}
 		else
 		{
-			nullablePromoTypeValues1 = null;
+			promoType2Values = null;
 		}
 
-		PromoTypeValues? nullablePromoTypeValues2 = new();
-		if (promoType2PriceAlgorithmNumericValue.HasValue && promoType2PriceAlgorithmNumericValue.Value != 0)
+		PromoTypeValues? promoType3Values = new();
+		if (promoType3AlgorithmValue.HasValue && promoType3AlgorithmValue.Value != (int)PromoPriceAlgorithm.None)
 		{
-			nullablePromoTypeValues2.PromoPriceAlgorithm = (PromoPriceAlgorithm)promoType2PriceAlgorithmNumericValue.Value;
-			nullablePromoTypeValues2.X = (decimal?)CF_PromoType3NumericValue;
-			nullablePromoTypeValues2.Y = (decimal?)CF_PromoType3NumericValue2;
+			promoType3Values.PromoPriceAlgorithm = (PromoPriceAlgorithm)promoType3AlgorithmValue.Value;
+			promoType3Values.X = (decimal?)CF_PromoType3NumericValue;
+			promoType3Values.Y = (decimal?)CF_PromoType3NumericValue2;
 		}
 		else
 		{
-			nullablePromoTypeValues2 = null;
+			promoType3Values = null;
 		}
 
 		// The dirty flag is cleared before the calculation, so a failure still leaves the prices
@@ -64,7 +60,7 @@ public partial class TaskViewModel
 		{
 			// Any exception here, including a null ActiveBatchViewModel, is reported and ends with
 			// all four prices null.
-			var priceCalculationResult = ActiveBatchViewModel!.CalculateBestPromo(this, nullablePromoTypeValues3, nullablePromoTypeValues1, nullablePromoTypeValues2);
+			var priceCalculationResult = ActiveBatchViewModel!.CalculateBestPromo(this, promoType1Values, promoType2Values, promoType3Values);
 			var price = priceCalculationResult.Price;
 			var promotedPrice = priceCalculationResult.PromotedPrice;
 			var nonPromotedPrice = priceCalculationResult.NonPromotedPrice;

@@ -731,19 +731,19 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
 
 
     /// <summary>
-    /// True for algorithms whose second value is a price. 30 appears in both this list and the X
-    /// list, so both values of that algorithm are scaled.
+    /// True for algorithms whose second value is a price. BuyCurrencyXGetCurrencyYOff appears in both
+    /// this list and the X list, so both values of that algorithm are scaled.
     /// </summary>
     public bool PromoValueIsPriceForY(PromoTypeViewModel promoTypeViewModel)
     {
         if (promoTypeViewModel == null)
             return false;
 
-        return promoTypeViewModel.PromoPriceAlgorithmValue == 5
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 15
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 30
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 60
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 20
+        return promoTypeViewModel.PromoPriceAlgorithmValue == (int)PromoPriceAlgorithm.BuyVolXGetCurrencyYOff
+            || promoTypeViewModel.PromoPriceAlgorithmValue == (int)PromoPriceAlgorithm.CurrencyYOff
+            || promoTypeViewModel.PromoPriceAlgorithmValue == (int)PromoPriceAlgorithm.BuyCurrencyXGetCurrencyYOff
+            || promoTypeViewModel.PromoPriceAlgorithmValue == (int)PromoPriceAlgorithm.BuyVolXAtCurrencyY
+            || promoTypeViewModel.PromoPriceAlgorithmValue == (int)PromoPriceAlgorithm.BuyX_ndItemAtCurrencyY
             ;
     }
 
@@ -752,10 +752,10 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
         if (promoTypeViewModel == null)
             return false;
 
-        return promoTypeViewModel.PromoPriceAlgorithmValue == 30
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 35
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 50
-            || promoTypeViewModel.PromoPriceAlgorithmValue == 80
+        return promoTypeViewModel.PromoPriceAlgorithmValue == (int)PromoPriceAlgorithm.BuyCurrencyXGetCurrencyYOff
+            || promoTypeViewModel.PromoPriceAlgorithmValue == (int)PromoPriceAlgorithm.GreenDotItem_BuyCurrencyXGetYPercOff
+            || promoTypeViewModel.PromoPriceAlgorithmValue == (int)PromoPriceAlgorithm.BuyCurrencyXGetYPercOff
+            || promoTypeViewModel.PromoPriceAlgorithmValue == (int)PromoPriceAlgorithm.BuyCurrencyXGet100MinusYPercOff
             ;
     }
 
@@ -831,8 +831,8 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
         if (_selectedPromoType1?.RequiresNumericField3 != true)
             CF_PromoType1NumericValue3 = null;
 
-        ((CommandBase)AddPromoTypeCommand).RaiseCanExecuteChanged(this);
-        ((CommandBase)RemovePromoTypeCommand).RaiseCanExecuteChanged(this);
+        AddPromoTypeCommand.RaiseCanExecuteChanged(this);
+        RemovePromoTypeCommand.RaiseCanExecuteChanged(this);
     }
 
     public bool IsDoubleZeroVisibleForPromoType2X => (!EnablePriceDecimals.GetValueOrDefault(false)
@@ -899,8 +899,8 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
             CF_PromoType2NumericValue3String = null;
         }
 
-        ((CommandBase)AddPromoTypeCommand).RaiseCanExecuteChanged(this);
-        ((CommandBase)RemovePromoTypeCommand).RaiseCanExecuteChanged(this);
+        AddPromoTypeCommand.RaiseCanExecuteChanged(this);
+        RemovePromoTypeCommand.RaiseCanExecuteChanged(this);
     }
 
     public bool IsPromoType2Visible
@@ -979,8 +979,8 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
         if (_selectedPromoType3?.RequiresNumericField3 != true)
             CF_PromoType3NumericValue3 = null;
 
-        ((CommandBase)AddPromoTypeCommand).RaiseCanExecuteChanged(this);
-        ((CommandBase)RemovePromoTypeCommand).RaiseCanExecuteChanged(this);
+        AddPromoTypeCommand.RaiseCanExecuteChanged(this);
+        RemovePromoTypeCommand.RaiseCanExecuteChanged(this);
     }
 
     public bool IsPromoType3Visible

@@ -910,23 +910,23 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
     /// </summary>
     private sealed partial class DialogState
     {
-        private readonly TaskViewModel ayx;
+        private readonly TaskViewModel _taskViewModel;
 
         internal DialogState(TaskViewModel taskViewModel)
         {
-            ayx = taskViewModel;
+            _taskViewModel = taskViewModel;
         }
 
         private bool wereAllDialogsCompleted
         {
-            get => ayx.wereAllDialogsCompleted;
-            set => ayx.wereAllDialogsCompleted = value;
+            get => _taskViewModel.wereAllDialogsCompleted;
+            set => _taskViewModel.wereAllDialogsCompleted = value;
         }
 
         private bool takeMandatoryPicture
         {
-            get => ayx.takeMandatoryPicture;
-            set => ayx.takeMandatoryPicture = value;
+            get => _taskViewModel.takeMandatoryPicture;
+            set => _taskViewModel.takeMandatoryPicture = value;
         }
     }
 
@@ -1013,7 +1013,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
         {
             if (unableToTakePicture)
             {
-                CancelSaveRequestedEventArgs();
+                CancelSaveRun();
                 return;
             }
 
@@ -1024,7 +1024,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
     /// <summary>
     /// Ends the save run: nothing left in it may complete the task.
     /// </summary>
-    private void CancelSaveRequestedEventArgs()
+    private void CancelSaveRun()
     {
         wereAllDialogsCompleted = false;
     }
@@ -1037,7 +1037,7 @@ public partial class TaskViewModel : ViewModelWithSearchableTokensBase, ICF_Pric
     {
         if (unableToTakePicture)
         {
-            CancelSaveRequestedEventArgs();
+            CancelSaveRun();
             return;
         }
 
