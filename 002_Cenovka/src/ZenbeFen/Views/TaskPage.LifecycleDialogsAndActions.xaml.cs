@@ -340,31 +340,31 @@ public partial class TaskPage : IOnPageKeyDown
         var copyFacingType = BindingContextTaskVM.CollectProjectFacingType ? Translator.GetText(R.CopyFacingTypeAndLocation) : null;
         var stopCopyingFacingType = BindingContextTaskVM.CollectProjectFacingType ? Translator.GetText("StopCopyingFacingTypeAndLocation") : null;
         
-        var conditionToCopyTasks = BindingContextTaskVM.ActiveBatchViewModel!.IsCopyingValuesToTheNextTask;
+        var isCopyingValues = BindingContextTaskVM.ActiveBatchViewModel!.IsCopyingValuesToTheNextTask;
         // This is null when the copy entry is hidden. Otherwise it is the stop label while copying
         // is on and the start label while it is off, so only one of the two appears at a time.
-        var isCopyingToTheNextTaskIsShown =
+        var copyValuesEntry =
             BindingContextTaskVM.HideCopyCurrentTaskValuesIntoTheNextTask
                 ? null
-                : conditionToCopyTasks
+                : isCopyingValues
                     ? stopCopy
                     : copyValues;
 
-        var condition1 = BindingContextTaskVM.ShowCategoriesForExistingItem;
-        var condition3 = BindingContextTaskVM.ActiveBatchViewModel.IsCopyingCategoriesToTheNextTask;
-        var condition4 = BindingContextTaskVM.ActiveBatchViewModel.IsCopyingFacingsToTheNextTask;        
+        var isShowingCategories = BindingContextTaskVM.ShowCategoriesForExistingItem;
+        var isCopyingCategories = BindingContextTaskVM.ActiveBatchViewModel.IsCopyingCategoriesToTheNextTask;
+        var isCopyingFacings = BindingContextTaskVM.ActiveBatchViewModel.IsCopyingFacingsToTheNextTask;        
 
-        var condition5 = BindingContextTaskVM.IsChangingEanOrDescription;
+        var isChangingEanOrDescription = BindingContextTaskVM.IsChangingEanOrDescription;
         // Both category labels are null while values are being copied to the next task. In that
         // state the menu shows no category entry.
         var copyCategories =
             BindingContextTaskVM.ActiveBatchViewModel.IsCollectingCategoryWithL3HierarchyOrCollectingCategory &&
-            !conditionToCopyTasks
+            !isCopyingValues
                 ? Translator.GetText(R.CopyCategoriesFromPreviousTask)
                 : null;
         var stopCopyingCategories =
             BindingContextTaskVM.ActiveBatchViewModel.IsCollectingCategoryWithL3HierarchyOrCollectingCategory &&
-            !conditionToCopyTasks
+            !isCopyingValues
                 ? Translator.GetText(R.StopCopyingCategoriesFromPreviousTask)
                 : null;
         var isCopyingFilters = BindingContextTaskVM.ActiveBatchViewModel.IsCopyingChosenFiltersToTheNextTask;
@@ -384,14 +384,14 @@ public partial class TaskPage : IOnPageKeyDown
         var actionSheetResult = await DisplayActionSheet(null, null, null,
             new[]
             {
-                condition1 ? hideCategories : showCategories,
-                isCopyingToTheNextTaskIsShown,
-                condition5 ? changeDesc : changeEAN,
-                condition3 ? stopCopyingCategories : copyCategories,
-                condition4 ? stopCopyingFacingType : copyFacingType,
+                isShowingCategories ? hideCategories : showCategories,
+                copyValuesEntry,
+                isChangingEanOrDescription ? changeDesc : changeEAN,
+                isCopyingCategories ? stopCopyingCategories : copyCategories,
+                isCopyingFacings ? stopCopyingFacingType : copyFacingType,
                 isCopyingFilters ? resetFilters : keepChosenFilters
             
-            }.Where(a => !string.IsNullOrWhiteSpace(a)).Cast<string>().ToArray()); //.Where is important
+            }.Where(a => !string.IsNullOrWhiteSpace(a)).ToArray()); //.Where is important
 
         // The result is matched against every label with plain string equality, and every branch
         // is checked rather than only the first match. If two features share the same translated
@@ -439,7 +439,7 @@ public partial class TaskPage : IOnPageKeyDown
 
         // Turning on copying of all values also turns off separate category copying. While values
         // are being copied, the category entries are left out of the menu because of the
-        // !conditionToCopyTasks check.
+        // !isCopyingValues check.
         if (actionSheetResult == copyValues)
         {
             BindingContextTaskVM.ActiveBatchViewModel.IsCopyingValuesToTheNextTask = true;
