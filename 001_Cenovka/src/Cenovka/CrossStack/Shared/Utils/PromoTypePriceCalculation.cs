@@ -76,9 +76,9 @@ namespace Cenovka.CrossStack.Shared.Utils
             int percentageDivisor = 1;
             int percentual = 100;
 
-            (int? price, int? originalPrice2) calcuatedPrice = task.GetPromoNonPromoPrices();
-            decimal? promoAndOriginalPrice = calcuatedPrice.price,
-                nonPromotedPrice = calcuatedPrice.originalPrice2,
+            var taskPrices = task.GetPromoNonPromoPrices();
+            decimal? promoAndOriginalPrice = taskPrices.PromoPrice,
+                nonPromotedPrice = taskPrices.NonPromoPrice,
                 promoPrice = promoAndOriginalPrice,
                 originalPrice = nonPromotedPrice,
                 priceAfterPromotion = alwaysCalculatePromoPriceBasedOnActualPrice ? task.CF_ActualPrice : nonPromotedPrice;
@@ -196,11 +196,11 @@ namespace Cenovka.CrossStack.Shared.Utils
                 // PromoTypeValues defines, so equal duplicates drop out together.
                 var otherPromotions = promoTypeValues.Except(new[] { promoTypeValue }).ToArray();
 
-                bool added = false;
-                bool added2 = false;
+                bool addedToCombined = false;
+                bool addedToExclusive = false;
                 // A lone promotion has no partner to test against, so it starts flagged as custom
                 // and is priced on its own.
-                bool added3 = otherPromotions.Length == 0;
+                bool addedToCustom = otherPromotions.Length == 0;
                 foreach (var otherPromotion in otherPromotions)
                 {
                     // Promotions already placed in the combined or custom group are skipped.
@@ -224,34 +224,34 @@ namespace Cenovka.CrossStack.Shared.Utils
                         if (!combinedPromotions.Select(a => a.PromoPriceAlgorithm).Where(a => a.HasValue).Select(a => a.Value).Except(CombinablePromoPriceAlgorithms[otherPromotion.PromoPriceAlgorithm.Value]).Any())
                         {
                             combinedPromotions.Add(otherPromotion);
-                            added = true;
+                            addedToCombined = true;
                         }
                         else
                         {
                             exclusivePromotions.Add(otherPromotion);
-                            added2 = true;
+                            addedToExclusive = true;
                         }
                     }
                     else
                     {
                         customPromotions.Add(otherPromotion);
-                        added3 = true;
+                        addedToCustom = true;
                     }
                 }
 
-                if (added)
+                if (addedToCombined)
                 {
                     combinedPromotions.Add(promoTypeValue);
                 }
 
-                if (added2)
+                if (addedToExclusive)
                 {
                     exclusivePromotions.Add(promoTypeValue);
                 }
 
                 // A promotion is left in the custom group only when it matched no partner. If it
                 // matched even one, it is priced only within the stacked groups.
-                if (added3 && !added && !added2)
+                if (addedToCustom && !addedToCombined && !addedToExclusive)
                 {
                     customPromotions.Add(promoTypeValue);
                 }
@@ -362,7 +362,7 @@ namespace Cenovka.CrossStack.Shared.Utils
 
             decimal? finalPrice = null;
 
-            // make calculation of price when all actions cannot be added together
+            // make calculation of price when all actions cannot be addedToCombined together
             foreach (var promoTypeValues2 in new[] { combinedPromotions, exclusivePromotions })
             {
                 decimal? previousFinalPrice = finalPrice;
