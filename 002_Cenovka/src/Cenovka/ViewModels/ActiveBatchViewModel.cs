@@ -603,7 +603,7 @@ namespace Cenovka.ViewModels
             var localId = Guid.NewGuid();
             var task = new TaskBasicInfoViewModel
             {
-                Id = "lgid:" + localId,
+                Id = CollectableTaskEntity.LocalGeneratedIdPrefix + localId,
                 AuditorBatchId = Id,
                 CF_IsCreatedByAuditorApp = true,
                 CF_CreatedBy = ActiveUsername ?? "#N/A",

@@ -114,9 +114,9 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
         var statResults = await sqliteConnection.QueryAsync<TasksStateStatQueryResultRow>(queryText, batchId);
         // A state with no tasks produces no row at all, so a missing status reads as 0. An unknown
         // batch id therefore gives (0, 0, 0) rather than an error.
-        var cntCompleted = statResults.FirstOrDefault(a => a.ItemStatus == 2)?.ItemCount ?? 0;
-        var cntSkipped = statResults.FirstOrDefault(a => a.ItemStatus == 1)?.ItemCount ?? 0;
-        var cntIncomplete = statResults.FirstOrDefault(a => a.ItemStatus == 0)?.ItemCount ?? 0;
+        var cntCompleted = statResults.FirstOrDefault(a => a.ItemStatus == (int)TaskCollectionStatus.Completed)?.ItemCount ?? 0;
+        var cntSkipped = statResults.FirstOrDefault(a => a.ItemStatus == (int)TaskCollectionStatus.Skipped)?.ItemCount ?? 0;
+        var cntIncomplete = statResults.FirstOrDefault(a => a.ItemStatus == (int)TaskCollectionStatus.Incomplete)?.ItemCount ?? 0;
         return (cntCompleted, cntSkipped, cntIncomplete);
     }
 

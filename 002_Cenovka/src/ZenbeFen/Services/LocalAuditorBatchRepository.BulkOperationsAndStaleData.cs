@@ -59,7 +59,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                     var localId = Guid.NewGuid();
                     var taskEntity = new CollectableTaskEntity
                     {
-                        Id = "lgid:" + localId,
+                        Id = CollectableTaskEntity.LocalGeneratedIdPrefix + localId,
                         CF_Description = "Free task" + count,
                         CF_CreatedByAuditorAppTaskGuid = localId.ToString(),
                         CF_IsCreatedByAuditorApp = true,
@@ -168,14 +168,14 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
             {
                 _screenLockService.EnableKeepScreenOn();
                 var method = nameof(LocalAuditorBatchRepository) + "." + nameof(GetAndUpdateCompletedTasks);
-                var foo = mikonboard.shared.xapps.XAppsServiceLocator.Log;
+                var log = mikonboard.shared.xapps.XAppsServiceLocator.Log;
                 var sw = Stopwatch.StartNew();
 
                 // Logs the time elapsed since the start, labelled with a stage name, to follow how
                 // long each step takes.
                 Action<string> time = (stage) =>
                 {
-                    foo.Debug($"{method}- {sw.Elapsed} {stage}");
+                    log.Debug($"{method}- {sw.Elapsed} {stage}");
                 };
 
                 time("inside - start");
@@ -495,7 +495,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
     {
         // Example: if the current time is the 200th day of a year, the cutoff is the 20th day.
         // Only closing times strictly before that cutoff count as stale.
-        return DateTimeOffset.Now.AddDays(-180);
+        return DateTimeOffset.Now.AddDays(-DaysUntilDataIsConsideredStale);
     }
 
     /// <summary>

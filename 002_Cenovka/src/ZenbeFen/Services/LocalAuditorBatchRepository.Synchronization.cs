@@ -339,7 +339,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                     // Locally created tasks carry an id with the "lgid:" prefix until the server
                     // assigns a real one, so only such ids may be re-keyed here; any other
                     // mismatch between id and updatedDto.Id is rejected below.
-                    bool isIdInLocalIdFormat = id.StartsWith("lgid:");
+                    bool isIdInLocalIdFormat = id.StartsWith(CollectableTaskEntity.LocalGeneratedIdPrefix);
 
                     if (!isIdInLocalIdFormat)
                     {
@@ -408,7 +408,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
     public async Task UpdateTaskCreatedLocallyAfterSyncWithServerAsync(string localDbId, CollectableTaskDto updatedDto, CancellationToken cancellationToken = default)
     {
         //This new code is an extra safety step, to make sure it's only used for local tasks.
-        if (!localDbId.StartsWith("lgid:"))
+        if (!localDbId.StartsWith(CollectableTaskEntity.LocalGeneratedIdPrefix))
         {
             throw new InvalidOperationException("Method called with invalid localDbId: " + localDbId + ". All task created locally should have id prefix lgid:");
         }

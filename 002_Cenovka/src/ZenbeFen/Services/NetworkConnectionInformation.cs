@@ -19,11 +19,11 @@ namespace ZenbeFen.Services
             if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 return NetworkConnectionType.NoConnection;
 
-            var connectections = profiles.ToList();
+            var connectionProfiles = profiles.ToList();
             // Wi-Fi wins when both Wi-Fi and cellular profiles are listed.
-            if (connectections.Contains(ConnectionProfile.WiFi) || connectections.Contains(ConnectionProfile.Ethernet))
+            if (connectionProfiles.Contains(ConnectionProfile.WiFi) || connectionProfiles.Contains(ConnectionProfile.Ethernet))
                 return NetworkConnectionType.WifiOrEthernet;
-            if (connectections.Contains(ConnectionProfile.Cellular))
+            if (connectionProfiles.Contains(ConnectionProfile.Cellular))
                 return NetworkConnectionType.MobileOrOtherSlower;
             return NetworkConnectionType.NoConnection;
         }

@@ -22,9 +22,6 @@ namespace ZenbeFen.Services
 
         public string AppHttpClientResourceServerBasicUrl => _cenovkaClusterUtilities.GetClusterWebServer();
 
-        /// <summary>
-        /// Read through the base settings interface rather than the app-specific one.
-        /// </summary>
-        public string ActiveUserResourceAccessToken => ((IAppSettingsBase)_zenbeFenSettings).ActiveUserResourceAccessToken;
+        public string ActiveUserResourceAccessToken => _zenbeFenSettings.ActiveUserResourceAccessToken;
     }
 }
