@@ -215,7 +215,7 @@ public partial class ActiveBatchPage: ContentPage
     /// </summary>
     private static object Translate(string key)
     {
-        return ((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+        return new TranslateExtension { Text = key }.ProvideValue(null);
     }
 
     /// <summary>

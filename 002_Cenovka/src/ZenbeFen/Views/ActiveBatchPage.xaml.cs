@@ -578,7 +578,7 @@ namespace ZenbeFen.Views
 
         private static void SetTranslatedValue(BindableObject target, BindableProperty property, string key)
         {
-            var value = ((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            var value = new TranslateExtension { Text = key }.ProvideValue(null);
             // A translation may come back as a binding that follows language changes, or as a
             // plain value.
             if (value is BindingBase binding)

@@ -37,7 +37,7 @@ public partial class CollectCharacteristics : StackLayout
 			var titleLabel = new Label { VerticalOptions = LayoutOptions.Center };
 			// ProvideValue gets a null service provider, so the extension cannot depend on one
 			// here.
-			titleLabel.SetValue(Label.TextProperty, ((IMarkupExtension)new TranslateExtension { Text = "Description" }).ProvideValue(null));
+			titleLabel.SetValue(Label.TextProperty, new TranslateExtension { Text = "Description" }.ProvideValue(null));
 			grid.Add(titleLabel, 0, 0);
 
 			var descriptionLabel = new Label

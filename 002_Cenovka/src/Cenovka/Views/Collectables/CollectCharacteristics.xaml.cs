@@ -243,7 +243,7 @@ namespace Cenovka.Views.Collectables
         /// text is resolved once when the control is built.
         /// </summary>
         private static object Translate(string key) =>
-            ((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            new TranslateExtension { Text = key }.ProvideValue(null);
 
         /// <summary>
         /// The local resource dictionary is checked first, then the application's. A key missing

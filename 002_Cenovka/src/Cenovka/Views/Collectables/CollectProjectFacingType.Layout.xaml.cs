@@ -386,7 +386,7 @@ public partial class CollectProjectFacingType : StackLayout
     {
         // The extension is resolved once with no service provider, so each caption is fixed at
         // build time and does not follow a later language change.
-        return ((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+        return new TranslateExtension { Text = key }.ProvideValue(null);
     }
 
     private static void Place(View view, int row, int column, int columnSpan = 1)
