@@ -12,19 +12,17 @@ namespace Cenovka.Model
     /// Collect*, Require*, Show* and Action* settings keep null as its own state, separate from
     /// false, so readers must decide how to treat a setting the server left unset.
     /// </summary>
-    public class CollectableAuditorBatchEntity : IWasChangedSinceLastUpload, CrossStack.Shared.ICollectableSetServerAndClientSharedConfiguration, CrossStack.Shared.IRequirePictureAlways, CrossStack.Shared.ICollectableFieldsConfiguration // #766
+    public class CollectableAuditorBatchEntity : IWasChangedSinceLastUpload, CrossStack.Shared.ICollectableSetServerAndClientSharedConfiguration, CrossStack.Shared.IRequirePictureAlways, CrossStack.Shared.ICollectableFieldsConfiguration
     {
         #region Local fields
 
         //Local fields
         public bool? HiddenFromAuditorOnDevice { get; set; }
         
-        // DB: #397 
-        // DTO: #398
         [MaxLength(50)]
         public string SerializedServerLockedForAuditorAt { get; set; } = null;
 
-        //#991 - Casy pro kontroly statusu úkolů ve fieldworku !!!!!!!!!
+        // Casy pro kontroly statusu úkolů ve fieldworku !!!!!!!!!
         [MaxLength(50)]
         public string SerializedServerCreatedAt { get; set; } = null;
         [MaxLength(50)]
@@ -32,8 +30,8 @@ namespace Cenovka.Model
         [MaxLength(50)]
         public string SerializedServerClosedAt { get; set; } = null;
 
-        #region #988
-        //#988 - Casy pro kontrolu dkonceni ukolu
+        #region Fieldwork times
+        // Casy pro kontrolu dkonceni ukolu
         [MaxLength(50)]
         public string SerializedServerLastGeneratedOrUpdatedAt { get; set; } = null;
         [MaxLength(50)]
@@ -45,7 +43,6 @@ namespace Cenovka.Model
         //jestli uz doslo ke zmene vuci serveru
         public bool WasChangedSinceLastUpload { get; set; }
 
-        //#608 - pridani
         public string Note { get; set; } = null;
 
         #region From DTO - Collectable Set Fields Configuration, which allows reusing the views from 'Collect' project
@@ -72,10 +69,8 @@ namespace Cenovka.Model
         public bool? CollectNoOfFacings { get; set; }
         public bool? CollectShelfNo { get; set; }
 
-        //#1269
         public bool? CollectRegalNo { get; set; }
 
-        // #552/#553 - added
         public bool? CollectSize { get; set; }
         public bool? CollectVolume { get; set; }
         public bool? CollectVolumeWithoutUnit { get; set; }
@@ -93,7 +88,6 @@ namespace Cenovka.Model
         public bool? CollectPackageTypeFreeText { get; set; }
         public bool? CollectPackageTypeDropdown { get; set; }
 
-        // #983
         public bool? CollectQualityCodeDropdown { get; set; }
 
         public bool? CollectProjectFacingType { get; set; }
@@ -101,17 +95,14 @@ namespace Cenovka.Model
         public bool? CollectPriceValidity { get; set; }
         public bool? CollectPromoTypeValidity { get; set; }
 
-        // #630
         public bool? OpenTaskAfterEanSearch { get; set; }
         /// <summary>
         /// One of the picture rules, copied from the DTO unchanged.
         /// </summary>
         public bool? RequirePictureForSubstitute { get; set; }
 
-        // #766
         public bool? RequirePictureAlways { get; set; }
 
-        // #780
         public double? RequirePictureForPriceDifference { get; set; }
         /// <summary>
         /// The numeric thresholds nearby are nullable doubles. Null means no threshold was given,
@@ -122,16 +113,13 @@ namespace Cenovka.Model
         public bool? EnableFreeItemCollection { get; set; }
         public bool? IsOpeningTaskFromAnotherTaskIfEanDetected { get; set; }
 
-        // #630
         public bool EnableUploadImagesVia3G { get; set; }
 
-        // #780
         public bool? SearchBarAutofocus { get; set; }
         public bool? HideApplicationSearchBar { get; set; }
         public bool? HideFreeItemDescriptionField { get; set; }
         public bool? RequirePictureForMissingPrice { get; set; }
 
-        // #783
         public bool? VolumeIsMandatory { get; set; }
         public bool? MandatoryVolumeAndUnitForSubstitute { get; set; }
         public bool? HideCopyCurrentTaskValuesIntoTheNextTask { get; set; }
@@ -139,26 +127,21 @@ namespace Cenovka.Model
         public bool? RequireOnlyConfirmationForVolumeDifference { get; set; }
         public bool? RequirePictureForMissingVolume { get; set; }
 
-        // #813
         public double? RequirePictureForExpectedPriceVsCalculatedPromoPriceDifference { get; set; }
         public bool? RequireOnlyConfirmationForExpectedPriceVsCalculatedPromoPriceDifference { get; set; }
         public double? RequirePictureForNonPromotedPriceVsCalculatedPromoPriceDifference { get; set; }
         public bool? RequireOnlyConfirmationForNonPromotedPriceVsCalculatedPromoPriceDifference { get; set; }
 
-        // #815
         public ConfirmationAction? ActionIfPriceIsLowerThenCalculatedPromoPrice { get; set; }
         public ConfirmationAction? ActionIfPriceIsOutOfMinimumAndMaximumPrices { get; set; }
         public bool? IgnoreActionForPromotedPrice { get; set; }
         public bool? AlwaysCalculatePromoPriceBasedOnActualPrice { get; set; }
 
-        // #820
         public bool? Hide00ButtonNextToTheVolumeEntryField { get; set; }
         public bool? Hide00ButtonNextToThePriceFields { get; set; }
 
-        // #822
         public bool? MatchOnlyExactEAN { get; set; }
 
-        // #881
         public bool? ShowVolumeAndUnit { get; set; }
         public bool? ShowCategoryLabel { get; set; }
         public bool? ShowSupplier { get; set; }
@@ -166,10 +149,8 @@ namespace Cenovka.Model
         public bool? ShowPricesInTaskOverview { get; set; }
         public bool? CompareExpectedPriceOnlyToRegularPrice { get; set; }
 
-        // #886
         public bool? EnableSkipAllUncompletedTasks { get; set; }
     
-        // #887
         public bool? SearchOtherEans { get; set; }
         /// <summary>
         /// Upper limits for facing size, facing count and total stock. Null means no limit value
@@ -192,14 +173,11 @@ namespace Cenovka.Model
         /// </summary>
         public CollectAreaEnum? CollectArea { get; set; }
 
-        // #904
         public bool? EnableCategoryWithL3HierarchyCollectionForAllItems { get; set; }
 
-        // #908
         public bool? TurnOnCopyCategoriesByDefault { get; set; }
         public ConfirmationAndNotAllowToSaveAction? ActionIfNoCategoriesOnSave { get; set; }
 
-        // #910
         public string SearchableCatalogCharacteristic1Label { get; set; }
         /// <summary>
         /// Characteristic labels 1–10 pair by number with the UseSearchableCatalogCharacteristic
@@ -227,7 +205,6 @@ namespace Cenovka.Model
         public bool? UseSearchableCatalogCharacteristic9 { get; set; }
         public bool? UseSearchableCatalogCharacteristic10 { get; set; }
 
-        // #925
         public bool? CollectCustomCollectableFreeTextFields { get; set; }
         /// <summary>
         /// Free-text field labels 01–05 belong with CollectCustomCollectableFreeTextFields above.
@@ -245,17 +222,14 @@ namespace Cenovka.Model
         public string CustomCollectableDropdownField04Label { get; set; }
         public string CustomCollectableDropdownField05Label { get; set; }
 
-        // #989
         public bool? HidePromoNoteField { get; set; }
 
-        // #958
         public bool? CollectPricePerUnit { get; set; }
         /// <summary>
         /// Nullable. Null means no rounding tolerance was sent.
         /// </summary>
         public double? PricePerUnitRoundingError { get; set; }
 
-        // #1139
         public int? PricePerUnitBaseVolume { get; set; }
         /// <summary>
         /// Together with PricePerUnitBaseVolume, this sets how the price-per-unit check runs. The
@@ -265,7 +239,7 @@ namespace Cenovka.Model
         public ConfirmationAction? ActionIfPricePerUnitVsPricePerPackageToMuchDifferent { get; set; }
         public bool? PricePerUnitIsMandatory { get; set; }
 
-        #region #1004 (V1.1.0)
+        #region Task collection number (V1.1.0)
         /// <summary>
         /// Copied last in FromDTO, so it ends that initializer without a trailing comma.
         /// </summary>
@@ -303,7 +277,7 @@ namespace Cenovka.Model
         /// first download by the auditor, not the latest one.
         /// </summary>
         [Ignore]
-        public DateTimeOffset? ServerDownloadedAt // #973
+        public DateTimeOffset? ServerDownloadedAt
         {
             get
             {
@@ -402,7 +376,7 @@ namespace Cenovka.Model
         /// separately as ServerLastGeneratedOrUpdatedBy.
         /// </summary>
         [Ignore]
-        public DateTimeOffset? ServerLastGeneratedOrUpdatedAt //#988
+        public DateTimeOffset? ServerLastGeneratedOrUpdatedAt
         {
             get
             {
@@ -419,7 +393,7 @@ namespace Cenovka.Model
         /// MaxLength, unlike the other date strings.
         /// </summary>
         [Ignore]
-        public DateTimeOffset? CF_CompletedAt //#988
+        public DateTimeOffset? CF_CompletedAt
         {
             get
             {
@@ -436,7 +410,7 @@ namespace Cenovka.Model
         /// window.
         /// </summary>
         [Ignore]
-        public DateTimeOffset? FieldworkStart //#988
+        public DateTimeOffset? FieldworkStart
         {
             get
             {
@@ -452,7 +426,7 @@ namespace Cenovka.Model
         /// Backed by SerializedFieldworkEnd. It is read the same way as FieldworkStart.
         /// </summary>
         [Ignore]
-        public DateTimeOffset? FieldworkEnd //#988
+        public DateTimeOffset? FieldworkEnd
         {
             get
             {
@@ -474,10 +448,8 @@ namespace Cenovka.Model
         public string CF_CompletedBy { get; set; }
         public string ServerLastGeneratedOrUpdatedBy { get; set; }
 
-        // #630
         public int? MaxNumberOfImagesPerTask { get; set; }
 
-        // #780
         public bool? RequireEanForSubstitute { get; set; }
         public bool? RequirePicturePerEachFacingTypeLocation { get; set; }
         public bool? DisableConfirmationDialogForNewFacing { get; set; }
@@ -486,7 +458,6 @@ namespace Cenovka.Model
         /// </summary>
         public bool? CollectPresence { get; set; }
 
-        // #855
         public bool? CollectSearchableCatalogItem { get; set; }
         #endregion
 
@@ -546,7 +517,6 @@ namespace Cenovka.Model
         //jmeno auditora, kteremu je projekt priradene - hide pro reporting
         public string AssignedAuditorUsername { get; set; } = null;
 
-        // #792
         public string ApplicationLabelSuffix { get; set; } = null;
         #endregion
 
@@ -586,16 +556,13 @@ namespace Cenovka.Model
 
                 #region DTO fields
                 //From DTO - Collectable Set Fields Configuration, which allows reusing the views from 'Collect' project
-                // #608
                 Note = withTasksDto.Note,
                 CollectManufacturer = withTasksDto.CollectManufacturer,
                 CollectNoOfLinearMetersOfShelf = withTasksDto.CollectNoOfLinearMetersOfShelf,
                 CollectNoOfFacings = withTasksDto.CollectNoOfFacings,
                 CollectShelfNo = withTasksDto.CollectShelfNo,
-                // #1269
                 CollectRegalNo = withTasksDto.CollectRegalNo,
 
-                // #552/#553
                 CollectSize = withTasksDto.CollectSize,
                 CollectVolume = withTasksDto.CollectVolume,
                 CollectDimensions = withTasksDto.CollectDimensions,
@@ -611,7 +578,6 @@ namespace Cenovka.Model
                 CollectPrice = withTasksDto.CollectPrice,
                 CollectIsPromo = withTasksDto.CollectIsPromo, 
 
-                // #855
                 CollectPresence = withTasksDto.CollectPresence,
                 CollectSearchableCatalogItem = withTasksDto.CollectSearchableCatalogItem,
 
@@ -623,28 +589,22 @@ namespace Cenovka.Model
                 CollectCountryOfOriginDropdown = withTasksDto.CollectCountryOfOriginDropdown,
                 CollectCountryOfOriginFreeText = withTasksDto.CollectCountryOfOriginFreeText,
 
-                // #630
                 RequirePictureForSubstitute = withTasksDto.RequirePictureForSubstitute,
 
-                // #766
                 RequirePictureAlways = withTasksDto.RequirePictureAlways,
 
-                // #780
                 RequirePictureForPriceDifference = withTasksDto.RequirePictureForPriceDifference,
                 RequireAtLeastOnePictureForNewItem = withTasksDto.RequireAtLeastOnePictureForNewItem,
                 RequireOnlyConfirmationForPriceDifference = withTasksDto.RequireOnlyConfirmationForPriceDifference,
                 EnableFreeItemCollection = withTasksDto.EnableFreeItemCollection,
                 IsOpeningTaskFromAnotherTaskIfEanDetected = withTasksDto.IsOpeningTaskFromAnotherTaskIfEanDetected,
 
-                // #630
                 EnableUploadImagesVia3G = withTasksDto.EnableUploadImagesVia3G,
                 MaxNumberOfImagesPerTask = withTasksDto.MaxNumberOfImagesPerTask,
 
-                // #780
                 SearchBarAutofocus = withTasksDto.SearchBarAutofocus,
                 HideApplicationSearchBar = withTasksDto.HideApplicationSearchBar,
 
-                // #881
                 ShowCategoryLabel = withTasksDto.ShowCategoryLabel,
                 ShowEanAndNote = withTasksDto.ShowEanAndNote,
                 ShowVolumeAndUnit = withTasksDto.ShowVolumeAndUnit,
@@ -678,7 +638,6 @@ namespace Cenovka.Model
                 CollectPriceValidity = withTasksDto.CollectPriceValidity,
                 CollectPromoTypeValidity = withTasksDto.CollectPromoTypeValidity,
 
-                // #783
                 VolumeIsMandatory = withTasksDto.VolumeIsMandatory,
                 MandatoryVolumeAndUnitForSubstitute = withTasksDto.MandatoryVolumeAndUnitForSubstitute,
                 HideCopyCurrentTaskValuesIntoTheNextTask = withTasksDto.HideCopyCurrentTaskValuesIntoTheNextTask,
@@ -686,10 +645,8 @@ namespace Cenovka.Model
                 RequirePictureForMissingVolume = withTasksDto.RequirePictureForMissingVolume,
                 RequirePictureForVolumeDifference = withTasksDto.RequirePictureForVolumeDifference,
 
-                // #886
                 EnableSkipAllUncompletedTasks = withTasksDto.EnableSkipAllUncompletedTasks,
 
-                // #887
                 SearchOtherEans = withTasksDto.SearchOtherEans,
                 MaximumFacingWidth = withTasksDto.MaximumFacingWidth,
                 MaximumFacingHeight = withTasksDto.MaximumFacingHeight,
@@ -700,7 +657,6 @@ namespace Cenovka.Model
                 CollectArea = withTasksDto.CollectArea,
                 EnablePriceDecimals = withTasksDto.EnablePriceDecimals,
 
-                // #815
                 IgnoreActionForPromotedPrice = withTasksDto.IgnoreActionForPromotedPrice,
                 AlwaysCalculatePromoPriceBasedOnActualPrice = withTasksDto.AlwaysCalculatePromoPriceBasedOnActualPrice,
                 ActionIfPriceIsLowerThenCalculatedPromoPrice = withTasksDto.ActionIfPriceIsLowerThenCalculatedPromoPrice,
@@ -716,19 +672,16 @@ namespace Cenovka.Model
                 ActionIfNoAtLeastOneFacing = withTasksDto.ActionIfNoAtLeastOneFacing,
                 ActionIfNotNewFacingAdded = withTasksDto.ActionIfNotNewFacingAdded,
 
-                #region #988
+                #region Fieldwork times
                 FieldworkStart = withTasksDto.FieldworkStart,
                 FieldworkEnd = withTasksDto.FieldworkEnd,
                 #endregion
 
-                // #904
                 EnableCategoryWithL3HierarchyCollectionForAllItems = withTasksDto.EnableCategoryWithL3HierarchyCollectionForAllItems,
 
-                // #908
                 TurnOnCopyCategoriesByDefault = withTasksDto.TurnOnCopyCategoriesByDefault,
                 ActionIfNoCategoriesOnSave = withTasksDto.ActionIfNoCategoriesOnSave,
 
-                // #910
                 SearchableCatalogCharacteristic1Label = withTasksDto.SearchableCatalogCharacteristic1Label,
                 SearchableCatalogCharacteristic2Label = withTasksDto.SearchableCatalogCharacteristic2Label,
                 SearchableCatalogCharacteristic3Label = withTasksDto.SearchableCatalogCharacteristic3Label,
@@ -752,7 +705,7 @@ namespace Cenovka.Model
                 UseSearchableCatalogModule = withTasksDto.UseSearchableCatalogModule,
                 UseSearchableCatalogProductGroup = withTasksDto.UseSearchableCatalogProductGroup,
 
-                #region #959
+                #region Custom collectable fields
                 CollectCustomCollectableFreeTextFields = withTasksDto.CollectCustomCollectableFreeTextFields,
                 CustomCollectableFreeTextField01Label = withTasksDto.CustomCollectableFreeTextField01Label,
                 CustomCollectableFreeTextField02Label = withTasksDto.CustomCollectableFreeTextField02Label,
@@ -768,20 +721,17 @@ namespace Cenovka.Model
                 CustomCollectableDropdownField05Label = withTasksDto.CustomCollectableDropdownField05Label,
                 #endregion
 
-                //#989
                 HidePromoNoteField = withTasksDto.HidePromoNoteField,
 
-                // #958
                 CollectPricePerUnit = withTasksDto.CollectPricePerUnit,
                 PricePerUnitRoundingError = withTasksDto.PricePerUnitRoundingError,
 
-                // #1139
                 PricePerUnitBaseVolume = withTasksDto.PricePerUnitBaseVolume,
                 PricePerUnitCheckAppliesTo = withTasksDto.PricePerUnitCheckAppliesTo,
                 ActionIfPricePerUnitVsPricePerPackageToMuchDifferent = withTasksDto.ActionIfPricePerUnitVsPricePerPackageToMuchDifferent,
                 PricePerUnitIsMandatory = withTasksDto.PricePerUnitIsMandatory,
 
-                #region #1004
+                #region Task collection number
                 IsUsingTaskCollectionNumber = withTasksDto.IsUsingTaskCollectionNumber
                 #endregion
                 #endregion
