@@ -157,8 +157,8 @@ namespace Cenovka.ViewModels
             if (!_zenbeFenSettings.EnableAutomaticProjectAssignment)
             {
                 string message = _translatorService.GetText("AutomaticAssignmentMessage");
-                var formatedMessage = string.Format(message, _zenbeFenSettings.ActiveUsername);
-                RaiseDisplayAlertRequested(formatedMessage);
+                var formattedMessage = string.Format(message, _zenbeFenSettings.ActiveUsername);
+                RaiseDisplayAlertRequested(formattedMessage);
                 return;
             }
 
@@ -261,13 +261,13 @@ namespace Cenovka.ViewModels
             }
             catch (Exception e)
             {
-                var messageText = _translatorService.GetText("Errors");
-                var messageText1 = _translatorService.GetText("WeAreSorry");
-                var messageText2 = _translatorService.GetText("CheckYourInternet");
+                var errorsText = _translatorService.GetText("Errors");
+                var weAreSorryText = _translatorService.GetText("WeAreSorry");
+                var checkYourInternetText = _translatorService.GetText("CheckYourInternet");
                 AppendDetailsLog("Exception caught - " + e.GetFullMessageWithStackTrace());
 
                 IsRequestFailureVisible = true;
-                RequestResultDetailedMessage = messageText + e.Message;
+                RequestResultDetailedMessage = errorsText + e.Message;
                 // Domain exceptions carry a user-facing message that is shown as is; any other
                 // exception is wrapped with apology and connectivity hints.
                 if (e is InvalidDomainOperationException)
@@ -276,7 +276,7 @@ namespace Cenovka.ViewModels
                 }
                 else
                 {
-                    RaiseDisplayAlertRequested($"{messageText1} {e.Message} {messageText2}");
+                    RaiseDisplayAlertRequested($"{weAreSorryText} {e.Message} {checkYourInternetText}");
                 }
                 
              }

@@ -181,35 +181,35 @@ namespace Cenovka.ViewModels{
 
 						RaiseDisplayAlertRequested(msg);
 
-						var errorMessage2 = _translatorService.GetText("ProblemsWith");
-						var errorMessage3 = _translatorService.GetText("SynchronizeData");
-						var errorMessage4 = _translatorService.GetText("AndPictures");
-						var errorMessage5 = _translatorService.GetText("SynchronizingPictures");
-						var errorMessage6 = _translatorService.GetText("UnableToDeleteOldMediaFiles");
+						var problemsWithText = _translatorService.GetText("ProblemsWith");
+						var synchronizeDataText = _translatorService.GetText("SynchronizeData");
+						var andPicturesText = _translatorService.GetText("AndPictures");
+						var synchronizingPicturesText = _translatorService.GetText("SynchronizingPictures");
+						var unableToDeleteOldMediaFilesText = _translatorService.GetText("UnableToDeleteOldMediaFiles");
 
-						string msg2 = errorMessage2;
+						string detailedMessage = problemsWithText;
 						if (result.DataSyncErrors > 0)
-							msg2 += errorMessage3;
+							detailedMessage += synchronizeDataText;
 
 						if (result.PictureUploadErrors > 0)
 						{
 							if (result.DataSyncErrors > 0)
-								msg2 += errorMessage4;
+								detailedMessage += andPicturesText;
 							else
-								msg2 += errorMessage5;
+								detailedMessage += synchronizingPicturesText;
 						}
 
 						if (result.UnableDeleteOldImages)
-							msg2 = msg2 + "\r\n" + errorMessage6;	
+							detailedMessage = detailedMessage + "\r\n" + unableToDeleteOldMediaFilesText;	
 
-						LastSynchronizationDetailedMessage =  msg2;
+						LastSynchronizationDetailedMessage =  detailedMessage;
 					}
 					else
 					{
 
-						var messageText = _translatorService.GetText("PicturesUploaded");
-						var messageText1 = _translatorService.GetText("PicturesToBeUploaded");
- 						var errorMessage6 = _translatorService.GetText("UnableToDeleteOldMediaFiles");
+						var picturesUploadedFormat = _translatorService.GetText("PicturesUploaded");
+						var picturesToBeUploadedFormat = _translatorService.GetText("PicturesToBeUploaded");
+ 						var unableToDeleteOldMediaFilesText = _translatorService.GetText("UnableToDeleteOldMediaFiles");
 
 
 						var msg = string.Empty;
@@ -217,7 +217,7 @@ namespace Cenovka.ViewModels{
 
 						if (result.NumberOfPicturesUploaded > 0)
 						{
-							msg = string.Format(messageText, result.NumberOfPicturesUploaded);
+							msg = string.Format(picturesUploadedFormat, result.NumberOfPicturesUploaded);
 						}
 
 						if (result.NumberOfRemainingPicturesToSynchronizeOverWifiOrEthernet > 0)
@@ -226,7 +226,7 @@ namespace Cenovka.ViewModels{
 								msg += ", ";
 
 
-							msg += string.Format(messageText1,
+							msg += string.Format(picturesToBeUploadedFormat,
 								result.NumberOfRemainingPicturesToSynchronizeOverWifiOrEthernet);
 
 							var alertText = _translatorService.GetText("ConnectionDetectedPicturesAreNotUploaded");
@@ -237,7 +237,7 @@ namespace Cenovka.ViewModels{
 						}
 
 						if (result.UnableDeleteOldImages)
-							msg = msg + "\r\n" + errorMessage6;
+							msg = msg + "\r\n" + unableToDeleteOldMediaFilesText;
 
 						LastSynchronizationDetailedMessage = msg;
 					}
@@ -245,19 +245,19 @@ namespace Cenovka.ViewModels{
 				}
 				catch (Exception e)
 				{
-					var messageText = _translatorService.GetText("Errors");
-					var messageText1 = _translatorService.GetText("WeAreSorry");
-					var messageText2 = _translatorService.GetText("CheckYourInternet");
+					var errorsText = _translatorService.GetText("Errors");
+					var weAreSorryText = _translatorService.GetText("WeAreSorry");
+					var checkYourInternetText = _translatorService.GetText("CheckYourInternet");
                     AppendDownloadDetailsLog("Exception caught - " + e.GetFullMessageWithStackTrace());
 					IsSynchronizationFailureVisible = true;
-					LastSynchronizationDetailedMessage = messageText + e.Message;
+					LastSynchronizationDetailedMessage = errorsText + e.Message;
                     if (e is InvalidDomainOperationException)
                     {
 						RaiseDisplayAlertRequested($"{e.Message}");
                     }
                     else
                     {
-						RaiseDisplayAlertRequested($"{messageText1} {e.Message} {messageText2}");
+						RaiseDisplayAlertRequested($"{weAreSorryText} {e.Message} {checkYourInternetText}");
 					}
 				 
 				 

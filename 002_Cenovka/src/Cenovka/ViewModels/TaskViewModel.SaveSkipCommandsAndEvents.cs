@@ -346,7 +346,7 @@ namespace Cenovka.ViewModels
         {
             IsBusy = true;
 
-            bool IsNewTaskCollectionNumberRequired = ((CF_CompletedAt.HasValue && CF_TaskCollectionNumber > 0) || wasSkipped);
+            bool keepsTaskCollectionNumber = ((CF_CompletedAt.HasValue && CF_TaskCollectionNumber > 0) || wasSkipped);
             CF_WasSkipped = wasSkipped;
             CF_CompletedAt = DateTimeOffset.Now;
             CF_CompletedBy = ActiveBatchViewModel?.ActiveUsername ?? "#N/A";
@@ -371,7 +371,7 @@ namespace Cenovka.ViewModels
                 this.ActiveBatchViewModel.UpdateLastTaskDataAndFacingsToCopyBetweenTasks(this, justCollectedFacingTypeLocationAndImageTupleData);
 
                 int maxIndex = ActiveBatchViewModel.MaxNumberOfCollectedTasks;
-                if (!IsNewTaskCollectionNumberRequired)
+                if (!keepsTaskCollectionNumber)
                 {
                     CF_TaskCollectionNumber = maxIndex + 1;
                 }
@@ -379,7 +379,7 @@ namespace Cenovka.ViewModels
                 await this.ActiveBatchViewModel.UpdateChangedTaskInLocalRepositoryAsync(this);
 
                 // This is data is required for TaskBasicInfoC rm view used for managing list.
-                if (!IsNewTaskCollectionNumberRequired)
+                if (!keepsTaskCollectionNumber)
                 {
                     ActiveBatchViewModel.MaxNumberOfCollectedTasks++;
                 }
@@ -495,18 +495,18 @@ namespace Cenovka.ViewModels
             bool isPricePerUnitOutOfRangeToNonPromotedPrice = false;
             bool isPricePerUnitOutOfRangeToActualOrNonPromotedPrice = false;
             int? allowedPricePerUnitRange = null;
-            bool isActualPriceCheckOk = false;
-            bool isNonPromotedPriceCheckOk = false;
+            bool isActualPriceOutOfRange = false;
+            bool isNonPromotedPriceOutOfRange = false;
             switch (PricePerUnitAppliedTo)
             {
                 case PricePerUnitCheckAppliedTo.ActualPrice:
-                    (allowedPricePerUnitRange, isActualPriceCheckOk) = ValidatePricePerUnitToPricePerPackage(volume, CF_ActualPrice);
-                    isPricePerUnitOutOfRangeToActualPrice = isActualPriceCheckOk;
+                    (allowedPricePerUnitRange, isActualPriceOutOfRange) = ValidatePricePerUnitToPricePerPackage(volume, CF_ActualPrice);
+                    isPricePerUnitOutOfRangeToActualPrice = isActualPriceOutOfRange;
                     priceToCompare = allowedPricePerUnitRange;
                     break;
                 case PricePerUnitCheckAppliedTo.NonPromotedPrice:
-                    (allowedPricePerUnitRange, isNonPromotedPriceCheckOk) = ValidatePricePerUnitToPricePerPackage(volume, NonPromotedPrice);
-                    isPricePerUnitOutOfRangeToNonPromotedPrice = isNonPromotedPriceCheckOk;
+                    (allowedPricePerUnitRange, isNonPromotedPriceOutOfRange) = ValidatePricePerUnitToPricePerPackage(volume, NonPromotedPrice);
+                    isPricePerUnitOutOfRangeToNonPromotedPrice = isNonPromotedPriceOutOfRange;
                     priceToCompare2 = allowedPricePerUnitRange;
                     break;
                 case PricePerUnitCheckAppliedTo.ActualOrNonPromotedPrice:
@@ -623,7 +623,7 @@ namespace Cenovka.ViewModels
                     break;
             }
 
-            if (isActualPriceCheckOk || isNonPromotedPriceCheckOk || isPricePerUnitOutOfRangeToActualOrNonPromotedPrice)
+            if (isActualPriceOutOfRange || isNonPromotedPriceOutOfRange || isPricePerUnitOutOfRangeToActualOrNonPromotedPrice)
                 return (wasDialogRequested, message, requestedMandatoryPicture, okButtonText, cancelButtonText);
             return (false, null, false, null, null);
         }

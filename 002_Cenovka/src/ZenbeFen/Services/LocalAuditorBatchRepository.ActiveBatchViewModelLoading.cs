@@ -288,9 +288,7 @@ namespace ZenbeFen.Services
                     activeBatchViewModel.ProductGroupViewModels = productGroupViewModels;
                     activeBatchViewModel.SearchableCatalogItemViewModels = searchableCatalogItemViewModels;
 
-                    // The variable name reads as the opposite of the method name. The two flags
-                    // below treat true as images still waiting to upload.
-                    var imagesNotUploaded = CheckIfImagesAreUploaded(id);
+                    var imagesNotUploaded = HasImagesPendingUpload(id);
                     // Both ticks need a server completion time and no local change since the last
                     // upload. At most one of the two is ever true. If either condition fails, both
                     // are false.

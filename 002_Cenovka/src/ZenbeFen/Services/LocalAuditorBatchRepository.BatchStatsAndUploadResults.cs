@@ -165,9 +165,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
                 basicInfoViewModel.CountOfIncompleteTasks = taskCountByState.incomplete;
                 basicInfoViewModel.CollectedFacingCount = await GetBatchCollectedFacingCount_WithDbMutex(conn, batchId, cancellationToken);
 
-                // Despite the method name, the result is true when files for this batch are still
-                // waiting in the pending-upload location.
-                bool imagesNotUploaded = CheckIfImagesAreUploaded(batchId);
+                bool imagesNotUploaded = HasImagesPendingUpload(batchId);
                 // The two flags are mutually exclusive. A batch completed on the server with no
                 // local changes shows either the plain synced tick (nothing pending) or the tick
                 // with images not yet uploaded (files still pending).
@@ -183,7 +181,7 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
         }
     }
 
-    private bool CheckIfImagesAreUploaded(string batchId)
+    private bool HasImagesPendingUpload(string batchId)
     {
         // This blocks the calling thread on the asynchronous media lookup until it returns.
         List<string> pendingMediaFilesToUpload = _localMediaStorage.GetMediaFullPathsFromPendingUploadMediaLocationAsync(batchId).Result;

@@ -40,9 +40,9 @@ public partial class LocalAuditorBatchRepository : ILocalAuditorBatchRepository,
             {
                 // Reads every batch, hidden ones included. The DTO mapping decides which fields
                 // reach the caller.
-                var changedBatches = await conn.Table<CollectableAuditorBatchEntity>().ToListAsync();
+                var allBatches = await conn.Table<CollectableAuditorBatchEntity>().ToListAsync();
 
-                return _mapper.Map<List<AuditorBatchBasicInfoAndLocalDataDto>>(changedBatches);
+                return _mapper.Map<List<AuditorBatchBasicInfoAndLocalDataDto>>(allBatches);
             },
             true,
             nameof(GetBasicInfoForAllBatchesAsync),
