@@ -1,5 +1,5 @@
 // Stands in for the maker's server (and the sign-in service), written from the app's calls in
-// 002_Cenovka/src (ZenbeFen/Services/AuditorBatchesHttpClient.cs): the auditor-batches API at the
+// src/ZenbeFen (ZenbeFen/Services/AuditorBatchesHttpClient.cs): the auditor-batches API at the
 // routes of part 001's AuditorBatchControllerRoutes, with part 001's DTOs as JSON (Newtonsoft, as
 // the app reads and writes them), over the in-memory Store. Group uploads and the recalculation
 // trigger come gzip-compressed (Content-Encoding: gzip).

@@ -1,5 +1,5 @@
 // Stands in for the maker's server (and the sign-in service), written from the app's calls in
-// 002_Cenovka/src: hands out container SAS URIs for blob storage - here Azurite's development
+// src/ZenbeFen: hands out container SAS URIs for blob storage - here Azurite's development
 // storage account - into which the app uploads photos (upload-media/upload-info) and its
 // synchronization log (upload-info). The container is created when missing.
 using Azure.Storage;

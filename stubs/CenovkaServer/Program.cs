@@ -1,5 +1,5 @@
 // Stands in for the maker's server (and the sign-in service), written from the app's calls in
-// 002_Cenovka/src: an ASP.NET Core app on 127.0.0.1 only that serves the auditor-batches API, the
+// src/ZenbeFen: an ASP.NET Core app on 127.0.0.1 only that serves the auditor-batches API, the
 // cluster config file and the sign-in stand-in over a small store loaded from a data folder.
 //
 //   dotnet run --project stubs/CenovkaServer -- [--port 5080] [--data DIR] [--save-dir DIR]

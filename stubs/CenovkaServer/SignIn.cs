@@ -1,5 +1,5 @@
 // Stands in for the maker's server and its sign-in service, written from the app's calls in
-// 002_Cenovka/src (CenovkaAuthUtilities, CenovkaTokenUtilities, WebAuthenticationCallbackActivity,
+// src/ZenbeFen (CenovkaAuthUtilities, CenovkaTokenUtilities, WebAuthenticationCallbackActivity,
 // CenovkaClusterUtilities): the OpenID Connect implicit flow's /connect/authorize and
 // /connect/endsession, the tokens (JWTs signed with HMAC-SHA256 by a key the server holds), the
 // bearer check of the API, and the cluster config file that points the app at this server.

@@ -1,5 +1,5 @@
 // Stands in for the maker's server (and the sign-in service), written from the app's calls in
-// 002_Cenovka/src: the server's data - auditors, projects, batches and their tasks - loaded from the
+// src/ZenbeFen: the server's data - auditors, projects, batches and their tasks - loaded from the
 // JSON files of a data folder, kept in memory and changed by what the app sends. With a save folder
 // the whole state is written there after every change (never into the data folder it came from).
 using Cenovka.CrossStack.Shared.DTO;

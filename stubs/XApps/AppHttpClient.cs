@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (mikonboard.shared.xapps), written from its callers in
-// 002_Cenovka/src: an HTTP client on the app's resource server that sends the signed-in user's access
+// src/ZenbeFen: an HTTP client on the app's resource server that sends the signed-in user's access
 // token as bearer and JSON (optionally gzip-compressed) bodies, plus the response helpers the app uses.
 using System.IO.Compression;
 using System.Net.Http.Headers;

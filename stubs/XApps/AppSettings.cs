@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (mikonboard.shared.xapps / dalvetec.shared.xapps), written from
-// its callers in 002_Cenovka/src: typed settings of the signed-in user over a store the app supplies
+// its callers in src/ZenbeFen: typed settings of the signed-in user over a store the app supplies
 // (ZenbeFenSettings overrides the four ...Internal methods), and the active user's name read from them.
 using System.ComponentModel;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (mikonboard.shared.xapps.Infrastructure), written from its
-// callers in 002_Cenovka/src: the synchronous and asynchronous ICommand implementations view models expose.
+// callers in src/ZenbeFen: the synchronous and asynchronous ICommand implementations view models expose.
 using System.Windows.Input;
 
 namespace mikonboard.shared.xapps.Infrastructure

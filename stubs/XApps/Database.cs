@@ -1,4 +1,4 @@
-// A stand-in for the app maker's framework (XApp.Database), written from its callers in 002_Cenovka/src:
+// A stand-in for the app maker's framework (XApp.Database), written from its callers in src/ZenbeFen:
 // where the app keeps its database files, and deleting a list of rows through sqlite-net.
 using System.Collections;
 using SQLite;

@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (dalvetec.shared.xapps), written from its callers in
-// 002_Cenovka/src: marker contracts the app's SQLite entities implement.
+// src/ZenbeFen: marker contracts the app's SQLite entities implement.
 using Cenovka.CrossStack.Shared;
 
 namespace dalvetec.shared.xapps

@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (mikonboard.shared.logic / mikonboard.shared.Helpers), written
-// from its callers in 002_Cenovka/src: the exception for failed domain operations and exception texts.
+// from its callers in src/ZenbeFen: the exception for failed domain operations and exception texts.
 using System.Text;
 using mikonboard.shared.Helpers;
 

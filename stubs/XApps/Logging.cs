@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (dalvetec.shared.xapps / mikonboard.shared.xapps), written from
-// its callers in 002_Cenovka/src: the logger contract the app implements over NLog, and the static
+// its callers in src/ZenbeFen: the logger contract the app implements over NLog, and the static
 // logging entry points the app calls.
 using System.Diagnostics;
 using System.Runtime.CompilerServices;

@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (mikonboard.shared.xapps.Modules), written from its callers in
-// 002_Cenovka/src: the container builder the app's service provider factory drives, and the framework's
+// src/ZenbeFen: the container builder the app's service provider factory drives, and the framework's
 // own Autofac module.
 using Autofac;
 using Autofac.Core;

@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (mikonboard.shared.xapps.ResourceFiles), written from its
-// callers in 002_Cenovka/src: names of the resource keys the app hands to ITranslatorService.GetText.
+// callers in src/ZenbeFen: names of the resource keys the app hands to ITranslatorService.GetText.
 namespace mikonboard.shared.xapps.ResourceFiles
 {
     /// <summary>Each constant's value is its own name, the key of the text in the app's resources.</summary>

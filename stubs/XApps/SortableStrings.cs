@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (dalvetec.shared), written from its callers in
-// 002_Cenovka/src: dates as text that sorts in time order (SQL MAX/ORDER BY on the text) and parses back
+// src/ZenbeFen: dates as text that sorts in time order (SQL MAX/ORDER BY on the text) and parses back
 // with DateTime(Offset).Parse and the invariant culture.
 using System.Globalization;
 

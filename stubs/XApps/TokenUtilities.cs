@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (mikonboard.shared.xapps / dalvetec.shared.xapps), written from
-// its callers in 002_Cenovka/src: reads the claims of a JSON Web Token.
+// its callers in src/ZenbeFen: reads the claims of a JSON Web Token.
 using System.Text;
 using mikonboard.shared.xapps;
 using Newtonsoft.Json.Linq;

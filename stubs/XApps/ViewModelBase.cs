@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (dalvetec.shared.xapps), written from its callers in
-// 002_Cenovka/src: the base of the app's view models.
+// src/ZenbeFen: the base of the app's view models.
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

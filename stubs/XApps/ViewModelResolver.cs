@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (mikonboard.shared.xapps.views), written from its callers in
-// 002_Cenovka/src: pages are bound to view model types once, then each page asks for a fresh view model
+// src/ZenbeFen: pages are bound to view model types once, then each page asks for a fresh view model
 // made by the container.
 using Autofac;
 

@@ -1,5 +1,5 @@
 // A stand-in for the app maker's framework (mikonboard.shared.xapps / dalvetec.shared.xapps), written from
-// its callers in 002_Cenovka/src: the static service locator over the app's Autofac container.
+// its callers in src/ZenbeFen: the static service locator over the app's Autofac container.
 using Autofac;
 using dalvetec.shared.xapps;
 using mikonboard.shared.xapps.views;
