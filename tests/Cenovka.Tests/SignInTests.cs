@@ -1,3 +1,4 @@
+using System.Reflection;
 using Cenovka.Droid.Services;
 using Cenovka.Utilities;
 using mikonboard.shared.xapps;
@@ -66,6 +67,37 @@ public class SignInTests(Phone phone)
             phone.Run("back");
         }
     }
+
+    [Fact]
+    public void A_callback_that_does_not_answer_the_apps_own_login_is_not_taken_as_the_session()
+    {
+        phone.SignIn();
+        var (accessToken, identityToken) = phone.On(() =>
+        {
+            var settings = XAppsServiceLocator.Resolve<IZenbeFenSettings>();
+            return (settings.ActiveUserResourceAccessToken, settings.ActiveUserIdentityToken);
+        });
+        phone.Run("menu");
+        phone.Run("tap Logout");
+
+        // Tokens another app or page got hold of, sent with a state of its own, then with the
+        // state of a login the app has just started.
+        Callback(accessToken, identityToken, "foreign");
+        Assert.False(phone.On(() => XAppsServiceLocator.Resolve<IZenbeFenSettings>().IsLoggedIn));
+        var state = phone.On(() => XAppsServiceLocator.Resolve<ICenovkaAuthUtilities>().GetAuthorizeUriForLogin(true).nonce);
+        Callback(accessToken, identityToken, state);
+        Assert.False(phone.On(() => XAppsServiceLocator.Resolve<IZenbeFenSettings>().IsLoggedIn));
+    }
+
+    /// <summary>Starts the callback activity with the address a browser redirect would give it.</summary>
+    private void Callback(string accessToken, string identityToken, string state) => phone.On(() =>
+    {
+        var activity = new WebAuthenticationCallbackActivity
+        {
+            Intent = new Android.Content.Intent { Data = Android.Net.Uri.Parse($"cenovka2auth://localhost-preview#id_token={identityToken}&access_token={accessToken}&token_type=Bearer&state={state}") },
+        };
+        return typeof(WebAuthenticationCallbackActivity).GetMethod("OnCreate", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(activity, [null]);
+    });
 
     [Fact]
     public async Task The_browser_is_not_opened_without_a_callback_address()

@@ -1,5 +1,6 @@
 using ZenbeFen;
 using IdentityModel.Client;
+using mikonboard.shared.xapps;
 using System;
 using System.Collections.Generic;
 
@@ -9,13 +10,18 @@ public class CenovkaAuthUtilities : ICenovkaAuthUtilities
 {
     private readonly ICenovkaClusterUtilities _cenovkaClusterUtilities;
     private readonly IZenbeFenSettings _zenbeFenSettings;
+    private readonly ITokenUtilities _tokenUtilities;
+    private string _loginState;
+    private string _loginNonce;
 
     public CenovkaAuthUtilities(
         ICenovkaClusterUtilities cenovkaClusterUtilities, 
-        IZenbeFenSettings zenbeFenSettings)
+        IZenbeFenSettings zenbeFenSettings,
+        ITokenUtilities tokenUtilities)
     {
         _cenovkaClusterUtilities = cenovkaClusterUtilities;
         _zenbeFenSettings = zenbeFenSettings;
+        _tokenUtilities = tokenUtilities;
     }
 
     /// <summary>
@@ -52,11 +58,12 @@ public class CenovkaAuthUtilities : ICenovkaAuthUtilities
             dictionary.Add("redirect_uri", redirect);
         }
 
-        // The nonce is never returned, so the caller cannot check it against the token's nonce
-        // claim.
-        dictionary.Add("nonce", Guid.NewGuid().ToString("N"));
+        // State and nonce are kept until the next login, for IsResponseToLastLogin.
+        _loginNonce = Guid.NewGuid().ToString("N");
+        dictionary.Add("nonce", _loginNonce);
 
         var state = Guid.NewGuid().ToString("N");
+        _loginState = state;
         dictionary.Add("state", state);
 
         var @params = new Parameters(dictionary);
@@ -64,6 +71,16 @@ public class CenovkaAuthUtilities : ICenovkaAuthUtilities
 
 
         return (authorizeUri, state, redirect);
+    }
+
+    /// <summary>
+    /// True only for the answer to the last login built here: the same state, and an identity
+    /// token whose nonce claim is the nonce sent with it.
+    /// </summary>
+    public bool IsResponseToLastLogin(string state, string identityToken)
+    {
+        var nonce = _tokenUtilities.DecodeToken(identityToken)?["nonce"]?.ToString();
+        return _loginState != null && state == _loginState && nonce == _loginNonce;
     }
 
     /// <summary>

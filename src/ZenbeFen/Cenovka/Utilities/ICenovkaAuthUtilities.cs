@@ -7,5 +7,7 @@ public interface ICenovkaAuthUtilities
 {
     (string authorizeUri, string nonce, string redirectUri) GetAuthorizeUriForLogin(bool useLoginExtension);
 
+    bool IsResponseToLastLogin(string state, string identityToken);
+
     (string authorizeUri, string nonce, string redirectUri) GetAuthorizeUriForLogout(bool useLoginExtension);
 }

@@ -203,8 +203,9 @@ namespace ZenbeFen.Views
                     _authResponse = new AuthorizeResponse(e.Url);
                     var state = _authResponse.Values["state"];
                     // The state returned by the server must equal the token sent with this
-                    // request; otherwise the response is dropped and no tokens are saved.
-                    if (state != _currentCsrfToken)
+                    // request, and the identity token must carry its nonce; otherwise the
+                    // response is dropped and no tokens are saved.
+                    if (state != _currentCsrfToken || !_cenovkaAuthUtilities.IsResponseToLastLogin(state, _authResponse.IdentityToken))
                     {
 
                         var title = Translator.GetText("UnableToLogin");

@@ -39,7 +39,9 @@ namespace Cenovka.Droid.Services
                 else
                 {
                     var authorizeResponse = new IdentityModel.Client.AuthorizeResponse(responseUrl);
-                    cTokenUtilities.UpdateCenovkaSettingsFromTokens(authorizeResponse.AccessToken, authorizeResponse.IdentityToken);
+                    // Only the answer to the login this app started is taken as the session.
+                    if (dalvetec.shared.xapps.XAppsServiceLocator.Resolve<Cenovka.Utilities.ICenovkaAuthUtilities>().IsResponseToLastLogin(authorizeResponse.State, authorizeResponse.IdentityToken))
+                        cTokenUtilities.UpdateCenovkaSettingsFromTokens(authorizeResponse.AccessToken, authorizeResponse.IdentityToken);
                 }
 
             }
