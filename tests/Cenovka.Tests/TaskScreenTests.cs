@@ -120,6 +120,35 @@ public class TaskScreenTests : IDisposable
     }
 
     [Fact]
+    public async Task A_volume_difference_in_a_batch_that_asks_only_for_confirmation_is_saved_without_a_photo()
+    {
+        OpenTask("Cola 1.5 l");
+        // Volume collected, a difference above 10 % confirmed only, as the server sends a batch.
+        var batch = phone.On(() => ((TaskViewModel)App.NavigationPage.CurrentPage.BindingContext).ActiveBatchViewModel);
+        phone.On(() => (batch.CollectVolume, batch.RequirePictureForVolumeDifference, batch.RequireOnlyConfirmationForVolumeDifference) = (true, 0.1, true));
+        try
+        {
+            // Opened again, so the page shows the volume.
+            LeaveTaskLosingChanges();
+            phone.Run("select Cola 1.5 l");
+            phone.Run("type EntryActualPrice 3490");
+            phone.Run("type EntryVolume 1.0");
+            var screen = phone.Run("tap SaveAndClose");
+            Assert.Contains("*** alert: Volume is different - The entered volume is different from the expected volume. Do you want to confirm it?", screen);
+            screen = phone.Run("answer Confirm volume");
+
+            Assert.Contains("=== < ActiveBatchPage ===", screen);
+            var (task, saved) = await StoredTask(Cola);
+            Assert.NotNull(task.CF_CompletedAt);
+            Assert.True(string.IsNullOrEmpty(saved.CF_MandatoryImageFileName));
+        }
+        finally
+        {
+            phone.On(() => (batch.CollectVolume, batch.RequirePictureForVolumeDifference, batch.RequireOnlyConfirmationForVolumeDifference) = (null, null, null));
+        }
+    }
+
+    [Fact]
     public void A_photo_is_stored_under_the_tasks_name_in_the_batchs_media_folder()
     {
         OpenTask("Hard cheese 200 g");

@@ -63,14 +63,14 @@ namespace Cenovka.ViewModels
         {
             if (!CheckIfVolumeDifferenceIsWithinLimitOrConfirmed())
             {
-                // With confirmation-only batches the text asks just for confirmation, yet
-                // accepting still sets the photo flag below.
+                // With confirmation-only batches the text asks just for confirmation, and accepting
+                // asks for no photo.
                 string _volumeDifferentDialogText = ActiveBatchViewModel?.RequireOnlyConfirmationForVolumeDifference == true ? "ConfirmGivenVolumeDifferent" : "ConfirmGivenVolumeDifferentAndTakePicture";
 
                 confirmationDialogRequestedEventArgs = new ConfirmationDialogRequestedEventArgs("VolumeIsDifferent", _volumeDifferentDialogText, async (result) =>
                 {
                     wereAllDialogsCompleted &= result;
-                    takeMandatoryPicture |= result && true;
+                    takeMandatoryPicture |= result && ActiveBatchViewModel?.RequireOnlyConfirmationForVolumeDifference != true;
 
                     if (result)
                     {
